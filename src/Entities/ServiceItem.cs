@@ -1,0 +1,19 @@
+using com.albedex.velmevex.Core;
+using Newtonsoft.Json.Linq;
+
+namespace com.albedex.velmevex.Entities {
+    public class ServiceItem {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string ImageURI { get; set; }
+
+        public static ServiceItem FromJObject (JObject JItem) {
+            // Name and URI arrive Base64-encoded. A missing key throws on ToString.
+            return new ServiceItem {
+                ID = (int)JItem["Id"],
+                Name = Helper.FromBase64ToUTF8(JItem["Name"].ToString()),
+                ImageURI = Helper.FromBase64ToUTF8(JItem["URI"].ToString())
+            };
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using CIE.Lib;
+using CIE.Lib.Data;
+using CIE.Xamarin.Droid.Auth;
+using com.albedex.velmevex.API;
+using com.albedex.velmevex.API.Model;
+using com.albedex.velmevex.Droid.Auth;
+using com.albedex.velmevex.Model;
+using com.albedex.velmevex.ViewCells;
+using com.albedex.velmevex.ViewModel;
+using CommunityToolkit.Maui.Behaviors;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using Plugin.CurrentActivity;
+using System.Net.Http;
+using System.Windows.Input;
+using static Android.Provider.ContactsContract.Directory;
+using static com.albedex.velmevex.ViewModel.ViewDashboardHome;
+using Microsoft.Maui.Platform;
+namespace com.albedex.velmevex.Views;
+
+public partial class DashboardHomePage : ContentPage
+{
+    
+
+    public DashboardHomePage()
+    {
+        InitializeComponent();
+        
+        var page = this;
+        CarouselNews.ItemTemplate = new DataTemplate(() =>
+        {
+
+            var mainLayout = new Grid();
+
+            //  Definire le colonne
+            mainLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            mainLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var icon = new Microsoft.Maui.Controls.Image
+            {
+                Source = ImageSource.FromFile("news.png"),
+                VerticalOptions = LayoutOptions.Start,
+                WidthRequest = 32
+            };
+
+            mainLayout.Children.Add(icon);
+
+            var tapGesture = new TapGestureRecognizer();
+            // Items get the news entry as their binding context, so the command is looked up on
+            // the page through an explicit source.
+            tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(CarouselNewsItemTapped), source: page));
+            // "." passes the whole item, which the command expects to be a
+            // ViewDashboardHome.CurrentNewsID.
+            tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+
+            var titleLabel = new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                HorizontalOptions = LayoutOptions.Start,
+            };
+            titleLabel.SetBinding(Label.TextProperty, "Title");
+            // A dynamic resource, so the title colour follows later changes to "BGColor".
+            titleLabel.SetDynamicResource(Label.TextColorProperty, "BGColor");
+
+            var dateLabel = new Label
+            {
+                FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                HorizontalOptions = LayoutOptions.Start,
+                TextColor = Colors.DimGray
+            };
+            dateLabel.SetBinding(Label.TextProperty, "PublishingDateSTR2");
+
+            var innerLayout = new StackLayout
+            {
+                Spacing = 0,
+                GestureRecognizers =
+                {
+                    tapGesture
+                },
+                Children =
+                {
+                    titleLabel,
+                    dateLabel
+                }
+            };
+            // Text goes in the star column so it takes the width left over after the auto-sized
+            // icon in column 0.
+            Grid.SetColumn(innerLayout, 1);
+
+
+            mainLayout.Children.Add(innerLayout);
+
+            return mainLayout;
+        });
+
+    }
+
+    public ICommand CarouselNewsItemTapped => new Command<ViewDashboardHome.CurrentNewsID>(tapped =>
+    {
+        // Requires MainPage to be a FlyoutPage whose Flyout is a FlyoutMenu; otherwise the casts
+        // yield null and this throws.
+        var flyoutMenu = (Application.Current.MainPage as FlyoutPage).Flyout as FlyoutMenu;
+        // The push is not awaited, so loading the article starts before navigation finishes.
+        _ = Shell.Current.Navigation.PushAsync(flyoutMenu.HeadlineNewsPage);
+        (flyoutMenu.Resources["HeadlinePageViewModel"] as HeadlinePageViewModel).LoadNewsById(tapped.ID);
+
+
+    });
+}

@@ -1,0 +1,13 @@
+namespace com.albedex.velmevex.mobile
+{
+    /// <summary>
+    /// Every handler returns void, so whoever raises these events gets no result back from
+    /// subscribers.
+    /// </summary>
+    public delegate void ComunicaAppV5MessageArrivedEventHandler(string message);
+    public delegate void IdentitaDigitaleComunicaAppV5MessageArrivedEventHandler(string message);
+    public delegate void DelegatoAccessoUpdateSelezionateEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
+    public delegate void DelegatoAccessDeleteSelezionateEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
+    public delegate void CIEAuthArrivedEventHandler(string url);
+    public delegate void CIEErrorEventHandler(string MessageToShow);
+}
