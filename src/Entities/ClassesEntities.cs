@@ -1,9 +1,7 @@
-using Android.OS;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Security.Cryptography;
-using com.albedex.velmevex.Helpers;
 using SQLite;
 using Microsoft.Maui.Controls;
 using System.Globalization;

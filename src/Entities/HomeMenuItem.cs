@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Albedex.TMAN.Web.TestSite;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using Microsoft.Maui.ApplicationModel;
-using com.albedex.velmevex.mobile.Elements;
 
 namespace com.albedex.velmevex.Entities
 {
@@ -364,12 +363,12 @@ namespace com.albedex.velmevex.Entities
             MessagingCenter.Send(this, "UPDATE_LIST", DrowpDown);
         }
 
-        public static HomeMenuItem Create(string Name, string Title, string IconName, Type PageToOpen, bool haveSeparator = true,bool dropDown = true, int marginLeft=0, int heightRow= 44, string iconRow = "freccia_dx_blue.png" )
+        public static HomeMenuItem Create(string Name, string Title, string IconName, Type PageToOpen, bool haveSeparator = true,bool dropDown = true, int initialMargin=0, int heightRow= 44, string displayImage = "freccia_dx_blue.png" )
         {
             // DrowpDown is assigned before HeightRow. Because the getter recomputes the height,
             // the heightRow argument has no lasting effect. With dropDown at its default of true,
             // rows read as 44.
-            return new HomeMenuItem() { Name = Name, Title = Title, IconName = IconName, PageToOpen = PageToOpen, HaveSeparator = haveSeparator, IconRow = iconRow , DrowpDown = dropDown, MarginLeft = marginLeft, HeightRow = heightRow};
+            return new HomeMenuItem() { Name = Name, Title = Title, IconName = IconName, PageToOpen = PageToOpen, HaveSeparator = haveSeparator, IconRow = displayImage , DrowpDown = dropDown, MarginLeft = initialMargin, HeightRow = heightRow};
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace com.albedex.velmevex.Entities {
         public int UserCode { get; set; }
         public DateTime Day { get; set; }
         public bool White { get; set; }
-        public RecordTypes RecordType { get; set; }
+        public RecordTypes RecordType { get; set; } = RecordTypes.None;
         public DateTime InsertDate { get; set; }
 
         /// <summary>

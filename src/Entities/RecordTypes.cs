@@ -10,27 +10,27 @@ namespace com.albedex.velmevex.Entities
         /// </summary>
         None = -10,
         /// <summary>
-        /// Polizza.
+        /// Presente: the meal is served.
         /// </summary>
         P,
         /// <summary>
-        /// Regolarizzazione.
+        /// Disdetta giornaliera: the day's meal is cancelled.
         /// </summary>
         R,
         /// <summary>
-        /// Sinistro.
+        /// Servizio sospeso: the service is suspended from this day.
         /// </summary>
         S,
         /// <summary>
-        /// Preventivo.
+        /// Riattivazione: the service is reactivated from this day.
         /// </summary>
         A,
         /// <summary>
-        /// Preventivo disabilitato.
+        /// Giorno di chiusura senza prenotazione.
         /// </summary>
         N,
         /// <summary>
-        /// Scadenza.
+        /// Giorno di chiusura con prenotazione.
         /// </summary>
         C
     }

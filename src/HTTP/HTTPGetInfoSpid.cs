@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.albedex.velmevex.Core;
 using com.albedex.velmevex.Entities;
-using config = com.albedex.velmevex.Core.Config;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;

@@ -76,7 +76,7 @@ namespace com.albedex.velmevex.HTTP
         {
             URLRequest URLRequest = (URLRequest)httpRequest;
 
-            if (URLRequest.Method == RestServiceRequestMethod.GET)
+            if (URLRequest.Method == RestServiceRequestMethod.Get)
             {
                 return await GetAsync(URLRequest.URL, URLRequest.Parameters, OverrideTokenForRequest);
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using com.albedex.velmevex.Core.APPWorkSpace;
+using static com.albedex.velmevex.Core.APPWorkSpace;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.ViewCells;
@@ -195,7 +195,7 @@ public partial class CalendarPage : ContentPage
         if (!item.IsEnabled) return;
         // In calendar mode the page is read-only. Tapping never opens the cancellation page, and
         // the matching legend items are hidden in OnAppearing.
-        if (UserConfig.AppMode == Entities.AppMode.calendar) return;
+        if (UserConfig.AppMode == Entities.AppManagementModes.Consultation) return;
 
         // Item
         CancellationPage.SelectedMovementPresence = item.MovementPresence;
@@ -216,7 +216,7 @@ public partial class CalendarPage : ContentPage
     {
         base.OnAppearing();
 
-        if (UserConfig.AppMode == Entities.AppMode.calendar)
+        if (UserConfig.AppMode == Entities.AppManagementModes.Consultation)
         {
             legend02.IsVisible = false;
             legend03.IsVisible = false;
@@ -401,6 +401,7 @@ public partial class CalendarPage : ContentPage
                 }
 
                 // Assegnazione
+                day.MovementPresence = rm;
                 if (rm.White)
                 {
                     day.Subject = rm.WhiteDesc;
@@ -454,6 +455,9 @@ public partial class CalendarPage : ContentPage
                     CalendarDayItem day = pCalendarDays[iDate];
                     if (day.IsEnabled && day.RecordType != RecordTypes.C)
                     {
+                        // A suspended day has no record of its own: the cancellation page gets a
+                        // new item for that day.
+                        day.MovementPresence = null;
                         day.Subject = GetDescription(RecordTypes.S);
                         day.Color = GetColor(RecordTypes.S);
                         day.RecordType = RecordTypes.S;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommunityToolkit.Maui.Views;
 using com.albedex.velmevex.Core;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;

@@ -6,10 +6,15 @@ namespace com.albedex.velmevex.Views;
 
 public partial class DashboardHomePage : ContentPage
 {
-	public DashboardHomePage()
-	{
-		InitializeComponent();
-    }
+	Image imgMenu, imgProfile;
+	CarouselView carouselNews, carouselMenu;
+	Label lblNewsEmpty, lblFullName, lblUserState, lblToday, lblBalanceDesc, lblBalanceTitle, lblBlockUpdateMessage;
+	Ellipse circleUserState;
+	Frame frameCalendar, frameCancel, frameDisabled, frameProfile, frameBalance, frameMerchants;
+	Grid squareCalendar, squareCancellation, squareNews, squareCredits, squareMerchants, panelBlockUpdate;
+	StackLayout todayMenuSection;
+	Button btnGoToUpdate;
+	DashboardHomePage currentPage;
 
 	/// <summary>
 	/// Builds the whole view tree in code and assigns the named fields, so anything reading those
@@ -175,7 +180,7 @@ public partial class DashboardHomePage : ContentPage
 		Grid.SetRow(frameCalendar, 0);
 		Grid.SetColumn(frameCalendar, 0);
 		frameCalendar.SetDynamicResource(VisualElement.BackgroundColorProperty, "CalendarBGColor");
-		frameCalendar.SetDynamicResource(Frame.BorderColorProperty, "CalendarBorderColor");
+		frameCalendar.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CalendarBorderColor");
 
 		squareCalendar = new Grid();
 		squareCalendar.RowDefinitions.Add(new RowDefinition());
@@ -220,7 +225,7 @@ public partial class DashboardHomePage : ContentPage
 		Grid.SetRow(frameCancel, 0);
 		Grid.SetColumn(frameCancel, 1);
 		frameCancel.SetDynamicResource(VisualElement.BackgroundColorProperty, "CancellationBGColor");
-		frameCancel.SetDynamicResource(Frame.BorderColorProperty, "CancellationBorderColor");
+		frameCancel.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CancellationBorderColor");
 
 		squareCancellation = new Grid();
 		squareCancellation.RowDefinitions.Add(new RowDefinition());
@@ -251,7 +256,7 @@ public partial class DashboardHomePage : ContentPage
 		Grid.SetRow(frameProfile, 0);
 		Grid.SetColumn(frameProfile, 1);
 		frameProfile.SetDynamicResource(VisualElement.BackgroundColorProperty, "CancellationBGColor");
-		frameProfile.SetDynamicResource(Frame.BorderColorProperty, "CancellationBorderColor");
+		frameProfile.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CancellationBorderColor");
 
 		squareNews = new Grid();
 		squareNews.RowDefinitions.Add(new RowDefinition());
@@ -272,7 +277,7 @@ public partial class DashboardHomePage : ContentPage
 		Grid.SetRow(frameBalance, 1);
 		Grid.SetColumn(frameBalance, 0);
 		frameBalance.SetDynamicResource(VisualElement.BackgroundColorProperty, "PaymentsBGColor");
-		frameBalance.SetDynamicResource(Frame.BorderColorProperty, "PaymentsBorderColor");
+		frameBalance.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "PaymentsBorderColor");
 
 		squareCredits = new Grid();
 		squareCredits.RowDefinitions.Add(new RowDefinition());
@@ -311,7 +316,7 @@ public partial class DashboardHomePage : ContentPage
 		Grid.SetRow(frameMerchants, 1);
 		Grid.SetColumn(frameMerchants, 1);
 		frameMerchants.SetDynamicResource(VisualElement.BackgroundColorProperty, "MerchantsBGColor");
-		frameMerchants.SetDynamicResource(Frame.BorderColorProperty, "MerchantsBorderColor");
+		frameMerchants.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "MerchantsBorderColor");
 
 		squareMerchants = new Grid();
 		squareMerchants.RowDefinitions.Add(new RowDefinition());

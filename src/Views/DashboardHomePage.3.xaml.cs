@@ -1,35 +1,24 @@
-using CIE.Lib;
-using CIE.Lib.Data;
-using CIE.Xamarin.Droid.Auth;
-using com.albedex.velmevex.API;
-using com.albedex.velmevex.API.Model;
-using com.albedex.velmevex.Droid.Auth;
-using com.albedex.velmevex.Model;
 using com.albedex.velmevex.ViewCells;
-using com.albedex.velmevex.ViewModel;
-using CommunityToolkit.Maui.Behaviors;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using Plugin.CurrentActivity;
 using System.Net.Http;
 using System.Windows.Input;
-using static Android.Provider.ContactsContract.Directory;
-using static com.albedex.velmevex.ViewModel.ViewDashboardHome;
 using Microsoft.Maui.Platform;
 namespace com.albedex.velmevex.Views;
 
 public partial class DashboardHomePage : ContentPage
 {
-    
-
-    public DashboardHomePage()
+    /// <summary>
+    /// The news carousel item template; root is the page whose CarouselNewsItemTapped command the
+    /// item tap runs.
+    /// </summary>
+    class NewsItemTemplate
     {
-        InitializeComponent();
-        
-        var page = this;
-        CarouselNews.ItemTemplate = new DataTemplate(() =>
-        {
+        public DashboardHomePage root;
 
+        public object LoadDataTemplate()
+        {
+            var page = root;
             var mainLayout = new Grid();
 
             //  Definire le colonne
@@ -49,7 +38,7 @@ public partial class DashboardHomePage : ContentPage
             // the page through an explicit source.
             tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(CarouselNewsItemTapped), source: page));
             // "." passes the whole item, which the command expects to be a
-            // ViewDashboardHome.CurrentNewsID.
+            // NewsItem.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 
             var titleLabel = new Label
@@ -91,19 +80,6 @@ public partial class DashboardHomePage : ContentPage
             mainLayout.Children.Add(innerLayout);
 
             return mainLayout;
-        });
-
+        }
     }
-
-    public ICommand CarouselNewsItemTapped => new Command<ViewDashboardHome.CurrentNewsID>(tapped =>
-    {
-        // Requires MainPage to be a FlyoutPage whose Flyout is a FlyoutMenu; otherwise the casts
-        // yield null and this throws.
-        var flyoutMenu = (Application.Current.MainPage as FlyoutPage).Flyout as FlyoutMenu;
-        // The push is not awaited, so loading the article starts before navigation finishes.
-        _ = Shell.Current.Navigation.PushAsync(flyoutMenu.HeadlineNewsPage);
-        (flyoutMenu.Resources["HeadlinePageViewModel"] as HeadlinePageViewModel).LoadNewsById(tapped.ID);
-
-
-    });
 }

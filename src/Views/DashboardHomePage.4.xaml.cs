@@ -7,6 +7,16 @@ namespace com.albedex.velmevex.Views
     public partial class DashboardHomePage : ContentPage
     {
         /// <summary>
+        /// The today's-menu carousel item template; root is the page that builds the rows.
+        /// </summary>
+        class MenuItemTemplate
+        {
+            public DashboardHomePage root;
+
+            public object LoadDataTemplate() => root.LoadDataTemplate();
+        }
+
+        /// <summary>
         /// Builds one row of four image tiles, all bound to the same data item; that item supplies
         /// each tile's picture and visibility.
         /// </summary>

@@ -20,7 +20,7 @@ namespace com.albedex.velmevex.Views
 	{
 		DateTime? currentDate;
 		public static string pCityCode;
-		Timer pTimer;
+		System.Timers.Timer pTimer;
 		UserProfileItem pUserProfile;
 		public ICommand CarouselNewsItemTapped { get; set; }
 		public ICommand CarouselMenuItemTapped0 { get; set; }
@@ -47,7 +47,7 @@ namespace com.albedex.velmevex.Views
 			InitializeComponent();
 			
 			AttachEvents();
-			pTimer = new Timer(4000d);
+			pTimer = new System.Timers.Timer(4000d);
 			pTimer.Elapsed += PTimer_Elapsed;
 
 			// The selected news item is handed over through a static property, which must be set
@@ -141,7 +141,7 @@ namespace com.albedex.velmevex.Views
 					DishDetailsPage.AvailableDishes = dishes;
 					DishDetailsPage.SelectedDish = a_dish;
 
-					HonestlyticsManager.RegisterEvent(null, "CarouselMenuItemTapped3", UserEventType.user_action);
+					HonestlyticsManager.RegisterEvent("DashboardHomePage", "CarouselMenuItemTapped3", UserEventType.user_action);
 					Navigation.PushAsync(new DishDetailsPage());
 				}
 			});
@@ -149,12 +149,14 @@ namespace com.albedex.velmevex.Views
 
 		/// <summary>
 		/// Runs every 4 s and advances the news carousel one slot, wrapping to the first item. With
-		/// 3 news items, position 2 becomes 3, and 3 % 3 == 0 resets it to 0. The NewsCount &gt; 0
-		/// guard keeps the modulo from dividing by zero when there is no news.
+		/// 3 news items, position 2 becomes 3, and 3 % 3 == 0 resets it to 0. The News.Count &gt; 0
+		/// guard keeps the modulo from dividing by zero when there is no news. The timer fires on a
+		/// pool thread, so the carousel is moved on the UI thread.
 		/// </summary>
 		private void PTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			if (APPWorkSpace.UserConfig.NewsCount > 0)
+			MainThread.BeginInvokeOnMainThread(() => {
+			if (APPWorkSpace.UserConfig.News.Count > 0)
 			{
 				int nextPosition = carouselNews.Position + 1;
 
@@ -165,6 +167,7 @@ namespace com.albedex.velmevex.Views
 
 				carouselNews.Position = nextPosition;
 			}
+			});
 		}
 
 		private void AttachEvents()

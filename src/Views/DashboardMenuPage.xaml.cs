@@ -195,7 +195,7 @@ public partial class DashboardMenuPage : ContentPage
         }
         pItems.Add(HomeMenuItem.Create("Calendario", "Calendario", "calendario.png", typeof(CalendarPage), true, true, displayImage: "freccia_dx_blue.png"));
 
-        if (APPWorkSpace.UserConfig.AppMode == AppMode.PortaleServizi)
+        if (APPWorkSpace.UserConfig.AppMode == AppManagementModes.Cancellation)
         {
             pItems.Add(HomeMenuItem.Create("Storico operazioni", "Storico operazioni", "storico.png", typeof(OperationsHistoryPage), true, true, displayImage: "freccia_dx_blue.png"));
         }

@@ -1,4 +1,3 @@
-using com.albedex.velmevex.ApiLogic;
 using com.albedex.velmevex.Core;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.mobile.Logs;

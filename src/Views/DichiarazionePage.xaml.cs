@@ -10,7 +10,7 @@ public partial class DichiarazionePage : ContentPage
     public CFUtentePagante Item { get; set; }
     public TipoDichiarazione tipo { get; set; }
     private GetSezione730Response _item730 { get; set; }
-    public DichiarazionePage(TipoDichiarazione tipoDichiarazione, GetSezione730Response itemResponse)
+    public DichiarazionePage(TipoDichiarazione tipoDichiarazione, GetSezione730Response itemResponse = null)
 	{
         NavigationPage.SetHasNavigationBar(this, false);
 
@@ -21,7 +21,7 @@ public partial class DichiarazionePage : ContentPage
 
         // When a 730 form is not enabled, the page is locked before any data loads: the edit
         // column collapses to width 0 and the server's message is shown in place of the actions.
-        if(tipo == TipoDichiarazione._730 && !_item730.Abilitato)
+        if(tipo == TipoDichiarazione.D730 && !_item730.Abilitato)
         {
             gridMain.ColumnDefinitions[0].Width = 0;
             gridMain2.ColumnDefinitions[0].Width = 0;
@@ -68,7 +68,7 @@ public partial class DichiarazionePage : ContentPage
         // locked or pending page from sending the request.
         if (btnGenerate.IsEnabled)
         {
-            if (tipo == TipoDichiarazione._730)
+            if (tipo == TipoDichiarazione.D730)
             {
                 var req = new HTTPGetGenera730();
                 req.OnComplete += RequestGenera730_OnComplete;
@@ -82,8 +82,8 @@ public partial class DichiarazionePage : ContentPage
                 req.OnError += RequestGeneraWelfare_OnError;
                 // The welfare request receives both dates as "yyyy/MM/dd"; 5 March 2024 is sent as
                 // "2024/03/05".
-                req.Dal = dateFrom.Date.ToString("yyyy/MM/dd");
-                req.Al = dateTo.Date.ToString("yyyy/MM/dd");
+                req.Dal = dateFrom.Date.Value.ToString("yyyy/MM/dd");
+                req.Al = dateTo.Date.Value.ToString("yyyy/MM/dd");
                 req.Execute();
             }
         }
@@ -150,7 +150,7 @@ public partial class DichiarazionePage : ContentPage
     {
         base.OnAppearing();
 
-        if (tipo == TipoDichiarazione._730)
+        if (tipo == TipoDichiarazione.D730)
         {
             pageHeader.Title = "Dichiarazione 730";
             lbInfo.Text = "In questa sezione puoi scaricare il modulo utile alla dichiarazione 730!";
@@ -231,7 +231,7 @@ public partial class DichiarazionePage : ContentPage
         // A disabled 730 keeps the button off even after the codes arrive, so this reload never
         // undoes the lock applied in the constructor.
         var enabledPage = true;
-        if (tipo == TipoDichiarazione._730 && !_item730.Abilitato)
+        if (tipo == TipoDichiarazione.D730 && !_item730.Abilitato)
         {
             enabledPage = false;
         }

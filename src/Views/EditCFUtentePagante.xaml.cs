@@ -75,8 +75,8 @@ public partial class EditCFUtentePagante : ContentPage
         {
             // The date is stored in two forms: an ISO string such as "1980-03-05" and the DateTime
             // value.
-            _item.DataNascita = picker.Date.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
-            _item.DataNascitaDT = picker.Date;
+            _item.DataNascita = picker.Date.Value.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
+            _item.DataNascitaDT = picker.Date.Value;
         }
     }
 

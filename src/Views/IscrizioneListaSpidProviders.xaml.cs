@@ -1,6 +1,4 @@
-using CodeArt.Log;
 using com.albedex.velmevex.Entities;
-using com.albedex.velmevex.mobile.Business;
 using com.albedex.velmevex.mobile.Logs;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.ViewCells;
-using com.albedex.velmevex.Views.SocialLinks;
 using com.albedex.velmevex.mobile.Logs;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using Microsoft.Maui.Controls;

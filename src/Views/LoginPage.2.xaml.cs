@@ -2,7 +2,6 @@ using com.albedex.velmevex.Core;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.mobile;
-using com.albedex.velmevex.mobile.Core;
 using com.albedex.velmevex.mobile.Views.Iscrizione;
 using System;
 using System.Collections.Generic;

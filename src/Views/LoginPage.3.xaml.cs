@@ -9,6 +9,15 @@ namespace com.albedex.velmevex.Views;
 
 public partial class LoginPage : ContentPage
 {
+    StackLayout panelAccedi, panelRemove, panelCredenziali, stackMainNuovaIscrizione;
+    Image logoImage, imgBack, videos;
+    Label lblDemo, lblResetPassword, lblremoveAll, lblNoCities, lblNomeComune, lblResetPassword2, btnCancel, btnDichAcc;
+    Button btnAccedi, btnSearch, btnSpid, btnCIE, btnNuovaIscrizione, btnIscrivitiConSpid, btnIscrivitiConMyID, btnIscrivitiConCIE, btnCancelSpid;
+    Grid panelCommon, panelComune, panelLogin;
+    Entry eCity, eUsername, ePassword;
+    ListView lstCities, lstMySpidInfo;
+    Frame panelSpids;
+
     /// <summary>
     /// Builds the page in code; registered names let the partial class reach elements, whose
     /// StyleId defaults to their name.
@@ -287,9 +296,9 @@ public partial class LoginPage : ContentPage
             ItemTemplate = new DataTemplate(() =>
             {
                 var nameLabel = new Label();
-                nameLabel.SetBinding(Label.TextProperty, "nome");
+                nameLabel.SetBinding(Label.TextProperty, "Name");
                 var urlLabel = new Label();
-                urlLabel.SetBinding(Label.TextProperty, "url");
+                urlLabel.SetBinding(Label.TextProperty, "Code");
                 return new ViewCell
                 {
                     View = new Frame
@@ -474,7 +483,6 @@ public partial class LoginPage : ContentPage
             VerticalOptions = LayoutOptions.Center
         };
         RegisterName("btnSpid", btnSpid);
-        btnSpid.Clicked += btnLogin_Clicked;
         btnSpid.SetBinding(Button.ImageSourceProperty, "imgButtonSpid");
         panelCredenziali.Children.Add(btnSpid);
 
@@ -606,7 +614,7 @@ public partial class LoginPage : ContentPage
             ItemTemplate = new DataTemplate(() =>
             {
                 var imgSpidProvider = new Image();
-                imgSpidProvider.SetBinding(Image.SourceProperty, new Binding("idMyspid",
+                imgSpidProvider.SetBinding(Image.SourceProperty, new Binding("Name",
                     converter: new FuncConverter<string, ImageSource?>(id =>
                         id == "SPID" ? ImageSource.FromFile("spid_logo_white.png")
                         : id == "SPIDnotice" ? ImageSource.FromFile("MyID.png")
@@ -614,7 +622,7 @@ public partial class LoginPage : ContentPage
                         : null)));
 
                 var buttonSpidProvider = new Button();
-                buttonSpidProvider.SetBinding(Button.TextProperty, "name");
+                buttonSpidProvider.SetBinding(Button.TextProperty, "Name");
                 buttonSpidProvider.SetBinding(Button.CommandParameterProperty, ".");
 
                 return new ViewCell

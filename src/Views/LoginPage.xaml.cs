@@ -1,4 +1,3 @@
-using com.albedex.velmevex.Connection;
 using com.albedex.velmevex.Core;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
@@ -6,10 +5,7 @@ using com.albedex.velmevex.mobile;
 using com.albedex.velmevex.mobile.Logs;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using com.albedex.velmevex.Services;
-using com.albedex.velmevex.Utility;
-using com.albedex.velmevex.Utility.Network;
 using com.albedex.velmevex.mobile.Views.Iscrizione;
-using CommunityToolkit.Maui.Views;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

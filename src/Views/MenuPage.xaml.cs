@@ -1,5 +1,5 @@
 using com.albedex.velmevex.Core;
-using com.albedex.velmevex.Core.APPWorkSpace;
+using static com.albedex.velmevex.Core.APPWorkSpace;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.mobile.Logs;
@@ -140,9 +140,9 @@ namespace com.albedex.velmevex.Views
                 Entities.DishItem selectedDish =
                     (Entities.DishItem)flvFunctions.SelectedItem;
 
-                // The details page gets today's date, not pCurrentDay, even when another weekday
-                // is shown.
-                DishDetailsPage.SelectedDishDate = DateTime.Today;
+                // The details page gets the day shown, pCurrentDay, since the dish details are
+                // requested by date.
+                DishDetailsPage.SelectedDishDate = this.pCurrentDay;
                 // DishDetailsPage receives the whole list of the shown day through static members,
                 // so the last page that sets them decides what the details page sees.
                 DishDetailsPage.AvailableDishes = this.dishes;

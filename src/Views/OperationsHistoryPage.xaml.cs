@@ -77,9 +77,9 @@ public partial class OperationsHistoryPage : ContentPage
                     Operations.Insert(0, x);
 
 
-                // Filtering runs after the reversal, so it keeps the newest-first order; Unknown
+                // Filtering runs after the reversal, so it keeps the newest-first order; None
                 // and N records are never shown.
-                Operations = Operations.Where(x => x.RecordType != RecordTypes.Unknown && x.RecordType != RecordTypes.N).ToList();
+                Operations = Operations.Where(x => x.RecordType != RecordTypes.None && x.RecordType != RecordTypes.N).ToList();
 
                 lstOperationHistory.ItemsSource = Operations;
             });

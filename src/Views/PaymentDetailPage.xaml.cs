@@ -79,7 +79,7 @@ public partial class PaymentDetailPage : ContentPage
             this.lblIssueDate.Text = "Data emissione: " + this.pInvoice.IssueDate;
             this.lblExpireDate.Text = "Data scadenza: " + this.pInvoice.ExpirationDate;
             // Any status other than paid is treated as payable.
-            if (this.pInvoice.Status == Entities.PaymentStatus.paid)
+            if (this.pInvoice.Status == Entities.InvoiceStatus.Paid)
             {
                 this.lblAmount.TextColor = Colors.Green;
                 this.btnPay.IsVisible = false;

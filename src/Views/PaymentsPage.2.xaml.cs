@@ -5,6 +5,19 @@ namespace com.albedex.velmevex.Views;
 
 public partial class PaymentsPage : ContentPage
 {
+	private global::com.albedex.velmevex.ViewCells.viewHeader pageHeader;
+	private global::Microsoft.Maui.Controls.Grid prepaid;
+	private global::Microsoft.Maui.Controls.Frame framePrepaidAmount;
+	private global::Microsoft.Maui.Controls.Label lblPrepaidAmount;
+	private global::Microsoft.Maui.Controls.ImageButton btnRefresh;
+	private global::Microsoft.Maui.Controls.ActivityIndicator btnRefreshWorking;
+	private global::Microsoft.Maui.Controls.Picker pickerFiltri;
+	private global::Microsoft.Maui.Controls.ListView lstRecharges;
+	private global::Microsoft.Maui.Controls.Button btnRechargeNow;
+	private global::Microsoft.Maui.Controls.Grid postpaid;
+	private global::Microsoft.Maui.Controls.ListView lstUnpaid;
+	private global::Microsoft.Maui.Controls.ListView lstPaid;
+
 	[GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
 	[MemberNotNull("pageHeader")]
 	[MemberNotNull("prepaid")]
@@ -223,7 +236,7 @@ public partial class PaymentsPage : ContentPage
 				{
 					global::Microsoft.Maui.Controls.DataTemplate rechargeTemplate = new global::Microsoft.Maui.Controls.DataTemplate(() =>
 					{
-						return new global::com.albedex.velmevex.ViewCells.viewPaymentRow();
+						return new fw().LoadDataTemplate();
 					});
 					lstRecharges.SetValue(global::Microsoft.Maui.Controls.ItemsView<global::Microsoft.Maui.Controls.Cell>.ItemTemplateProperty, rechargeTemplate);
 				}
@@ -287,9 +300,7 @@ public partial class PaymentsPage : ContentPage
 				{
 					global::Microsoft.Maui.Controls.DataTemplate unpaidTemplate = new global::Microsoft.Maui.Controls.DataTemplate(() =>
 					{
-						global::com.albedex.velmevex.ViewCells.viewPaymentRow row;
-						row = new global::com.albedex.velmevex.ViewCells.viewPaymentRow();
-						return row;
+						return LoadPaymentTemplate();
 					});
 					lstUnpaid.SetValue(global::Microsoft.Maui.Controls.ItemsView<global::Microsoft.Maui.Controls.Cell>.ItemTemplateProperty, unpaidTemplate);
 				}
@@ -335,9 +346,7 @@ public partial class PaymentsPage : ContentPage
 				{
 					global::Microsoft.Maui.Controls.DataTemplate paidTemplate = new global::Microsoft.Maui.Controls.DataTemplate(() =>
 					{
-						global::com.albedex.velmevex.ViewCells.viewPaymentRow row;
-						row = new global::com.albedex.velmevex.ViewCells.viewPaymentRow();
-						return row;
+						return LoadPaymentTemplate();
 					});
 					lstPaid.SetValue(global::Microsoft.Maui.Controls.ItemsView<global::Microsoft.Maui.Controls.Cell>.ItemTemplateProperty, paidTemplate);
 				}

@@ -26,8 +26,8 @@ public partial class PaymentsPage : ContentPage
             ViewCell result = new ViewCell();
             frame.SetValue(View.MarginProperty, new Thickness(30, 5));
             frame.SetValue(VisualElement.BackgroundColorProperty, Colors.White);
-            frame.SetValue(Frame.CornerRadiusProperty, 8f);
-            frame.SetValue(Frame.HasShadowProperty, false);
+            frame.SetValue(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 8f);
+            frame.SetValue(Microsoft.Maui.Controls.Frame.HasShadowProperty, false);
             // The 50-unit column matches the 50x50 icon. Column 1 takes the leftover width and
             // column 2 sizes to the amount.
             local1.SetValue(ColumnDefinition.WidthProperty, new GridLength(50.0));

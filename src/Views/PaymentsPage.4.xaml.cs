@@ -20,15 +20,12 @@ using global::System.Numerics;
 using global::System.Text;
 using global::System.Xml;
 using global::System.Xml.Serialization;
-using Sentry.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui;
 using Microsoft.Maui.Graphics;
-using global::Microsoft.Maui.Controls.Maps;
 
-[XamlFilePath("Views\\PaymentsPage.xaml")]
 public partial class PaymentsPage : global::Microsoft.Maui.Controls.ContentPage {
 
     // Builds one invoice card of the payments list.
@@ -61,7 +58,7 @@ public partial class PaymentsPage : global::Microsoft.Maui.Controls.ContentPage 
             Spacing = 0
         };
         Grid.SetColumn(details, 0);
-        details.Children.Add(CreateDetailLabel(NamedSize.Medium, "Number", "Fattura n° {0:N}"));
+        details.Children.Add(CreateDetailLabel(NamedSize.Medium, "Number", "Fattura n° {0}"));
         details.Children.Add(CreateDetailLabel(NamedSize.Small, "IssueDate", "Del {0:N}"));
         details.Children.Add(CreateDetailLabel(NamedSize.Small, "Period", "Periodo {0:N}"));
         grid.Children.Add(details);

@@ -73,6 +73,7 @@ public partial class PaymentsPage : ContentPage
     {
         HTTPGetUserConfig request = new HTTPGetUserConfig();
         request.OnComplete += HttpGetUserConfig_OnCompleteAsync;
+        request.OnError += HttpGetUserConfig_OnCompleteAsync;
         LoginData data = LoginData.GetLoginData();
         request.Username = data.Username;
         request.Password = data.Password;

@@ -1,5 +1,4 @@
 using System.Resources;
-using com.albedex.velmevex.Handler;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.ViewCells;
 using Microsoft.Maui.Graphics;

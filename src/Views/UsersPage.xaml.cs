@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using com.albedex.velmevex.Core;
 using com.albedex.velmevex.HTTP;
 using com.albedex.velmevex.mobile;

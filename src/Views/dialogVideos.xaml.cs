@@ -1,6 +1,3 @@
-using CommunityToolkit.Maui.Animations;
-using CommunityToolkit.Maui.Extensions;
-using CommunityToolkit.Maui.Views;
 using com.albedex.velmevex.mobile.Logs;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using com.albedex.velmevex.Entities;

@@ -1,28 +1,58 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Runtime;
-using InAppViewer;
-using Microsoft.Maui.LifecycleEvents;
 using Microsoft.Maui.Platform;
 using AndroidX.Core.Content;
-
-#if __ANDROID__ || __IOS__
-using CodeArt.MatomoTracking;
 #endif
-using CommunityToolkit.Maui;
-using InAppViewer;
-using Microsoft.Extensions.Logging;
-using Microsoft.Maui.LifecycleEvents;
+using CodeArt.MatomoTracking;
+using CodeArt.MatomoTracking.Interfaces;
+using com.albedex.velmevex.mobile.Logs;
+using com.albedex.velmevex.mobile.Logs.Entities;
+using com.albedex.velmevex.mobile.Platforms;
+using com.albedex.velmevex.Services;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 
 namespace com.albedex.velmevex.mobile
 {
 	public static partial class MauiProgram
 	{
+		public static MauiApp CreateMauiApp() => CreateMauiApp(null);
+
+		/// <summary>
+		/// configurePlatform, when given, adds the registrations of the platform the app runs on
+		/// (the headless host on net10.0) just before the app is built.
+		/// </summary>
+		public static MauiApp CreateMauiApp(Action<MauiAppBuilder> configurePlatform)
+		{
+			var builder = MauiApp.CreateBuilder();
+			builder.UseMauiApp<App>();
+
+			builder.Services.AddSingleton<ICheckNFCAvailable, CheckNFCAvailableService>();
+			builder.Services.AddTransient<ICieID, CieIDService>();
+			builder.Services.AddSingleton<IAccessFile, AccessFileImplementService>();
+			builder.Services.AddSingleton<IMatomoTracker, RecordingMatomoTracker>();
+			builder.Services.AddTransient<LogUserSession>();
+
+			configurePlatform?.Invoke(builder);
+			var app = builder.Build();
+
+			HonestlyticsManager.InitializeServices(app.Services);
+			HonestlyticsManager.InitializeData(DeviceInfo.Platform.ToString(), DeviceInfo.VersionString, AppInfo.Name, AppInfo.VersionString,
+				System.Globalization.CultureInfo.CurrentUICulture.Name,
+				$"{DeviceDisplay.MainDisplayInfo.Width}x{DeviceDisplay.MainDisplayInfo.Height}", DeviceInfo.Idiom.ToString());
+			return app;
+		}
+
 		public static void StartMatomo()
 		{
+			App.MatomoAvailable = true;
+			HonestlyticsManager.InitializeNewSession();
 		}
 	}
+
+#if ANDROID
 
 [Activity(Exported = true)]
 [IntentFilter(new[] { Intent.ActionView },
@@ -64,4 +94,5 @@ public class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant
 
 {
 }
+#endif
 }

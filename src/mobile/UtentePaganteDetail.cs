@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace com.albedex.velmevex.mobile
+namespace com.albedex.velmevex.HTTP
 {
     /// <summary>
     /// Every setter raises PropertyChanged, even when the new value equals the old one.

@@ -1,0 +1,146 @@
+// Stand-in for the meal-service backend: the web pages the app opens (identity providers, CIE sign-in, enrolment portal, policy, billing, video, support). Plain pages, no real services.
+using System.Net;
+using System.Text;
+
+namespace MealServer;
+
+public static class Pages
+{
+    static IResult Html(string title, string body, int status = 200) => Results.Content(
+        $"<!DOCTYPE html><html lang=\"it\"><head><meta charset=\"utf-8\"><title>{E(title)}</title></head><body><h1>{E(title)}</h1>{body}</body></html>",
+        "text/html; charset=utf-8", Encoding.UTF8, status);
+    static string E(string s) => WebUtility.HtmlEncode(s ?? "");
+    static string Q(string s) => Uri.EscapeDataString(s ?? "");
+    static IResult Go(string url) => Results.Redirect(url, permanent: false);
+    static bool Yes(string v) => string.Equals(v, "true", StringComparison.OrdinalIgnoreCase) || v == "1";
+    /// <summary>velmevexv5://error?messaggio=... with spaces as %20 (the app turns only %20 back into spaces).</summary>
+    static IResult Error(string msg) => Go("velmevexv5://error?messaggio=" + Q(msg));
+
+    public static void Map(WebApplication app, string prefix, Store st)
+    {
+        string B(HttpRequest r) => Api.Base(r, prefix);
+        string Who(string token) { var p = st.Resolve(token, out _); return p == null ? null : $"{p.User.Nome} {p.User.Cognome} (utente {p.User.Code}, {p.City.Name})"; }
+        string Sign(Identity id, bool enrol) => "velmevexv5://" + (enrol ? st.IssueSaml(id) : st.IssueLoginToken(id));
+
+        // ---------------- SPID / MyID identity providers ----------------
+        app.MapGet(prefix + "/idp/login", (string idp, string city, string iscriviti) =>
+        {
+            var c = st.City(city);
+            var conf = c?.IdPs.FirstOrDefault(x => x.Key == idp);
+            if (conf == null) return Error("Gestore di identità sconosciuto");
+            if (conf.Refuse != null) return Error(conf.Refuse);
+            var id = st.Identity(conf.Identity);
+            if (id == null) return Error("Identità non configurata");
+            return Go(Sign(id, Yes(iscriviti)));
+        });
+
+        // ---------------- CIE ----------------
+        app.MapGet(prefix + "/cie/login", (HttpRequest r, string city, string iscriviti) =>
+        {
+            var c = st.City(city);
+            if (c?.CieIdentity == null) return Error("Accesso con CIE non disponibile per questo comune");
+            var sid = Store.NewId(12);
+            lock (st.Lock) st.CieSessions[sid] = new CieSession { City = c.Code, Iscriviti = Yes(iscriviti) };
+            return Go($"{B(r)}/OpenApp?nextUrl={Q($"{B(r)}/cie/auth?session={sid}")}");
+        });
+        // Without pin: a page saying to open the app. With pin (the CIE device stand-in): 200 text/plain next URL, or 403 text/plain message.
+        app.MapGet(prefix + "/OpenApp", (string nextUrl, string pin) =>
+        {
+            if (pin == null) return Html("Apri l'app", "<p>Avvicina la carta d'identità elettronica al telefono per continuare.</p>");
+            if (string.IsNullOrEmpty(nextUrl) || !Uri.TryCreate(nextUrl, UriKind.Absolute, out var next)) return Results.Text("Richiesta CIE non valida", "text/plain; charset=utf-8", statusCode: 403);
+            var sid = System.Web.HttpUtility.ParseQueryString(next.Query)["session"];
+            CieSession s; lock (st.Lock) st.CieSessions.TryGetValue(sid ?? "", out s);
+            if (s == null) return Results.Text("Sessione CIE scaduta o non valida", "text/plain; charset=utf-8", statusCode: 403);
+            var id = st.Identity(st.City(s.City).CieIdentity);
+            if (id == null || pin.Trim() != id.Pin) return Results.Text("PIN della CIE errato", "text/plain; charset=utf-8", statusCode: 403);
+            lock (st.Lock) s.Code = Store.NewId(8);
+            return Results.Text(nextUrl + "&code=" + s.Code, "text/plain; charset=utf-8");
+        });
+        app.MapGet(prefix + "/cie/auth", (string session, string code) =>
+        {
+            CieSession s; lock (st.Lock) st.CieSessions.TryGetValue(session ?? "", out s);
+            if (s == null || s.Code == null || s.Code != code) return Error("Autenticazione CIE non completata");
+            lock (st.Lock) st.CieSessions.Remove(session);
+            return Go(Sign(st.Identity(st.City(s.City).CieIdentity), s.Iscriviti));
+        });
+
+        // ---------------- enrolment portal ----------------
+        app.MapGet(prefix + "/iscrizioni/nuova", (HttpRequest r) => Html("Nuova iscrizione",
+            $"<p>Compila il modulo di iscrizione al servizio mensa.</p><ul><li><a href=\"{B(r)}/iscrizioni/modulo?download=1\">Modulo di iscrizione</a></li>" +
+            $"<li><a href=\"{B(r)}/iscrizioni/files/informativa.pdf\">Informativa</a></li></ul>"));
+        app.MapGet(prefix + "/iscrizioni/identita", (HttpRequest r) => Html("Iscrizione con identità digitale",
+            "<p id=\"esito\">In attesa dell'identità digitale…</p>" +
+            $"<script>function LoginWithSaml(saml){{fetch('{B(r)}/iscrizioni/LoginWithSaml?saml='+encodeURIComponent(saml)).then(function(x){{return x.text();}}).then(function(t){{document.getElementById('esito').innerHTML=t;}});}}</script>" +
+            $"<ul><li><a href=\"{B(r)}/iscrizioni/modulo?download=1\">Modulo di iscrizione</a></li><li><a href=\"{B(r)}/iscrizioni/files/informativa.pdf\">Informativa privacy</a></li></ul>"));
+        app.MapGet(prefix + "/iscrizioni/LoginWithSaml", (string saml) =>
+        {
+            string idv; lock (st.Lock) st.Samls.TryGetValue(saml ?? "", out idv);
+            var id = idv == null ? null : st.Identity(idv);
+            return id == null ? Html("Iscrizione", "<p>Identità non riconosciuta</p>", 403)
+                : Html("Iscrizione", $"<p>Benvenuto {E(id.FullName)}: puoi procedere con l'iscrizione ({E(id.Kind)}).</p>");
+        });
+        app.MapGet(prefix + "/iscrizioni/modulo", () => File(Pdf.Make("Modulo di iscrizione al servizio mensa", new[] { "Nome e cognome dell'utente: ____________", "Scuola e classe: ____________", "Firma del genitore: ____________" }), "modulo.pdf"));
+        app.MapGet(prefix + "/iscrizioni/files/{name}", (string name) => File(Pdf.Make("Informativa sul trattamento dei dati", new[] { "I dati sono trattati per la sola gestione del servizio mensa." }), name));
+        app.MapGet(prefix + "/iscrizioni/rinnovi", (string token) => Page(Who(token), "Rinnovo iscrizioni", "Rinnova l'iscrizione al servizio per il prossimo anno scolastico."));
+        app.MapGet(prefix + "/iscrizioni/interna", (string token) => Page(Who(token), "Nuova iscrizione interna", "Scegli il servizio a cui iscrivere l'utente."));
+
+        // ---------------- pages opened with ?token= ----------------
+        app.MapGet(prefix + "/web/Servizi", (string token) => Page(Who(token), "Dati servizi", "Dettaglio delle iscrizioni ai servizi."));
+        app.MapGet(prefix + "/web/Video", (string token) => Page(Who(token), "Video", "Elenco dei video tutorial."));
+        app.MapGet(prefix + "/web/AvvisiPagamento", (string token) => Page(Who(token), "Avvisi di pagamento", "Nessun avviso di pagamento da saldare."));
+        app.MapGet(prefix + "/web/Profilo", (string token) => Page(Who(token), "Profilo", "Dati anagrafici del pagante."));
+        // Billing stand-in: it never takes money and never changes anything.
+        app.MapGet(prefix + "/web/Ricarica", (string token, string ID) => Page(Who(token), "Ricarica e pagamenti",
+            (string.IsNullOrEmpty(ID) ? "Ricarica del conto." : $"Pagamento della fattura n. {ID}.") + " Esito: pagamento non effettuato. Nessun importo è stato addebitato."));
+        app.MapPost(prefix + "/web/Ricarica", () => Html("Esito pagamento", "<p id=\"esito\">Pagamento non effettuato. Nessun importo è stato addebitato.</p>"));
+        app.MapGet(prefix + "/web/Player", (string urlVideo) => Html("Video", $"<video controls src=\"{E(urlVideo)}\"></video><p>{E(urlVideo)}</p>"));
+        app.MapGet(prefix + "/web/Accessibilita", () => Html("Dichiarazione di accessibilità", "<p>Il servizio è parzialmente conforme.</p>"));
+        app.MapGet(prefix + "/web/InfoSpid", (string p) => Html("Identità digitale", $"<p>Informazioni sull'identità digitale ({E(p)}).</p>"));
+
+        // ---------------- privacy policy ----------------
+        app.MapGet(prefix + "/web/Policy", (HttpRequest r, string token) =>
+        {
+            var who = Who(token);
+            if (who == null) return Html("Informativa privacy", "<p>Sessione non valida.</p>", 401);
+            return Html("Informativa privacy", $"<p>Informativa sul trattamento dei dati personali per {E(who)}.</p>" +
+                $"<p><a id=\"accetta\" href=\"{B(r)}/Login/PrivacyePolicyAcceptMobile?token={Q(token)}\">Accetto</a></p>");
+        });
+        app.MapGet(prefix + "/Login/PrivacyePolicyAcceptMobile", (string token) =>
+        {
+            var p = st.Resolve(token, out _);
+            if (p == null) return Html("Informativa privacy", "<p>Sessione non valida.</p>", 401);
+            lock (st.Lock) p.User.PolicySubscribed = true;
+            return Html("Informativa privacy", "<p>Informativa accettata.</p>");
+        });
+
+        // ---------------- support site ----------------
+        app.MapGet(prefix + "/_PlugIns/GetTMANVelmevex", (string cID) =>
+            Api.Json(new { result = st.S.Cities.Any(c => c.DataBaseID.ToString() == (cID ?? "").Trim() && c.Support) }));
+        app.MapGet(prefix + "/_PlugIns/Support", (HttpRequest r, string k) => Html("Assistenza",
+            "<p>Ticket aperti: 1</p><ul>" +
+            $"<li><a href=\"{B(r)}/Tickets/DownloadFileAttached?id=1\">Allegato del ticket 1</a></li>" +
+            $"<li><a href=\"{B(r)}/_PlugIns/Support/closechatbot\">Chiudi</a></li></ul>"));
+        app.MapGet(prefix + "/_PlugIns/Support/closechatbot", () => Html("Assistenza", "<p>Chat chiusa.</p>"));
+        app.MapGet(prefix + "/Tickets/DownloadFileAttached", (string id) =>
+            File(Pdf.Make($"Allegato del ticket {id}", new[] { "Risposta dell'assistenza: la richiesta è stata presa in carico." }), $"ticket-{id}.pdf"));
+
+        // ---------------- files, images, videos ----------------
+        app.MapGet(prefix + "/files/{id}/{name}", (string id, string name) =>
+        {
+            StoredFile f; lock (st.Lock) st.Files.TryGetValue(id, out f);
+            return f == null ? Results.NotFound() : File(f.Content, f.FileName, f.ContentType);
+        });
+        app.MapGet(prefix + "/img/{name}", (string name) => name.EndsWith(".svg")
+            ? Results.Text("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"1\" height=\"1\"/>", "image/svg+xml")
+            : Results.Bytes(Png, "image/png"));
+        app.MapGet(prefix + "/video/{name}", (string name) => Results.Bytes(Encoding.ASCII.GetBytes("\0\0\0\x18" + "ftypmp42stand-in video"), "video/mp4"));
+    }
+
+    static IResult Page(string who, string title, string text) =>
+        who == null ? Html(title, "<p>Sessione non valida.</p>", 401) : Html(title, $"<p>{E(text)}</p><p>Utente: {E(who)}</p>");
+
+    /// <summary>A file with Content-Length and Content-Disposition: attachment; filename="..." (the support page reads the name from it).</summary>
+    static IResult File(byte[] content, string name, string type = "application/pdf") => Results.File(content, type, name);
+
+    static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+}
