@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Microsoft.Maui.Controls.Internals;
-using Microsoft.Maui.Controls.Maps;
+using MapView = Microsoft.Maui.Controls.Maps.Map;
 
 namespace Headless;
 
@@ -117,13 +117,27 @@ public sealed class TextDriver(HeadlessHost host)
         Entry x => $"\"{x.Text}\"",
         CheckBox c => c.IsChecked ? "[x]" : "[ ]",
         Switch s => s.IsToggled ? "(on)" : "(off)",
+        Microsoft.Maui.Controls.Shapes.Shape or BoxView => Dot(e),
         _ => null,
     };
+
+    /// <summary>The colour of a dot or box (BoxView, Ellipse...), as "●#RRGGBB"; null when it paints nothing.</summary>
+    private static string Dot(Element e)
+    {
+        var c = e switch
+        {
+            BoxView b => b.Color ?? b.BackgroundColor ?? (b.Background as SolidColorBrush)?.Color,
+            Microsoft.Maui.Controls.Shapes.Shape sh => (sh.Fill as SolidColorBrush)?.Color ?? (sh.Stroke as SolidColorBrush)?.Color,
+            _ => null,
+        };
+        bool line = e is BoxView bv && (bv.HeightRequest is > 0 and <= 2 || bv.WidthRequest is > 0 and <= 2);
+        return c == null || c.Alpha == 0 || line ? null : "●" + c.ToRgbaHex(c.Alpha < 1);   // thin boxes are separator lines
+    }
 
     public static string Name(Element e) => e.AutomationId ?? e.StyleId;
     private static string Text(Element e) => e switch
     {
-        Label l => l.Text ?? (l.FormattedText is { } f ? string.Concat(f.Spans.Select(s => s.Text)) : null),
+        Label l => string.IsNullOrEmpty(l.Text) && l.FormattedText is { } f ? string.Concat(f.Spans.Select(s => s.Text)) : l.Text,
         Button b => b.Text,
         TextCell t => t.Text,
         _ => null,
@@ -147,8 +161,10 @@ public sealed class TextDriver(HeadlessHost host)
         if (host.Window.Navigation.ModalStack.Count > 0) sb.Append(" (modal)");
         if (Flyout?.IsPresented == true) sb.Append(" (menu open)");
         sb.AppendLine();
+        var folded = new HashSet<Element>();   // plain contents of a tappable group, shown on the group's line
         foreach (var e in Visible())
         {
+            if (folded.Contains(e)) continue;
             string n = Name(e) is { } s ? $"#{s} " : "";
             string flags = (e is VisualElement { IsEnabled: false } ? " (disabled)" : "") + (HasTap(e) && e is Label or Image ? " (tappable)" : "");
             string line = e switch
@@ -165,10 +181,11 @@ public sealed class TextDriver(HeadlessHost host)
                 Picker x => $"picker {n}\"{x.Title}\" selected=\"{x.SelectedItem switch { null => null, var i => x.ItemDisplayBinding == null ? i.ToString() : x.Items.ElementAtOrDefault(x.SelectedIndex) }}\" items: {string.Join(" | ", x.Items)}",
                 DatePicker x => $"datepicker {n}{x.Date:yyyy-MM-dd}",
                 ActivityIndicator { IsRunning: true } => $"busy {n}".TrimEnd(),
-                Map x => $"map {n}pins: " + string.Join(" | ", x.Pins.Select(p => string.Create(CultureInfo.InvariantCulture, $"{p.Label} ({p.Location?.Latitude},{p.Location?.Longitude})"))),
+                MapView x => $"map {n}pins: " + string.Join(" | ", x.Pins.Select(p => string.Create(CultureInfo.InvariantCulture, $"{p.Label} ({p.Location?.Latitude},{p.Location?.Longitude})"))),
                 ListView or ItemsView => ListLine(e, n),
                 WebView x => WebLine(x, n),
-                View v when HasTap(v) => $"tappable {n}".TrimEnd(),
+                View v when HasTap(v) => $"tappable {n}\"{Join(Fold(v, folded).Select(Short))}\"",
+                Microsoft.Maui.Controls.Shapes.Shape or BoxView when Dot(e) != null => $"shape {n}{Dot(e)}",
                 _ => null,
             };
             if (line != null) sb.AppendLine("  " + line + flags);
@@ -177,12 +194,19 @@ public sealed class TextDriver(HeadlessHost host)
         return sb.ToString().TrimEnd();
     }
 
+    private static IEnumerable<Element> Fold(View group, HashSet<Element> folded)
+    {
+        foreach (var d in Walk(group).Skip(1))
+            if (!HasTap(d) && (d is BoxView or Microsoft.Maui.Controls.Shapes.Shape || Name(d) == null && d is Label or Image)) { folded.Add(d); yield return d; }
+    }
+
     private string ListLine(Element list, string n)
     {
         var rows = Rows(list);
         var kind = list switch { ListView => "list", CarouselView c => $"carousel position={c.Position}", _ => "collection" };
         var sb = new StringBuilder($"{kind} {n}({rows.Count} rows)");
         foreach (var r in rows) sb.Append($"\n    [{r.Index}] {RowText(r)}");
+        if (rows.Count == 0 && list is ItemsView { EmptyView: string empty }) sb.Append($" empty=\"{Flat(empty)}\"");
         return sb.ToString();
     }
 
@@ -304,7 +328,7 @@ public sealed class TextDriver(HeadlessHost host)
     private void SelectRow(Element list, (int Index, object Item, Element View) row)
     {
         if (list is VisualElement { IsEnabled: false }) throw new DriverException("the list is disabled");
-        var tap = row.View == null ? null : Walk(row.View).OfType<View>().Select(v => (v, t: v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault())).FirstOrDefault(x => x.t != null);
+        var tap = row.View == null ? default : Walk(row.View).OfType<View>().Select(v => (v, t: v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault())).FirstOrDefault(x => x.t != null);
         switch (list)
         {
             case ListView lv: lv.NotifyRowTapped(row.Index, cell: row.View as Cell); break;   // SelectedItem + ItemSelected + ItemTapped
@@ -323,6 +347,8 @@ public sealed class TextDriver(HeadlessHost host)
     /// <summary>The hardware back button, as Android's activity passes it to the window.</summary>
     public void Back()
     {
+        if (host.Dialogs.LastOrDefault() is { } d) { d.Complete(null); return; }   // back dismisses a dialog
+
         if (!((IWindow)host.Window).BackButtonClicked()) Console.WriteLine("[host] back not handled: the app would close");
     }
 
@@ -357,6 +383,8 @@ public sealed class TextDriver(HeadlessHost host)
         var verb = line.Split(' ', 2)[0];
         var rest = line.Length > verb.Length ? line[(verb.Length + 1)..] : null;
         string Need() => string.IsNullOrEmpty(rest) ? throw new DriverException($"{verb}: missing argument") : rest;
+        if (host.Dialogs.LastOrDefault() is { } open && verb is "tap" or "type" or "select" or "menu" or "link")
+            throw new DriverException($"a dialog is open: {open}");
         switch (verb)
         {
             case "show": Console.WriteLine(Describe()); break;

@@ -38,6 +38,12 @@ public sealed class WebViewFollower(HeadlessHost host)
                 url = loc.IsAbsoluteUri ? loc.OriginalString : new Uri(new Uri(url), loc).AbsoluteUri;   // as the server wrote it
                 continue;
             }
+            var type = resp.Content.Headers.ContentType?.MediaType ?? "text/html";
+            if (!type.StartsWith("text/") && !type.Contains("html") && !type.Contains("xml"))
+            {   // a phone's web view hands files to the download manager and stays on its page
+                Console.WriteLine($"[web] download {url} ({type}, {(await resp.Content.ReadAsByteArrayAsync()).Length} bytes)");
+                return;
+            }
             Html[webView] = await resp.Content.ReadAsStringAsync();
             Url[webView] = url;
             Console.WriteLine($"[web] loaded {url} ({(int)resp.StatusCode})");
