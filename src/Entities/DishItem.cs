@@ -8,7 +8,7 @@ namespace com.albedex.velmevex.Entities {
         public string ImageURI { get; set; }
 
         public static DishItem FromJObject (JObject JItem) {
-            // Name and URI arrive Base64-encoded, as in ServiceItem.
+            // Name and URI arrive Base64-encoded. A missing key throws on ToString.
             return new DishItem {
                 ID = (int)JItem["Id"],
                 Name = Helper.FromBase64ToUTF8(JItem["Name"].ToString()),
