@@ -190,6 +190,7 @@ namespace com.albedex.velmevex.Core
             // Dropping the DemoAPP flag and resetting the endpoint together puts the next session
             // back on the production server.
             EndPointManager.URLGetInstance().EndPoint = EndPointManager.URL;
+            EndPointManager.URLGetInstance().DemoApp = false;
             await Database.ClearAll(); // cancello dal DB
             LoginData.ClearLoginData(); // cancello da preferenze
         }

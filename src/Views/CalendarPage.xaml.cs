@@ -193,7 +193,7 @@ public partial class CalendarPage : ContentPage
     {
         if (item == null) return;
         if (!item.IsEnabled) return;
-        // In calendar mode the page is read-only. Tapping never opens the cancellation page, and
+        // In consultation mode the page is read-only. Tapping never opens the cancellation page, and
         // the matching legend items are hidden in OnAppearing.
         if (UserConfig.AppMode == Entities.AppManagementModes.Consultation) return;
 

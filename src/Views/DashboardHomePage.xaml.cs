@@ -366,6 +366,7 @@ namespace com.albedex.velmevex.Views
 		{
 			base.OnDisappearing();
 			pActive = false;
+			pTimer.Stop();
 		}
 
 		private async void HttpGetUserConfig_OnCompleteAsync(object sender, EventArgs e)
@@ -379,7 +380,7 @@ namespace com.albedex.velmevex.Views
 			}
 			else
 			{
-				APPWorkSpace.Logout();
+				((App)Application.Current).Logout(false);
 			}
 		}
 

@@ -199,6 +199,7 @@ public partial class DelegatesPageUpdate : ContentPage
         await RequestGetComuni(provicia.Code);
         if(Comuni is not null)
         {
+            entryCity.SelectedIndex = -1;
             entryCity.ItemsSource = Comuni;
             // When editing, the saved birth town is reselected once its province's towns have
             // loaded. Setting SelectedItem raises entryCity_SelectedIndexChanged, which writes the

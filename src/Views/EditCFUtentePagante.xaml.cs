@@ -103,6 +103,7 @@ public partial class EditCFUtentePagante : ContentPage
 
         if (Comuni != null)
         {
+            entryCityCF.SelectedIndex = -1;
             entryCityCF.ItemsSource = Comuni;
             // This keeps the saved city only if it exists in the newly loaded list. Otherwise the
             // city picker stays unselected and CittaNascita keeps its old code.

@@ -624,6 +624,7 @@ public partial class LoginPage : ContentPage
                 var buttonSpidProvider = new Button();
                 buttonSpidProvider.SetBinding(Button.TextProperty, "Name");
                 buttonSpidProvider.SetBinding(Button.CommandParameterProperty, ".");
+                buttonSpidProvider.Clicked += (s, e) => lstMySpidInfo.SelectedItem = ((Button)s).CommandParameter;
 
                 return new ViewCell
                 {

@@ -57,9 +57,9 @@ public partial class dialogVideos : ContentPage
         }
         else
         {
-            // From login the page is pushed on this page's own navigation, the one open in that
-            // flow.
-            Navigation.PushAsync(new TutorialPage(ee.Link, false));
+            // From login the page is pushed on the login page's navigation, the one open in that
+            // flow (this dialog is modal and has no navigation stack of its own).
+            Application.Current.MainPage.Navigation.PushAsync(new TutorialPage(ee.Link, false));
         }
 
         // Runs right after the push without awaiting it, so the modal closes whichever branch was

@@ -33,6 +33,8 @@ namespace com.albedex.velmevex.mobile
             InitializeComponent();
 
             EndPointManager.URLGetInstance().DemoApp = PreferencesHelper.GetValue("DemoAPP") == true.ToString();
+            if (EndPointManager.URLGetInstance().DemoApp)
+                EndPointManager.URLGetInstance().EndPoint = EndPointManager.URLDEMO;
             if (!Preferences.ContainsKey("DEVICE_GUID"))
                 Preferences.Set("DEVICE_GUID", Guid.NewGuid().ToString());
 

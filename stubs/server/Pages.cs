@@ -95,6 +95,7 @@ public static class Pages
         app.MapPost(prefix + "/web/Ricarica", () => Html("Esito pagamento", "<p id=\"esito\">Pagamento non effettuato. Nessun importo è stato addebitato.</p>"));
         app.MapGet(prefix + "/web/Player", (string urlVideo) => Html("Video", $"<video controls src=\"{E(urlVideo)}\"></video><p>{E(urlVideo)}</p>"));
         app.MapGet(prefix + "/web/Accessibilita", () => Html("Dichiarazione di accessibilità", "<p>Il servizio è parzialmente conforme.</p>"));
+        app.MapGet(prefix + "/store/{platform}", (string platform) => Html("Store " + platform, "<p>Aggiorna l'app VelmeVex all'ultima versione.</p>"));
         app.MapGet(prefix + "/web/InfoSpid", (string p) => Html("Identità digitale", $"<p>Informazioni sull'identità digitale ({E(p)}).</p>"));
 
         // ---------------- privacy policy ----------------

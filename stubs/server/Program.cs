@@ -199,6 +199,9 @@ static class Api
             var d = Store.ParseDate(date);
             var dish = st.S.Dishes.FirstOrDefault(x => x.Id == piattoId);
             if (d == null || dish == null) return Results.NotFound();
+            // the dish must be on that day's menu of the user's diet
+            int wd = ((int)d.Value.DayOfWeek + 6) % 7 + 1;
+            if (!st.S.Menus.Any(m => m.Diet == p.User.CodiceDieta && m.WeekDay == wd && m.Dishes.Contains(dish.Id))) return Results.NotFound();
             var b = Base(r, prefix);
             return Json(new
             {
@@ -551,6 +554,7 @@ static class Api
         var expiry = p.Identity != null ? st.Today.AddYears(1) : u.PasswordExpiry;
         bool post = u.TipoGestione == "POST";
         double unpaid = Unpaid(st, u);
+        var block = u.VersioneAppRichiesta == null ? null : $"È disponibile la versione {u.VersioneAppRichiesta} dell'app: aggiornala per continuare a usare il servizio.";
         var news = st.S.News.Where(n => n.City == c.Code).OrderByDescending(n => n.Date(st.Today)).Select(n => NewsJson(n, st.Today)).ToList();
         return new
         {
@@ -571,8 +575,9 @@ static class Api
             MessageToShow = (string)null, PolicySubscribed = u.PolicySubscribed, PolicyURL = b + "/web/Policy",
             VisualizzaSoloDietaUtenteComunicaMenu = u.MenuByDiet, DietaUtenteComunicaMenu = u.MenuByDiet ? u.CodiceDieta : null,
             c.IsPagoPa, urlElencoAvvisiPagamento = c.IsPagoPa ? b + "/web/AvvisiPagamento" : null,
-            testoBloccoAppNuova = (string)null, LinkAppNuovaAndroid = (string)null, LinkAppNuovaIOS = (string)null, testoBloccoApp = (string)null,
-            LinkAppIOS = (string)null, LinkAppAndroid = (string)null, VersioneAppVelmevex = (string)null, VersioneAppAreaSchool = (string)null,
+            // an app older than the version the user's seed requires is blocked until it is updated from the store
+            testoBloccoAppNuova = block, LinkAppNuovaAndroid = b + "/store/android", LinkAppNuovaIOS = b + "/store/ios", testoBloccoApp = block,
+            LinkAppIOS = b + "/store/ios", LinkAppAndroid = b + "/store/android", VersioneAppVelmevex = u.VersioneAppRichiesta, VersioneAppAreaSchool = u.VersioneAppRichiesta,
             ServizioSaldo = u.Services.FirstOrDefault()?.Name ?? "Refezione",
             PswAttivaSuPagante = false, AbilitaDichiarazioneWelfare = c.Welfare, UrlVideo = b + "/web/Video", UrlPlayerVideo = b + "/web/Player",
             NuovaIscrizioneInternaAbilitata = c.NuovaIscrizioneInterna, RinnoviIscrizioneAbilitati = c.RinnoviIscrizione,

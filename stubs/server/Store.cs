@@ -23,7 +23,7 @@ public class Payer : Person { public string Indirizzo, CAP, Citta, Cellulare; }
 public class ServiceConf { public string Code, Name, Importo, QuotaFissa, Addebito; public double Saldo; }
 public class User : Person
 {
-    public string Payer, Password, Stato, StatoDescrizione, Mode, TipoGestione, Scuola, Classe, CodiceCircolo, CodiceScuola, CodiceClasse, CodiceDieta, Dieta, Days, NuovaIscrizioneMessage;
+    public string Payer, Password, Stato, StatoDescrizione, Mode, TipoGestione, Scuola, Classe, CodiceCircolo, CodiceScuola, CodiceClasse, CodiceDieta, Dieta, Days, NuovaIscrizioneMessage, VersioneAppRichiesta;
     public bool PrenotaBianco, PolicySubscribed, NuovaIscrizione, MenuByDiet;
     public double Saldo;
     public int PasswordExpiresInDays;

@@ -115,6 +115,7 @@ public partial class IscrizioneConIdentitaDigitaleWebView : ContentPage
         if (e.Url.StartsWith("velmevexv5"))
         {
             _saml = e.Url.Replace("velmevexv5://", "");
+            e.Cancel = true;
 
             var url = _iscrizioneInfo.IscrizioneRedirectIdentitaDigitali;
             webMain.Source = url;            
