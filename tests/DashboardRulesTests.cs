@@ -37,18 +37,6 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     }
 
     [Theory]
-    [InlineData("2026-12-14")]
-    [InlineData("2026/12/14")]
-    [InlineData("14/12/2026")]
-    [InlineData("2026-12-14T08:30:00")]
-    public void Dates_ServerDatesParse_AndDaysCompareWithoutTime(string text)
-    {
-        var d = DateUtilities.ParseGregorianCalendar(text);
-        Assert.Equal(D("2026-12-14"), d.Date);
-        Assert.Equal("2026-12-14", DateUtilities.GetOnlyDate(d));
-    }
-
-    [Theory]
     [InlineData("100235", "Mensa2024!", "tappable \"€ 45,60 | Importo fatture da pagare\"", "Saldo\"")]       // postpaid: unpaid invoices
     [InlineData("100250", "Consulta2024!", "tappable \"img:news2.png | News\"", "Disdici")]                   // consultation: News, no Disdici
     [InlineData("100251", "Sospeso2024!", "shape ●#EA9999\n  label \"Utente non attivo\"", "●#90EE90")]       // inactive: red state

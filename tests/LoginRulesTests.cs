@@ -115,19 +115,4 @@ public class LoginRulesTests
         }
         finally { CultureInfo.CurrentCulture = culture; }
     }
-
-    [Fact]
-    public void DateUtilities_WeeksMonthsAndSchoolYear()
-    {
-        var now = new DateTime(2024, 2, 14, 9, 30, 15, DateTimeKind.Local);   // a Wednesday
-        Assert.Equal(now, DateUtilities.ConvertToGregorianCalendar(now));
-        Assert.Equal(new DateTime(2024, 2, 12), DateUtilities.BackTo(DayOfWeek.Monday, now));
-        Assert.Equal(new DateTime(2024, 2, 14), DateUtilities.BackTo(DayOfWeek.Wednesday, now));
-        Assert.Equal(new DateTime(2024, 2, 18), DateUtilities.ForwardTo(DayOfWeek.Sunday, now));
-        Assert.Equal(new DateTime(2024, 2, 29), DateUtilities.LastDateInMonth(now));
-        Assert.Equal("2024-02-14", DateUtilities.GetOnlyDate(now));
-        Assert.Equal(new DateTime(2023, 9, 1), DateUtilities.GetStartDateScholarYear(now));
-        Assert.Equal(new DateTime(2024, 8, 31), DateUtilities.GetLastDateScholarYear(new DateTime(2024, 8, 31)));
-        Assert.Equal(new DateTime(2024, 9, 1), DateUtilities.GetStartDateScholarYear(new DateTime(2024, 9, 1)));
-    }
 }

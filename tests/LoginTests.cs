@@ -128,10 +128,9 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void LinkedUsers_PickOneOpensItsDashboard_SingleOpensDirectly_EsciLogsOut()
     {
-        using (var laura = Town("Val"))                        // MyID: one linked user
+        using (var laura = Town("Val"))                        // MyID: one provider, one linked user
         {
-            laura.Do("tap btnSpid");
-            laura.Do("tap MyID Prova");
+            Assert.Contains("[web] cancelled by the app", laura.Do("tap btnSpid"));
             laura.AssertShows("== DashboardHomePage", "Giorgio Bianchi");
         }
         using (var mario = Town())

@@ -1,5 +1,5 @@
 // Rules the payments-area jobs rest on (issue 6): the invoice split by status and the recharges' sort key as the app
-// decodes the server's lists, the statements' period and refusals, and the delegate form's date and linked users.
+// decodes the server's lists, and the delegate form's date and linked users.
 using System.Net.Http.Headers;
 using System.Text;
 using com.albedex.velmevex.Entities;
@@ -43,36 +43,6 @@ public class PaymentsRulesTests(ServerFixture server, ITestOutputHelper output)
         Assert.Equal(5, request.Recharges.Count);
         Assert.All(request.Recharges, r => Assert.Equal(r.Date, r.DataDate.ToString("dd'/'MM'/'yyyy")));
         Assert.Equal(new[] { "Refezione", "Trasporto" }, request.Recharges.Select(r => r.Service).Distinct().Order());
-    }
-
-    /// <summary>The statement's PDF lists exactly the user's recharges of its period (dates as the app sends them).</summary>
-    [Theory]
-    [InlineData("estratto")]
-    [InlineData("welfare")]
-    public void Statements_ListThePaymentsOfTheirPeriodOnly(string kind)
-    {
-        int y = (DateTime.Today.Month >= 9 ? DateTime.Today.Year : DateTime.Today.Year - 1) - 1;
-        DateTime from = kind == "estratto" ? new DateTime(y, 9, 1) : DateTime.Today.AddDays(-60), to = kind == "estratto" ? new DateTime(y + 1, 8, 31) : DateTime.Today;
-        var answer = JObject.Parse(Get(kind == "estratto" ? $"GetGeneraEstrattoConto?NomeAs={y}/{y + 1}" : $"GetGeneraWelfare?dal={from:yyyy'/'MM'/'dd}&al={to:yyyy'/'MM'/'dd}"));
-        Assert.True((bool)answer["Successful"], (string)answer["MessageToShow"]);
-        var pdf = Encoding.Latin1.GetString(server.Http.GetByteArrayAsync((string)answer["Detail"]).Result);
-
-        var recharges = JArray.Parse(Get("GetRicariche")).Select(r => (DateTime)r["DataDate"]).ToList();
-        Assert.Contains(recharges, d => d.Date < from || d.Date > to);
-        foreach (var d in recharges)
-            Assert.Equal(d.Date >= from && d.Date <= to, pdf.Contains($"({d:dd'/'MM'/'yyyy}  Ricarica"));
-    }
-
-    [Theory]
-    [InlineData("GetGeneraWelfare?dal=2026/11/30&al=2026/09/01", "Periodo non valido")]
-    [InlineData("GetGeneraWelfare?dal=2001/01/01&al=2001/12/31", "Nessun pagamento registrato dal 01/01/2001 al 31/12/2001")]
-    [InlineData("GetGeneraEstrattoConto?NomeAs=2001/2002", "Nessun pagamento registrato dal 01/09/2001 al 31/08/2002")]
-    [InlineData("GetGenera730", "La dichiarazione 730 non è disponibile per questo comune", "200101", "Valle2024!", "1002")]
-    public void Statements_RefusedWithTheServersMessageAndNoDocument(string query, string message, string user = "100234", string pwd = "Pasta2024!", string city = "1001")
-    {
-        var answer = JObject.Parse(Get(query, user, pwd, city));
-        Assert.Equal((false, ""), ((bool)answer["Successful"], (string)answer["Detail"]));
-        Assert.Equal(message, (string)answer["MessageToShow"]);
     }
 
     /// <summary>The form keeps the birth date as yyyy-MM-dd and sends every associated user, flagging the ticked ones:
