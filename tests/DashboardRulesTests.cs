@@ -42,7 +42,7 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     [InlineData("100251", "Sospeso2024!", "shape ●#EA9999\n  label \"Utente non attivo\"", "●#90EE90")]       // inactive: red state
     public void Home_TilesAndStateFollowTheConfig(string user, string pwd, string shown, string notShown)
     {
-        using var phone = Dash.SignIn(server, output, user, pwd);
+        using var phone = HostSession.SignIn(server, output, user, pwd);
         phone.AssertShows(shown);
         phone.AssertNotShows(notShown);
     }
@@ -51,7 +51,7 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     public void SideMenu_EntriesFollowTheCitysConfig()
     {
         // Valle Chiara: no support site, no PagoPA, no welfare, no enrolment
-        using var phone = Dash.SignIn(server, output, "200101", "Valle2024!", "Val");
+        using var phone = HostSession.SignIn(server, output, "200101", "Valle2024!", "Val");
         phone.Do("menu");
         phone.Do("tap Pagamenti");
         phone.AssertShows("| Saldi servizi |", "| Dichiarazione 730 |", "| Video Tutorial |", "| Logout |");
@@ -61,8 +61,8 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Calendar_PaintsEachRecordType_AndTheDayOffersTheActionsItsRecordAllows()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
-        var token = Dash.Token("100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
+        var token = ServerFixture.Token("100234", "Pasta2024!");
         void Offers(int day, params string[] images)
         {
             phone.Do("tap " + day);
@@ -84,7 +84,7 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
         var days = Dash.GreenDays(phone.Show());
         var month = DateTime.Today.AddMonths(1);
         foreach (var (i, causale) in new[] { (1, "d"), (2, "b"), (3, "s") })
-            Assert.Contains("true", Dash.Post(server, "api/v5/PostDisdetta", token,
+            Assert.Contains("true", server.Api("PostDisdetta", token,
                 new() { ["Giorno"] = $"{month:yyyy/MM}/{days[i]:00}", ["Causale"] = causale, ["Servizio"] = "1" }));
         phone.Do("tap btnPrevMonth");
         phone.Do("tap btnNextMonth");
@@ -99,7 +99,7 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Calendar_ConsultationMode_IsReadOnly_WithTheLegendReduced()
     {
-        using var phone = Dash.SignIn(server, output, "100250", "Consulta2024!");
+        using var phone = HostSession.SignIn(server, output, "100250", "Consulta2024!");
         phone.Do("tap Calendario");
         var screen = phone.AssertShows("label \"Presente\"");
         Assert.DoesNotContain("label \"Disdetta\"", screen);
@@ -112,7 +112,7 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Cancellation_InactiveUser_SeesTheNoticeAndNoAction()
     {
-        using var phone = Dash.SignIn(server, output, "100251", "Sospeso2024!");
+        using var phone = HostSession.SignIn(server, output, "100251", "Sospeso2024!");
         phone.Do("tap Calendario");
         phone.Do("tap btnNextMonth");
         int n = Dash.GreenDays(phone.Show())[0];
@@ -123,6 +123,6 @@ public class DashboardRulesTests(ServerFixture server, ITestOutputHelper output)
         phone.Do("tap frameDeactivate");
         phone.AssertShows("== CancellationPage");
         var month = DateTime.Today.AddMonths(1);
-        Assert.Equal("P", Dash.DayRecord(server, Dash.Token("100251", "Sospeso2024!"), new DateTime(month.Year, month.Month, n)));
+        Assert.Equal("P", Dash.DayRecord(server, ServerFixture.Token("100251", "Sospeso2024!"), new DateTime(month.Year, month.Month, n)));
     }
 }

@@ -1,8 +1,6 @@
 // Tests of the dashboard area (issue 5): the home page, the side menu, meals, the attendance calendar and meal
 // cancellation, news, videos and support, each job through the app's pages in the headless host against the server.
 using System.Globalization;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -16,38 +14,10 @@ static class Dash
     public static readonly CultureInfo It = CultureInfo.GetCultureInfo("it-IT");
     public const string Green = "#51A051", Orange = "#FFAE1A", Violet = "#838CC3", Red = "#FF1A1A";
 
-    /// <summary>A new phone signed in with code and password; it ends on the dashboard.</summary>
-    public static HostSession SignIn(ServerFixture server, ITestOutputHelper output, string user, string pwd, string city = "Bor")
-    {
-        var phone = new HostSession(server, output);
-        foreach (var c in new[] { "tap Salva e Continua", "tap Accedi", "type eCity " + city, "select lstCities 0",
-                     "type eUsername " + user, "type ePassword " + pwd, "tap Login", "wait 300" })
-            phone.Do(c);
-        phone.AssertShows("== DashboardHomePage");
-        return phone;
-    }
-
-    public static string Token(string user, string pwd, string city = "1001") =>
-        Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}|{pwd}|{city}|COMAPP"));
-
-    public static string Get(ServerFixture server, string path, string token)
-    {
-        using var req = new HttpRequestMessage(HttpMethod.Get, path);
-        req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-        return server.Http.Send(req).Content.ReadAsStringAsync().Result;
-    }
-
-    public static string Post(ServerFixture server, string path, string token, Dictionary<string, string> form)
-    {
-        using var req = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(form) };
-        req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-        return server.Http.Send(req).Content.ReadAsStringAsync().Result;
-    }
-
     /// <summary>The day's own record on the server (P, R, R+bianco...), S/A marks left out.</summary>
     public static string DayRecord(ServerFixture server, string token, DateTime day)
     {
-        var json = Get(server, $"api/v5/GetMovimentiPresenze?dal={day:yyyy-MM-dd}&al={day:yyyy-MM-dd}", token);
+        var json = server.Api($"GetMovimentiPresenze?dal={day:yyyy-MM-dd}&al={day:yyyy-MM-dd}", token);
         var r = JsonDocument.Parse(json).RootElement.EnumerateArray()
             .First(x => x.GetProperty("Giorno").GetString() == day.ToString("yyyy-MM-dd") && x.GetProperty("TipoRecord").GetString() is not ("S" or "A"));
         return r.GetProperty("TipoRecord").GetString() + (r.GetProperty("Bianco").GetBoolean() ? "+bianco" : "");
@@ -83,7 +53,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     public void Home_ShowsNameStateRotatingNewsTilesBalanceAndTodaysDishes()
     {
         // Marta eats every day (cancellation mode), prepaid, five vegetarian dishes a day shown by diet
-        using var phone = Dash.SignIn(server, output, "100260", "Sempre2024!");
+        using var phone = HostSession.SignIn(server, output, "100260", "Sempre2024!");
         var home = phone.AssertShows("label \"Marta Gallo\"", "shape ●#90EE90", "label \"Attivo\"", "carousel position=0 (2 rows)",
             "[0] img:news.png | Menu invernale", "tappable \"img:cancellation2.png | Disdici\"", "tappable \"20,00€ | Saldo\"",
             "tappable \"img:pagamenti2.png | Pagamenti\"", "label \"Il menù di oggi\"",
@@ -99,9 +69,9 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Home_ConfigRefusedByTheServer_LogsOut()
     {
-        using var phone = Dash.SignIn(server, output, "200101", "Valle2024!", "Val");
+        using var phone = HostSession.SignIn(server, output, "200101", "Valle2024!", "Val");
         var form = (string o, string n) => new Dictionary<string, string> { ["OldPassword"] = o, ["NewPassword"] = n, ["NewPassword2"] = n };
-        Assert.Contains("true", Dash.Post(server, "api/v5/ChangePassword", Dash.Token("200101", "Valle2024!", "1002"), form("Valle2024!", "Valle2025!x")));
+        Assert.Contains("true", server.Api("ChangePassword", ServerFixture.Token("200101", "Valle2024!", "1002"), form("Valle2024!", "Valle2025!x")));
         try
         {
             phone.Do("tap Calendario");
@@ -109,13 +79,13 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
             phone.Do("wait 4500");                // and no news timer is left behind
             phone.AssertShows("== LoginPage", "button #btnAccedi \"Accedi\"");
         }
-        finally { Dash.Post(server, "api/v5/ChangePassword", Dash.Token("200101", "Valle2025!x", "1002"), form("Valle2025!x", "Valle2024!")); }
+        finally { server.Api("ChangePassword", ServerFixture.Token("200101", "Valle2025!x", "1002"), form("Valle2025!x", "Valle2024!")); }
     }
 
     [Fact]
     public void SideMenu_EachEntryOpensItsPageAndCloses_PagamentiFolds_LogoutAsks()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("tap icon_menu");
         phone.AssertShows("== DashboardMenuPage \"Menu\" (menu open)", "collection #lstMenu (13 rows)");
         phone.Do("tap Pagamenti");
@@ -147,7 +117,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void TodaysDish_OpensItsDetails_RecipeIngredientsAndNextPrevious()
     {
-        using var phone = Dash.SignIn(server, output, "100260", "Sempre2024!");
+        using var phone = HostSession.SignIn(server, output, "100260", "Sempre2024!");
         phone.Do("tap pasta");
         phone.AssertShows("== DishDetailsPage \"Pasta al pomodoro\"", "[0] img:" + server.Url + "img/pasta.png | ●#FFFFFF | Pasta di semola | 80 | 280 | 56",
             "Passata di pomodoro | 60 | 20 | 4");
@@ -167,7 +137,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         bool wednesday = DateTime.Today.DayOfWeek == DayOfWeek.Wednesday;
         int n = wednesday ? 1 : 2;
         var day = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7) + n);
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Menù");
         phone.Do("tap frameDay" + n);
@@ -179,7 +149,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Calendar_ShowsTheMonthsStatusesAndLegend_MovesByMonth_DaysOffOpenNothing()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("tap Calendario");
         string Month(DateTime d) => It(d.ToString("MMMM yyyy", Dash.It));
         var screen = phone.AssertShows($"label #lblCurrentMonth \"{Month(DateTime.Today)}\"", "image #videos icon_play_white.png",
@@ -203,8 +173,8 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void CalendarDay_CancelAndUndo_ReachTheServerAndShow_APastDayIsRefused()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
-        var token = Dash.Token("100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
+        var token = ServerFixture.Token("100234", "Pasta2024!");
         phone.Do("tap Calendario");
         phone.Do("tap btnNextMonth");
         int n = Dash.GreenDays(phone.Show())[0];
@@ -232,8 +202,8 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Disdici_CancelsTodayFromTheDashboard_AndOffersTheUndoAfterwards()
     {
-        using var phone = Dash.SignIn(server, output, "100260", "Sempre2024!");
-        var token = Dash.Token("100260", "Sempre2024!");
+        using var phone = HostSession.SignIn(server, output, "100260", "Sempre2024!");
+        var token = ServerFixture.Token("100260", "Sempre2024!");
         phone.Do("tap Disdici");
         phone.AssertShows("== CancellationPage", $"#lblCancellationDate \"{Dash.DayLabel(DateTime.Today)}\"", "#imgCancToday calendar.png");
         phone.Do("tap frameToday");
@@ -249,7 +219,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void News_CarouselItemAndNewsTile_OpenTheDetail()
     {
-        using var phone = Dash.SignIn(server, output, "100250", "Consulta2024!");   // consultation mode: the News tile
+        using var phone = HostSession.SignIn(server, output, "100250", "Consulta2024!");   // consultation mode: the News tile
         phone.Do("select Menu invernale");
         phone.AssertShows("== NewsDetailPage", "label #lblTitle \"Menu invernale\"", "label #lblText \"Dal prossimo mese entra in vigore il menu invernale.\"");
         phone.Do("back");
@@ -262,8 +232,8 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void ServiceBalancesAndPaymentNotices_OpenTheBrowserWithTheToken()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
-        var token = Dash.Token("100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
+        var token = ServerFixture.Token("100234", "Pasta2024!");
         Assert.Contains($"[browser] {server.Url}web/Servizi?token={token} -> 200", phone.Do("tap Saldo"));
         phone.Do("menu");
         phone.Do("tap Pagamenti");
@@ -275,10 +245,10 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void VideoTutorials_FromTheMenu_AndFromTheCalendarHeader()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Video Tutorial");
-        phone.AssertShows("== TutorialPage", $"webview #webView {server.Url}web/Video?token={Dash.Token("100234", "Pasta2024!")}", "Elenco dei video tutorial");
+        phone.AssertShows("== TutorialPage", $"webview #webView {server.Url}web/Video?token={ServerFixture.Token("100234", "Pasta2024!")}", "Elenco dei video tutorial");
         phone.Do("back");
         phone.Do("tap Calendario");
         phone.Do("tap videos");
@@ -292,7 +262,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Support_OpensTheSupportSite_SavesAnAttachment_ClosesOnCloseChatbot()
     {
-        using var phone = Dash.SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Assistenza");
         phone.AssertShows("== WebViewSupport", "Ticket aperti: 1");
@@ -304,7 +274,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void BlockedAppVersion_ShowsTheBlock_ButtonOpensTheStore()
     {
-        using var phone = Dash.SignIn(server, output, "100261", "Blocco2024!");
+        using var phone = HostSession.SignIn(server, output, "100261", "Blocco2024!");
         phone.AssertShows("label \"È disponibile la versione 9.0 dell'app: aggiornala per continuare a usare il servizio.\"", "button \"Vai all'applicazione\"");
         Assert.Contains($"[browser] {server.Url}store/android -> 200", phone.Do("tap Vai all'applicazione"));
     }

@@ -1,6 +1,4 @@
 // Sign-in and account jobs (issue 4), each through the app's own pages in the headless host against the replacement server.
-using System.Net.Http.Headers;
-using System.Text;
 using com.albedex.velmevex.Core;
 using Newtonsoft.Json.Linq;
 using SQLite;
@@ -15,14 +13,10 @@ public class LoginCollection : ICollectionFixture<ServerFixture> { }
 [Collection(nameof(LoginTests))]
 public class LoginTests(ServerFixture server, ITestOutputHelper output)
 {
-    static string Token(string user, string pwd, string city = "1001") => Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}|{pwd}|{city}|COMAPP"));
+    static string Token(string user, string pwd, string city = "1001") => ServerFixture.Token(user, pwd, city);
 
-    static JObject Api(ServerFixture on, string path, string token, Dictionary<string, string> form = null)
-    {
-        var req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, "api/v5/" + path) { Content = form == null ? null : new FormUrlEncodedContent(form) };
-        req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-        return JObject.Parse(on.Http.Send(req).Content.ReadAsStringAsync().Result);
-    }
+    static JObject Api(ServerFixture on, string path, string token, Dictionary<string, string> form = null) =>
+        JObject.Parse(on.Api(path, token, form));
 
     static void ChangePassword(ServerFixture on, string user, string from, string to) =>
         Assert.True((bool)Api(on, "ChangePassword", Token(user, from), new() { ["OldPassword"] = from, ["NewPassword"] = to, ["NewPassword2"] = to })["Successful"]);

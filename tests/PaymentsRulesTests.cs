@@ -1,7 +1,5 @@
 // Rules the payments-area jobs rest on (issue 6): the invoice split by status and the recharges' sort key as the app
 // decodes the server's lists, and the delegate form's date and linked users.
-using System.Net.Http.Headers;
-using System.Text;
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
 using Newtonsoft.Json.Linq;
@@ -17,14 +15,10 @@ public class PaymentsRulesCollection : ICollectionFixture<ServerFixture> { }
 public class PaymentsRulesTests(ServerFixture server, ITestOutputHelper output)
 {
     string Get(string path, string user = "100234", string pwd = "Pasta2024!", string city = "1001") =>
-        PaymentsTests.Get(server, "api/v5/" + path, user, pwd, city);
+        server.Api(path, ServerFixture.Token(user, pwd, city));
 
-    string Post(string path, Dictionary<string, string> form, string user, string pwd)
-    {
-        using var req = new HttpRequestMessage(HttpMethod.Post, "api/v5/" + path) { Content = new FormUrlEncodedContent(form) };
-        req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}|{pwd}|1001|COMAPP")));
-        return server.Http.Send(req).Content.ReadAsStringAsync().Result;
-    }
+    string Post(string path, Dictionary<string, string> form, string user, string pwd) =>
+        server.Api(path, ServerFixture.Token(user, pwd), form);
 
     [Fact]
     public void Invoices_TheServersStatusesSplitIntoUnpaidAndPaid()

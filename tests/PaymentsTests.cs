@@ -1,6 +1,5 @@
 // Tests of the payments area (issue 6): payments and invoices, statements, tax codes, operations history, profile,
 // delegates, communications and merchants, each job through the app's pages in the headless host against the server.
-using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -14,24 +13,6 @@ public class PaymentsCollection : ICollectionFixture<ServerFixture> { }
 [Collection(nameof(PaymentsTests))]
 public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
 {
-    /// <summary>A new phone signed in with code and password (town searched by "Bor" or "Val"), on the dashboard.</summary>
-    internal static HostSession SignIn(ServerFixture server, ITestOutputHelper output, string user, string pwd, string town = "Bor")
-    {
-        var phone = new HostSession(server, output);
-        foreach (var c in new[] { "tap Salva e Continua", "tap Accedi", "type eCity " + town, "select lstCities 0",
-                     "type eUsername " + user, "type ePassword " + pwd, "tap Login" })
-            phone.Do(c);
-        phone.AssertShows("== DashboardHomePage");
-        return phone;
-    }
-
-    internal static string Get(ServerFixture server, string path, string user, string pwd, string city = "1001")
-    {
-        using var req = new HttpRequestMessage(HttpMethod.Get, path);
-        req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}|{pwd}|{city}|COMAPP")));
-        return server.Http.Send(req).Content.ReadAsStringAsync().Result;
-    }
-
     static void Menu(HostSession phone, params string[] entries)
     {
         phone.Do("menu");
@@ -42,7 +23,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     public void Prepaid_BalanceTopUpsNewestFirst_FilterByService_RechargeSite_RefreshEvenWhenItFails()
     {
         using var own = new ServerFixture();   // stopped before the last refresh, so that request fails
-        using var phone = SignIn(own, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(own, output, "100234", "Pasta2024!");
         Menu(phone, "Pagamenti", "Ricariche");
         var screen = phone.AssertShows("== PaymentsPage", "label #lblPrepaidAmount \"€ 42,50 Saldo Refezione\"",
             "items: Refezione | Trasporto | TUTTI", "list #lstRecharges (5 rows)");
@@ -71,7 +52,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Postpaid_UnpaidAndPaidInvoices_Detail_PayOpensTheSiteWithTheInvoice()
     {
-        using var phone = SignIn(server, output, "100235", "Mensa2024!");
+        using var phone = HostSession.SignIn(server, output, "100235", "Mensa2024!");
         Menu(phone, "Pagamenti", "Ricariche");
         phone.AssertShows("== PaymentsPage \"Fatture\"", "list #lstUnpaid (1 rows)\n    [0] Fattura n° 502 |",
             "list #lstPaid (2 rows)\n    [0] Fattura n° 501 |", "[1] Fattura n° 480 |");
@@ -90,7 +71,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void AccountStatement_SchoolYearsInThePicker_GenerateOpensTheDocument()
     {
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Pagamenti", "Estratto conto");
         int y = DateTime.Today.Month >= 9 ? DateTime.Today.Year : DateTime.Today.Year - 1;
         phone.AssertShows("== EstrattoContoPage", $"items: {y}/{y + 1} | {y - 1}/{y} | {y - 2}/{y - 1}");
@@ -103,14 +84,14 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Statement730_TaxCodesShown_GenerateOpensTheDocument_NotEnabledShowsTheNotice()
     {
-        using (var phone = SignIn(server, output, "100234", "Pasta2024!"))
+        using (var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!"))
         {
             Menu(phone, "Pagamenti", "Dichiarazione 730");
             phone.AssertShows("== DichiarazionePage", "#lblTitle \"Dichiarazione 730\"", "#CodiceFiscaleAlunno \"RSSLCU15A01F205X\"",
                 "#CodiceFiscalePagante \"RSSMRA80A01F205Y\"", "button #btnGenerate \"Scarica Dichiarazione 730\"\n");
             Assert.Matches(@"\[browser\] http://127\.0\.0\.1:\d+/files/\w+/730_\d{4}_100234\.pdf -> 200", phone.Do("tap btnGenerate"));
         }
-        using (var phone = SignIn(server, output, "200101", "Valle2024!", "Val"))
+        using (var phone = HostSession.SignIn(server, output, "200101", "Valle2024!", "Val"))
         {
             Menu(phone, "Pagamenti", "Dichiarazione 730");
             phone.AssertShows("#lbErrorInfo \"La dichiarazione 730 non è disponibile per questo comune\"", "#CodiceFiscaleAlunno \"BNCGRG15H01L219S\"",
@@ -122,7 +103,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void WelfareStatement_DateRange_GenerateOpensTheDocumentForThatRange()
     {
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Pagamenti", "Dichiarazione Welfare");
         phone.AssertShows("#lblTitle \"Dichiarazione Welfare\"", "datepicker #dateFrom", "datepicker #dateTo");
         DateTime from = DateTime.Today.AddYears(-1), to = DateTime.Today;
@@ -138,7 +119,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void EditTaxCode_FormFromTheServer_ProvinceTowns_SaveShowsTheNewCode()
     {
-        using var phone = SignIn(server, output, "100250", "Consulta2024!");
+        using var phone = HostSession.SignIn(server, output, "100250", "Consulta2024!");
         Menu(phone, "Pagamenti", "Dichiarazione 730");
         phone.Do("tap btnEditCFAlunno");
         phone.AssertShows("== EditCFUtentePagante", "#entryNameCF \"Elena\"", "#entryUpdateCF \"NRELNE13F41F205M\"", "datepicker #entryDateBirthCF 2013-06-01",
@@ -153,7 +134,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         phone.Do("answer Ok");
         phone.AssertShows("== DichiarazionePage", "#CodiceFiscaleAlunno \"NRELNE13F42L219Y\"");
 
-        var held = JObject.Parse(Get(server, "api/v5/GetCFUtentePaganteDetail?tipo=utente&cf=NRELNE13F42L219Y", "100250", "Consulta2024!"));
+        var held = JObject.Parse(server.Api("GetCFUtentePaganteDetail?tipo=utente&cf=NRELNE13F42L219Y", ServerFixture.Token("100250", "Consulta2024!")));
         Assert.Equal(("NRELNE13F42L219Y", "2013-06-02", "TO", "MONCALIERI"),
             ((string)held["CodiceFiscale"], (string)held["DataNascita"], (string)held["ProvinciaNascita"], (string)held["CittaNascita"]));
     }
@@ -161,10 +142,10 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void OperationsHistory_SchoolYearRecordsNewestFirst_ClosuresLeftOut()
     {
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Storico operazioni");
         var start = new DateTime(DateTime.Today.Month >= 9 ? DateTime.Today.Year : DateTime.Today.Year - 1, 9, 1);
-        var records = JArray.Parse(Get(server, $"api/v5/GetMovimentiPresenze?dal={start:yyyy-MM-dd}&al={start.AddYears(1).AddDays(-1):yyyy-MM-dd}", "100234", "Pasta2024!"));
+        var records = JArray.Parse(server.Api($"GetMovimentiPresenze?dal={start:yyyy-MM-dd}&al={start.AddYears(1).AddDays(-1):yyyy-MM-dd}", ServerFixture.Token("100234", "Pasta2024!")));
         var shown = records.Where(r => (string)r["TipoRecord"] != "N").OrderByDescending(r => (DateTime)r["DataInserimentoDate"]).ToList();
         Assert.True(shown.Count < records.Count, "the seed has closures (N)");
 
@@ -175,7 +156,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Profile_UserDataAndChangePassword_HiddenForDigitalIdentity()
     {
-        using (var phone = SignIn(server, output, "100234", "Pasta2024!"))
+        using (var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!"))
         {
             Menu(phone, "Profilo");
             phone.AssertShows("== ProfilePage", "#lblFullName \"ROSSI LUCA\"", "#lblSchool \"Primaria Manzoni\"", "#lblClass \"3A\"", "#lblUserCode \"100234\"",
@@ -196,8 +177,8 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Delegates_AddWithLinkedUsers_Edit_Delete()
     {
-        const string payerList = "api/v5/GetDelegatiAccesso";
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        const string payerList = "GetDelegatiAccesso";
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Delegati Accessi");
         phone.AssertShows("== DelegatesPage", "list #lstDelegates (1 rows)\n    [0] img:profilo.png | Carla Rossi | RSSCRL55A41F205B");
 
@@ -209,8 +190,8 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         Assert.Contains("[alert] Avviso: Delegato Paola Bruni aggiunto", phone.Do("tap btnUpdateDelegate"));
         phone.Do("answer Ok");
         phone.AssertShows("== DelegatesPage", "[1] img:profilo.png | Paola Bruni | BRNPLA70A41F205K");
-        var added = JArray.Parse(Get(server, payerList, "100234", "Pasta2024!")).Single(d => (string)d["Nome"] == "Paola");
-        var detail = JObject.Parse(Get(server, "api/v5/GetDetailDelegatoAccesso/" + added["Id"], "100234", "Pasta2024!"));
+        var added = JArray.Parse(server.Api(payerList, ServerFixture.Token("100234", "Pasta2024!"))).Single(d => (string)d["Nome"] == "Paola");
+        var detail = JObject.Parse(server.Api("GetDetailDelegatoAccesso/" + added["Id"], ServerFixture.Token("100234", "Pasta2024!")));
         Assert.Equal(("1970-01-02", "MONZA", "100234,100235"), ((string)detail["DataNascita"], (string)detail["CittaNascita"],
             string.Join(",", detail["UtentiAssociatiADelegato"].Select(u => (string)u["IdUtente"]))));
 
@@ -221,7 +202,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
             phone.Do(c);
         Assert.Contains("[alert] Avviso: Delegato Carla Rossi aggiornato", phone.Do("tap btnUpdateDelegate"));
         phone.Do("answer Ok");
-        var carla = JArray.Parse(Get(server, payerList, "100234", "Pasta2024!")).Single(d => (string)d["Nome"] == "Carla");
+        var carla = JArray.Parse(server.Api(payerList, ServerFixture.Token("100234", "Pasta2024!"))).Single(d => (string)d["Nome"] == "Carla");
         Assert.Equal(("1955-02-03", "TORINO"), ((string)carla["DataNascita"], (string)carla["CittaNascita"]));
 
         phone.Do("tap cestino");   // the first row's delete button: Carla
@@ -229,13 +210,13 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         Assert.Contains("[alert] Avviso: Delegato Carla Rossi eliminato", phone.Send("answer Elimina"));
         phone.Do("answer Ok");
         phone.AssertShows("list #lstDelegates (1 rows)\n    [0] img:profilo.png | Paola Bruni");
-        Assert.DoesNotContain("Carla", Get(server, payerList, "100234", "Pasta2024!"));
+        Assert.DoesNotContain("Carla", server.Api(payerList, ServerFixture.Token("100234", "Pasta2024!")));
     }
 
     [Fact]
     public void Delegates_ViewOnlyWhenAddingIsNotAllowed()
     {
-        using var phone = SignIn(server, output, "200101", "Valle2024!", "Val");
+        using var phone = HostSession.SignIn(server, output, "200101", "Valle2024!", "Val");
         Menu(phone, "Delegati Accessi");
         var screen = phone.AssertShows("[0] img:profilo.png | Piero Bianchi | BNCPRI58C01L219K | [img:icon_about.png]");
         Assert.DoesNotContain("btnAddDelegate", screen);
@@ -248,7 +229,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Communications_ListAndDetailDecoded()
     {
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Comunicazioni");
         phone.AssertShows("== CommunicationsPage", "list #lstCommunications (2 rows)", "[0] img:comunicazioni.png | Sciopero del personale |");
         phone.Do("select lstCommunications 0");
@@ -258,7 +239,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
     [Fact]
     public void Merchants_DetailWithMapAndNavigation_OrTheNoMapPanel()
     {
-        using var phone = SignIn(server, output, "100234", "Pasta2024!");
+        using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Pagamenti", "Esercenti");
         phone.AssertShows("== MerchantsPage", "list #lstMerchants (2 rows)");
         phone.Do("select lstMerchants Tabaccheria");
