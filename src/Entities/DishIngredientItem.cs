@@ -8,7 +8,6 @@ namespace com.albedex.velmevex.Entities {
     /// the texts carry only the number.
     /// </summary>
     public class DishIngredientItem {
-        public int ID { get; set; }
         public string Name { get; set; }
         public string ImageURI { get; set; }
         public double Grams { get; set; }
@@ -36,7 +35,6 @@ namespace com.albedex.velmevex.Entities {
         public static DishIngredientItem FromJObject (JObject JItem) {
             // Name and URI arrive Base64-encoded, as in DishItem.
             return new DishIngredientItem {
-                ID = (int)JItem["Id"],
                 Name = Helper.FromBase64ToUTF8(JItem["Name"].ToString()),
                 ImageURI = Helper.FromBase64ToUTF8(JItem["URI"].ToString()),
                 Grams = (double)JItem["Grams"],
