@@ -314,21 +314,30 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
     }
 
     [Fact]
-    public void RemoveLocalData_CancelKeepsSavedUsers_ConfirmClearsThem()
+    public void RemoveLocalData_CancelKeepsSavedUsersAndLogin_ConfirmClearsThem()
     {
         using var own = new ServerFixture();                   // Sara's policy stays unaccepted here
-        using var phone = Login("100241", "Privacy2024!", on: own);
-        phone.AssertShows("== PolicyPage");
-        phone.Do("back");
-        int Saved() { using var db = new SQLiteConnection(Path.Combine(phone.DataDir, "comunicadb_V1.db3")); return db.Table<UserLogin>().Count(); }
-        Assert.Equal(1, Saved());
-        phone.Do("tap Rimuovi dati locali");
-        phone.Do("answer Esci");
-        Assert.Equal(1, Saved());
-        phone.Do("tap Rimuovi dati locali");
-        phone.AssertShows("[alert] ATTENZIONE: Cliccando Procedi saranno rimossi tutti i dati");
-        phone.Do("answer Procedi");
-        Assert.Equal(0, Saved());
+        var data = HostSession.NewDataDir();
+        try
+        {
+            using (var phone = Login("100241", "Privacy2024!", phone: new HostSession(own, output, data), on: own))
+            {
+                phone.AssertShows("== PolicyPage");
+                phone.Do("back");
+                int Saved() { using var db = new SQLiteConnection(Path.Combine(data, "comunicadb_V1.db3")); return db.Table<UserLogin>().Count(); }
+                Assert.Equal(1, Saved());
+                phone.Do("tap Rimuovi dati locali");
+                phone.Do("answer Esci");
+                Assert.Equal(1, Saved());
+                phone.Do("tap Rimuovi dati locali");
+                phone.AssertShows("[alert] ATTENZIONE: Cliccando Procedi saranno rimossi tutti i dati");
+                phone.Do("answer Procedi");
+                Assert.Equal(0, Saved());
+            }
+            using (var phone = new HostSession(own, output, data))   // the saved login went too
+                phone.AssertShows("== LoginPage");
+        }
+        finally { Directory.Delete(data, true); }
     }
 
     [Fact]
@@ -354,6 +363,23 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
         phone.Do("wait 11000");
         phone.AssertShows("== DashboardHomePage", "Sara Verdi");
         Assert.True((bool)Api(server, "GetUserConfig", Token("100241", "Privacy2024!"))["PolicySubscribed"]);
+
+        using var own = new ServerFixture();                   // not accepted, then a restart: the dashboard asks for it
+        var data = HostSession.NewDataDir();
+        try
+        {
+            using (var first = Login("100241", "Privacy2024!", phone: new HostSession(own, output, data), on: own))
+                first.Do("back");
+            using var again = new HostSession(own, output, data);
+            again.Do("wait 300");
+            again.AssertShows("== PolicyPage", "Informativa sul trattamento dei dati personali per Sara Verdi");
+            again.Do("link Accetto");
+            again.Do("wait 11000");
+            again.AssertShows("== DashboardHomePage", "Sara Verdi");
+            again.Do("wait 300");
+            again.AssertNotShows("== PolicyPage");
+        }
+        finally { Directory.Delete(data, true); }
     }
 
     [Fact]

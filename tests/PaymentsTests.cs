@@ -211,6 +211,16 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         phone.Do("answer Ok");
         phone.AssertShows("list #lstDelegates (1 rows)\n    [0] img:profilo.png | Paola Bruni");
         Assert.DoesNotContain("Carla", server.Api(payerList, ServerFixture.Token("100234", "Pasta2024!")));
+
+        Menu(phone, "Lista utenti", "Aggiungi utente");   // another payer's user: her reload keeps her own token
+        foreach (var c in new[] { "type eUsername 100250", "type ePassword Consulta2024!", "tap btnLogin", "select Elena Neri" })
+            phone.Do(c);
+        Menu(phone, "Delegati Accessi");
+        phone.AssertShows("list #lstDelegates (0 rows)");
+        foreach (var c in new[] { "tap btnAddDelegate", "type entryName Ugo", "type entryLastName Neri", "type entryCF NREUGO60A01F205X", "type entryDateBirth 1960-01-01",
+                     "select entrySex Maschio", "select entryProvince MI", "select entryCity MILANO", "tap btnUpdateDelegate", "answer Ok", "tap cestino", "answer Elimina", "answer Ok" })
+            phone.Do(c);
+        phone.AssertShows("list #lstDelegates (0 rows)");
     }
 
     [Fact]

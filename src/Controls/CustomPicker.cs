@@ -1,7 +1,7 @@
 namespace com.albedex.velmevex.Controls
 {
     /// <summary>
-    /// A Picker that names the drop-down arrow image drawn beside it by the platform renderer.
+    /// A Picker with the name of a drop-down arrow image (Image).
     /// </summary>
     public class CustomPicker : Picker
     {

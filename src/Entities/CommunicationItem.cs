@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 
 namespace com.albedex.velmevex.Entities {
     public class CommunicationItem {
-        public int ID { get; set; }
         public string Subject { get; set; }
         /// <summary>
         /// HTML-encoded; the detail page decodes it.
@@ -18,7 +17,6 @@ namespace com.albedex.velmevex.Entities {
 
         public static CommunicationItem FromJObject (JObject JItem) {
             var newitem = new CommunicationItem {
-                ID = (int)JItem["ID"],
                 Subject = (string)JItem["Subject"],
                 Text = (string)JItem["Text"]
             };

@@ -156,17 +156,17 @@ namespace com.albedex.velmevex.Views
 		private void PTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
 			MainThread.BeginInvokeOnMainThread(() => {
-			if (APPWorkSpace.UserConfig.News.Count > 0)
-			{
-				int nextPosition = carouselNews.Position + 1;
-
-				if (nextPosition % APPWorkSpace.UserConfig.News.Count == 0)
+				if (APPWorkSpace.UserConfig.News.Count > 0)
 				{
-					nextPosition = 0;
-				}
+					int nextPosition = carouselNews.Position + 1;
 
-				carouselNews.Position = nextPosition;
-			}
+					if (nextPosition % APPWorkSpace.UserConfig.News.Count == 0)
+					{
+						nextPosition = 0;
+					}
+
+					carouselNews.Position = nextPosition;
+				}
 			});
 		}
 
@@ -377,6 +377,8 @@ namespace com.albedex.velmevex.Views
 			if (((HTTPGetUserConfig)sender).Result)
 			{
 				StartHTTPGetUserProfile();
+				if (APPWorkSpace.UserConfig.PolicySubscribed == false)
+					await Navigation.PushAsync(new PolicyPage(false));
 			}
 			else
 			{

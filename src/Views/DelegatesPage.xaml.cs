@@ -68,11 +68,6 @@ public partial class DelegatesPage : ContentPage
         lstDelegates.ItemsSource = null;
 
         HTTPGetDelegatiAccesso request = new HTTPGetDelegatiAccesso();
-
-        var users = await APPWorkSpace.Database.GetUsers();
-
-        // Uses the first stored user's token; an empty user list makes this throw.
-        request.TokenToUse = users[0].Token;
         request.OnComplete += request_OnComplete;
         await request.Execute();
     }

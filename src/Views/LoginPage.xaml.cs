@@ -298,6 +298,7 @@ namespace com.albedex.velmevex.Views
                 {
                     await APPWorkSpace.Database.ClearAll();
                 }
+                com.albedex.daylunch.Core.LoginData.ClearLoginData();
 
                 try
                 {

@@ -11,7 +11,6 @@ using com.albedex.velmevex.mobile.Logs;
 using com.albedex.velmevex.mobile.Logs.Entities;
 using com.albedex.velmevex.mobile.Platforms;
 using com.albedex.velmevex.Services;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 
 namespace com.albedex.velmevex.mobile
@@ -21,8 +20,8 @@ namespace com.albedex.velmevex.mobile
 		public static MauiApp CreateMauiApp() => CreateMauiApp(null);
 
 		/// <summary>
-		/// configurePlatform, when given, adds the registrations of the platform the app runs on
-		/// (the headless host on net10.0) just before the app is built.
+		/// configurePlatform, when given: registrations of the platform the app runs on, added before
+		/// the app is built.
 		/// </summary>
 		public static MauiApp CreateMauiApp(Action<MauiAppBuilder> configurePlatform)
 		{
