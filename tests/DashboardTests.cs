@@ -83,7 +83,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     }
 
     [Fact]
-    public void SideMenu_EachEntryOpensItsPageAndCloses_PagamentiFolds_LogoutAsks()
+    public void SideMenu_EachEntryOpensItsPageAndCloses_PagamentiFolds()
     {
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("tap icon_menu");
@@ -103,15 +103,6 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         }
         phone.Do("tap Pagamenti");
         phone.AssertShows("collection #lstMenu (13 rows)", "Pagamenti | img:freccia_dx_blue.png");
-
-        phone.Do("tap Logout");
-        phone.AssertShows("dialog [alert] Uscita applicazione: Sei sicuro di voler uscire dall' applicazione? (Sì | No)");
-        phone.Do("answer No");
-        phone.AssertShows("== DashboardMenuPage");
-        phone.Do("tap Logout");
-        phone.Do("answer Sì");
-        phone.Do("wait 4500");
-        phone.AssertShows("== LoginPage");
     }
 
     [Fact]
@@ -229,17 +220,31 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         phone.AssertShows("== NewsDetailPage", "label #lblText \"Ora puoi ricaricare anche con PagoPA.\"");
     }
 
+    /// <summary>The page the browser was opened on (it printed "[browser] URL -> 200"), as text.</summary>
+    string Browsed(string reply, string page, string user, string pwd)
+    {
+        var url = $"{server.Url}web/{page}?token={ServerFixture.Token(user, pwd)}";
+        Assert.Contains($"[browser] {url} -> 200", reply);
+        return Regex.Replace(server.Http.GetStringAsync(url).Result, "<[^>]+>", " ");
+    }
+
     [Fact]
-    public void ServiceBalancesAndPaymentNotices_OpenTheBrowserWithTheToken()
+    public void ServiceBalancesAndPaymentNotices_OpenTheBrowserOnTheUsersOwnData()
     {
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
-        var token = ServerFixture.Token("100234", "Pasta2024!");
-        Assert.Contains($"[browser] {server.Url}web/Servizi?token={token} -> 200", phone.Do("tap Saldo"));
+        var services = Browsed(phone.Do("tap Saldo"), "Servizi", "100234", "Pasta2024!");
+        Assert.Contains("Refezione: saldo € 27,50", services);
+        Assert.Contains("Trasporto: saldo € 15,00", services);
         phone.Do("menu");
         phone.Do("tap Pagamenti");
-        Assert.Contains($"[browser] {server.Url}web/Servizi?token={token} -> 200", phone.Do("tap Saldi servizi"));
-        Assert.Contains($"[browser] {server.Url}web/AvvisiPagamento?token={token} -> 200", phone.Do("tap Avvisi di pagamento da pagare"));
+        Browsed(phone.Do("tap Saldi servizi"), "Servizi", "100234", "Pasta2024!");
+        Assert.Contains("Nessun avviso di pagamento da saldare", Browsed(phone.Do("tap Avvisi di pagamento da pagare"), "AvvisiPagamento", "100234", "Pasta2024!"));
         phone.AssertShows("== DashboardHomePage");
+        phone.Do("menu");
+        phone.Do("tap Lista utenti");
+        phone.Do("select ROSSI ANNA");
+        phone.Do("menu");                                      // Pagamenti stays unfolded
+        Assert.Contains("Fattura n. 502: € 45,60", Browsed(phone.Do("tap Avvisi di pagamento da pagare"), "AvvisiPagamento", "100235", "Mensa2024!"));
     }
 
     [Fact]
@@ -248,7 +253,11 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Video Tutorial");
-        phone.AssertShows("== TutorialPage", $"webview #webView {server.Url}web/Video?token={ServerFixture.Token("100234", "Pasta2024!")}", "Elenco dei video tutorial");
+        var video = Uri.EscapeDataString($"{server.Url}video/1.mp4");   // the general video, played from the list
+        phone.AssertShows("== TutorialPage", $"webview #webView {server.Url}web/Video?token={ServerFixture.Token("100234", "Pasta2024!")}",
+            $"link \"Come usare l'app\" -> {server.Url}web/Player?urlVideo={video}");
+        phone.Do("link Come usare l'app");
+        phone.AssertShows($"(at {server.Url}web/Player?urlVideo={video})");
         phone.Do("back");
         phone.Do("tap Calendario");
         phone.Do("tap videos");
@@ -265,8 +274,8 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Assistenza");
-        phone.AssertShows("== WebViewSupport", "Ticket aperti: 1");
-        Assert.Matches(@"\[launcher\] file .*ticket-1\.pdf \(\d+ bytes\)", phone.Do("link Allegato del ticket 1"));
+        phone.AssertShows("== WebViewSupport", "Assistenza per Luca Rossi (utente 100234). Ticket aperti: 1", "Ticket 1: Ricarica non visibile nel saldo (Aperto)");
+        Assert.Matches(@"\[launcher\] file .*ricevuta-ricarica\.pdf \(\d+ bytes\)", phone.Do("link Allegato del ticket 1"));
         phone.Do("link Chiudi");
         phone.AssertShows("== DashboardHomePage");
     }

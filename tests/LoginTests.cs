@@ -211,17 +211,21 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
         phone.AssertShows("== IscrizioniWebView", "/iscrizioni/nuova", "Compila il modulo di iscrizione");
         phone.Do("tap Chiudi");
 
+        // The portal gets the identity's token through its LoginWithSaml script; the velmevexv5://<saml> link is not loaded.
+        void HandsOver(string reply, string identity)
+        {
+            var saml = System.Text.RegularExpressions.Regex.Match(reply, @"\[web\] -> velmevexv5://(saml\w+)").Groups[1].Value;
+            Assert.Contains($"[web] js LoginWithSaml('{saml}');", reply);
+            Assert.Contains("Benvenuto " + identity, server.Http.GetStringAsync("iscrizioni/LoginWithSaml?saml=" + saml).Result);
+            phone.AssertShows("== IscrizioneConIdentitaDigitaleWebView", "webview #webMain " + server.Url + "iscrizioni/identita");
+        }
         phone.Do("tap btnIscrivitiConSpid");
         phone.AssertShows("== IscrizioneListaSpidProviders");
-        Assert.Contains("[web] cancelled by the app", phone.Do("select lstMySpidInfo 0"));   // demoid; velmevexv5://<saml> is not loaded
-        phone.AssertShows("== IscrizioneConIdentitaDigitaleWebView", "webview #webMain " + server.Url + "iscrizioni/identita");
-        // The download link is taken from the web view; the next step, Permissions.RequestAsync, has no hook on net10.0.
-        Assert.Contains("[web] cancelled by the app", phone.Send("link Modulo di iscrizione"));
+        HandsOver(phone.Do("select lstMySpidInfo 0"), "Mario Rossi");   // demoid
         phone.Do("tap Chiudi");
 
         phone.Do("tap btnIscrivitiConCIE");
-        phone.Do("type CIEPin 24681357");
-        phone.AssertShows("== IscrizioneConIdentitaDigitaleWebView", "webview #webMain " + server.Url + "iscrizioni/identita");
+        HandsOver(phone.Do("type CIEPin 24681357"), "Paolo Neri");
     }
 
     [Fact]
@@ -418,6 +422,7 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
                 phone.AssertShows("== DashboardHomePage", "Anna Rossi");
                 phone.Do("menu");
                 phone.Do("tap Logout");
+                phone.AssertShows("dialog [alert] Uscita applicazione: Sei sicuro di voler uscire dall' applicazione? (Sì | No)");
                 phone.Do("answer No");
                 phone.AssertNotShows("== LoginPage");
                 phone.Do("tap Logout");

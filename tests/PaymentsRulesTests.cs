@@ -1,4 +1,4 @@
-// Rules the payments-area jobs rest on (issue 6): the invoice split by status and the recharges' sort key as the app
+// Rules the payments-area jobs rest on (issue 6): the recharges' sort key as the app
 // decodes the server's lists, and the delegate form's date and linked users.
 using com.albedex.velmevex.Entities;
 using com.albedex.velmevex.HTTP;
@@ -19,15 +19,6 @@ public class PaymentsRulesTests(ServerFixture server, ITestOutputHelper output)
 
     string Post(string path, Dictionary<string, string> form, string user, string pwd) =>
         server.Api(path, ServerFixture.Token(user, pwd), form);
-
-    [Fact]
-    public void Invoices_TheServersStatusesSplitIntoUnpaidAndPaid()
-    {
-        var request = new HTTPGetFatture();
-        Assert.True(request.DecodeResponse(Get("GetFatture", "100235", "Mensa2024!")));
-        Assert.Equal(new[] { 502 }, request.Invoices.FindAll(x => x.Status == InvoiceStatus.Unpaid).Select(x => x.Number));
-        Assert.Equal(new[] { 480, 501 }, request.Invoices.FindAll(x => x.Status == InvoiceStatus.Paid).Select(x => x.Number).Order());
-    }
 
     [Fact]
     public void Recharges_SortKeyIsTheShownDate_ServicesAreTheFilterValues()

@@ -25,7 +25,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         using var own = new ServerFixture();   // stopped before the last refresh, so that request fails
         using var phone = HostSession.SignIn(own, output, "100234", "Pasta2024!");
         Menu(phone, "Pagamenti", "Ricariche");
-        var screen = phone.AssertShows("== PaymentsPage", "label #lblPrepaidAmount \"€ 42,50 Saldo Refezione\"",
+        var screen = phone.AssertShows("== PaymentsPage", "label #lblPrepaidAmount \"€ 27,50 Saldo Refezione\"",
             "items: Refezione | Trasporto | TUTTI", "list #lstRecharges (5 rows)");
         var dates = screen.Split('\n').Where(l => l.TrimStart().StartsWith('[')).Select(l => DateTime.ParseExact(l.Split(" | ")[2], "dd/MM/yyyy", null)).ToList();
         Assert.Equal(dates.OrderByDescending(d => d), dates);
@@ -41,7 +41,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         phone.Do("tap btnRefresh");
         phone.AssertShows("busy #btnRefreshWorking");
         phone.Do("wait 1500");
-        phone.AssertShows("imagebutton #btnRefresh", "€ 42,50 Saldo Refezione");
+        phone.AssertShows("imagebutton #btnRefresh", "€ 27,50 Saldo Refezione");
         own.Dispose();
         phone.Do("tap btnRefresh");
         phone.Do("wait 1500");

@@ -1,5 +1,6 @@
 // The headless host that plays the phone for the app on net10.0: Essentials stand-ins (preferences, device, browser, launcher, map).
 using System.Globalization;
+using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
@@ -52,13 +53,17 @@ public sealed class FilePreferences(string path) : IPreferences
     }
 }
 
+/// <summary>The app's identity, as its project file gives it (ApplicationId, ApplicationTitle, ApplicationDisplayVersion,
+/// which src/mobile.csproj writes into the app's assembly).</summary>
 public sealed class HeadlessAppInfo : IAppInfo
 {
-    public string PackageName => "com.albedex.velmevex";
-    public string Name => "Velmevex";
-    public string VersionString => "5.0.0";
+    private static string Of(string key) => typeof(com.albedex.velmevex.mobile.App).Assembly
+        .GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == key).Value;
+    public string PackageName { get; } = Of("ApplicationId");
+    public string Name { get; } = Of("ApplicationTitle");
+    public string VersionString { get; } = Of("ApplicationDisplayVersion");
     public Version Version => Version.Parse(VersionString);
-    public string BuildString => "500";
+    public string BuildString => VersionString;
     public AppTheme RequestedTheme => AppTheme.Light;
     public AppPackagingModel PackagingModel => AppPackagingModel.Packaged;
     public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
@@ -97,12 +102,10 @@ public sealed class HeadlessFileSystem(string root) : IFileSystem
 public sealed class PrintingApps : IBrowser, ILauncher, IMap
 {
     private static readonly HttpClient Http = new();
-    public readonly List<string> Opened = new();
 
     public async Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
     {
         var url = uri.OriginalString;
-        Opened.Add(url);
         if (!url.StartsWith("http://") && !url.StartsWith("https://")) { Console.WriteLine($"[browser] {url}"); return true; }
         try
         {
@@ -113,7 +116,7 @@ public sealed class PrintingApps : IBrowser, ILauncher, IMap
         return true;
     }
 
-    private Task<bool> Launch(string what) { Opened.Add(what); Console.WriteLine("[launcher] " + what); return Task.FromResult(true); }
+    private Task<bool> Launch(string what) { Console.WriteLine("[launcher] " + what); return Task.FromResult(true); }
     public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
     public Task<bool> OpenAsync(Uri uri) => Launch(uri.OriginalString);
     public Task<bool> TryOpenAsync(Uri uri) => Launch(uri.OriginalString);

@@ -28,7 +28,6 @@ public sealed class HeadlessHost
     public PrintingApps Apps { get; } = new();
     public List<Dialog> Dialogs { get; } = new();
     public WebViewFollower Web { get; }
-    public MauiApp MauiApp { get; private set; }
     public Application App { get; private set; }
     public Window Window { get; private set; }
     public IMauiContext WindowContext { get; private set; }
@@ -40,7 +39,7 @@ public sealed class HeadlessHost
         DataDir = Directory.CreateDirectory(dataDir).FullName;
         Dispatcher = new HeadlessDispatcher();
         DispatcherProvider.SetCurrent(Dispatcher);   // before Build: MAUI's ApplicationDispatcher + MainThread bridge pick it up
-        Web = new WebViewFollower(this);
+        Web = new WebViewFollower();
         TaskScheduler.UnobservedTaskException += (_, e) => { Report(e.Exception); e.SetObserved(); };
     }
 
@@ -82,7 +81,6 @@ public sealed class HeadlessHost
     /// <summary>What MauiApplication does at launch, minus the native parts.</summary>
     public void Start(MauiApp mauiApp)
     {
-        MauiApp = mauiApp;
         if (mauiApp.Services.GetService<IMatomoTracker>() is RecordingMatomoTracker tracker)
             tracker.Tracked += hit => Console.WriteLine($"[tracker] {hit.ActionName} {hit.Url}");
         var rootContext = new MauiContext(mauiApp.Services);

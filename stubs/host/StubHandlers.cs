@@ -24,6 +24,8 @@ public sealed class StubViewHandler : ViewHandler<IView, object>
             foreach (var page in request.NavigationStack) page.ToHandler(h.MauiContext);
             ((BindableObject)v).Dispatcher.Dispatch(() => ((IStackNavigation)v).NavigationFinished(request.NavigationStack));
         },
+        // WebView.EvaluateJavaScriptAsync: the script is printed, never run (no JavaScript engine here); the answer is null
+        ["EvaluateJavaScriptAsync"] = (h, v, arg) => Console.WriteLine("[web] js " + ((EvaluateJavaScriptAsyncRequest)arg).Script),
         // ScrollView.ScrollToAsync awaits the platform's "scroll finished"
         ["RequestScrollTo"] = (h, v, arg) =>
         {

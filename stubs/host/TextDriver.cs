@@ -265,9 +265,20 @@ public sealed class TextDriver(HeadlessHost host)
         switch (Find(key, e => e is InputView or DatePicker))
         {
             case VisualElement { IsEnabled: false }: throw new DriverException($"'{key}' is disabled");
-            case InputView iv: iv.Text = text; break;   // Entry, Editor, SearchBar: raises TextChanged
+            case InputView iv: Keys(iv, text); break;   // Entry, Editor, SearchBar
             case DatePicker dp: dp.Date = DateTime.Parse(text, CultureInfo.InvariantCulture); break;
         }
+    }
+
+    /// <summary>As a phone keyboard: deletes back to what the old and new text share, then types the rest, a character
+    /// at a time; each key raises TextChanged and the UI thread runs (and the app's requests finish) before the next one.</summary>
+    private void Keys(InputView iv, string text)
+    {
+        var old = iv.Text ?? "";
+        int same = 0;
+        while (same < old.Length && same < text.Length && old[same] == text[same]) same++;
+        for (int n = old.Length - 1; n >= same; n--) { iv.Text = old[..n]; host.Dispatcher.RunUntilIdle(1); }
+        for (int n = same + 1; n <= text.Length; n++) { iv.Text = text[..n]; host.Dispatcher.RunUntilIdle(1); }
     }
 
     public void Tap(string key)

@@ -8,7 +8,7 @@ namespace Headless;
 /// Loads a WebView's source with HttpClient (no auto redirect) and raises the WebView's Navigating event for the
 /// first URL and each redirect hop, like the Android handler does. A cancelled Navigating (e.Cancel) stops the load.
 /// </summary>
-public sealed class WebViewFollower(HeadlessHost host)
+public sealed class WebViewFollower
 {
     private readonly HttpClient _http = new(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = true });
     public Dictionary<IWebView, string> Html { get; } = new();   // last loaded document per WebView

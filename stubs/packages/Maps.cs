@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Maui.Controls.Maps (no package is served here): a Map control that keeps
-// its pins and its visible region and draws nothing, as a renderer-less map would.
+// its pins and draws nothing, as a renderer-less map would; the region it is moved to is not kept.
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Maps;
@@ -21,9 +21,7 @@ namespace Microsoft.Maui.Controls.Maps
 
         public ObservableCollection<Pin> Pins { get; } = new();
 
-        public MapSpan VisibleRegion { get; private set; }
-
-        public void MoveToRegion(MapSpan mapSpan) => VisibleRegion = mapSpan;
+        public void MoveToRegion(MapSpan mapSpan) { }
     }
 
     public class Pin : Element
@@ -38,34 +36,13 @@ namespace Microsoft.Maui.Maps
 {
     public readonly struct Distance
     {
-        Distance(double meters) => Meters = meters;
-
-        public double Meters { get; }
-        public double Kilometers => Meters / 1000;
-
-        public static Distance FromKilometers(double kilometers) => new(kilometers * 1000);
+        public static Distance FromKilometers(double kilometers) => default;
     }
 
     public sealed class MapSpan
     {
-        const double EarthRadiusKm = 6371;
+        MapSpan() { }
 
-        public MapSpan(Location center, double latitudeDegrees, double longitudeDegrees)
-        {
-            Center = center;
-            LatitudeDegrees = latitudeDegrees;
-            LongitudeDegrees = longitudeDegrees;
-        }
-
-        public Location Center { get; }
-        public double LatitudeDegrees { get; }
-        public double LongitudeDegrees { get; }
-
-        public static MapSpan FromCenterAndRadius(Location center, Distance radius)
-        {
-            double latitude = 2 * radius.Kilometers / EarthRadiusKm * 180 / Math.PI;
-            double longitude = latitude / Math.Cos(center.Latitude * Math.PI / 180);
-            return new MapSpan(center, latitude, longitude);
-        }
+        public static MapSpan FromCenterAndRadius(Location center, Distance radius) => new();
     }
 }

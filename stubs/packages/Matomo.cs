@@ -1,5 +1,5 @@
 // Stand-in for the CodeArt.MatomoTracking analytics client (not served here): the tracker interface,
-// the page-view hit, and one tracker that records every hit instead of sending it.
+// the page-view hit, and one tracker that hands every hit to its listeners (the host prints it) instead of sending it.
 using CodeArt.MatomoTracking.Interfaces;
 using CodeArt.MatomoTracking.Models;
 
@@ -29,14 +29,10 @@ namespace CodeArt.MatomoTracking
 {
     public class RecordingMatomoTracker : IMatomoTracker
     {
-        public List<PageViewTrackingItem> Hits { get; } = new();
-
         public event Action<PageViewTrackingItem> Tracked;
 
         public Task Track(PageViewTrackingItem item)
         {
-            lock (Hits)
-                Hits.Add(item);
             Tracked?.Invoke(item);
             return Task.CompletedTask;
         }

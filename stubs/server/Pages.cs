@@ -1,4 +1,5 @@
-// Stand-in for the meal-service backend: the web pages the app opens (identity providers, CIE sign-in, enrolment portal, policy, billing, video, support). Plain pages, no real services.
+// Stand-in for the meal-service backend: the web pages the app opens (identity providers, CIE sign-in, enrolment portal, policy, billing, video, support,
+// and the user's services, payment notices, videos, profile, accessibility and store), made from the stored data. Plain pages, no real services.
 using System.Net;
 using System.Text;
 
@@ -85,18 +86,22 @@ public static class Pages
         app.MapGet(prefix + "/iscrizioni/interna", (string token) => Page(Who(token), "Nuova iscrizione interna", "Scegli il servizio a cui iscrivere l'utente."));
 
         // ---------------- pages opened with ?token= ----------------
-        app.MapGet(prefix + "/web/Servizi", (string token) => Page(Who(token), "Dati servizi", "Dettaglio delle iscrizioni ai servizi."));
-        app.MapGet(prefix + "/web/Video", (string token) => Page(Who(token), "Video", "Elenco dei video tutorial."));
-        app.MapGet(prefix + "/web/AvvisiPagamento", (string token) => Page(Who(token), "Avvisi di pagamento", "Nessun avviso di pagamento da saldare."));
-        app.MapGet(prefix + "/web/Profilo", (string token) => Page(Who(token), "Profilo", "Dati anagrafici del pagante."));
+        app.MapGet(prefix + "/web/Servizi", (string token) => PageHtml(Who(token), "Dati servizi",
+            Items(st.Resolve(token, out _)?.User.Services.Select(x => $"{x.Name}: saldo € {Store.Euro(x.Saldo)}"), "Nessuna iscrizione ai servizi.")));
+        app.MapGet(prefix + "/web/Video", (HttpRequest r, string token) => PageHtml(Who(token), "Video tutorial",
+            string.Concat(Api.Section(st, "generica").Select(v => $"<p><a href=\"{B(r)}/web/Player?urlVideo={Q(Api.VideoLink(B(r), v))}\">{E(v.Nome)}</a> {E(v.Descrizione)}</p>"))));
+        app.MapGet(prefix + "/web/AvvisiPagamento", (string token) => PageHtml(Who(token), "Avvisi di pagamento",
+            Items(st.S.Invoices.Where(i => i.User == st.Resolve(token, out _)?.User.Code && !i.Paid)
+                .Select(i => $"Fattura n. {i.Numero}: € {Store.Euro(i.Meals * i.Price)}, scadenza {Store.Ita(i.Issued.AddDays(30))}"), "Nessun avviso di pagamento da saldare.")));
+        app.MapGet(prefix + "/web/Profilo", (string token) => PageHtml(Who(token), "Profilo", st.Resolve(token, out _)?.Payer is { } pa
+            ? Items(new[] { $"Pagante: {pa.Nome} {pa.Cognome}", $"Codice fiscale: {pa.CodiceFiscale}", $"Indirizzo: {pa.Indirizzo}, {pa.CAP} {pa.Citta}",
+                $"Cellulare: {pa.Cellulare}", $"E-mail: {pa.Email}" }, null) : Items(null, "Nessun pagante associato.")));
         // Billing stand-in: it never takes money and never changes anything.
         app.MapGet(prefix + "/web/Ricarica", (string token, string ID) => Page(Who(token), "Ricarica e pagamenti",
             (string.IsNullOrEmpty(ID) ? "Ricarica del conto." : $"Pagamento della fattura n. {ID}.") + " Esito: pagamento non effettuato. Nessun importo è stato addebitato."));
-        app.MapPost(prefix + "/web/Ricarica", () => Html("Esito pagamento", "<p id=\"esito\">Pagamento non effettuato. Nessun importo è stato addebitato.</p>"));
         app.MapGet(prefix + "/web/Player", (string urlVideo) => Html("Video", $"<video controls src=\"{E(urlVideo)}\"></video><p>{E(urlVideo)}</p>"));
         app.MapGet(prefix + "/web/Accessibilita", () => Html("Dichiarazione di accessibilità", "<p>Il servizio è parzialmente conforme.</p>"));
         app.MapGet(prefix + "/store/{platform}", (string platform) => Html("Store " + platform, "<p>Aggiorna l'app VelmeVex all'ultima versione.</p>"));
-        app.MapGet(prefix + "/web/InfoSpid", (string p) => Html("Identità digitale", $"<p>Informazioni sull'identità digitale ({E(p)}).</p>"));
 
         // ---------------- privacy policy ----------------
         app.MapGet(prefix + "/web/Policy", (HttpRequest r, string token) =>
@@ -117,13 +122,25 @@ public static class Pages
         // ---------------- support site ----------------
         app.MapGet(prefix + "/_PlugIns/GetTMANVelmevex", (string cID) =>
             Api.Json(new { result = st.S.Cities.Any(c => c.DataBaseID.ToString() == (cID ?? "").Trim() && c.Support) }));
-        app.MapGet(prefix + "/_PlugIns/Support", (HttpRequest r, string k) => Html("Assistenza",
-            "<p>Ticket aperti: 1</p><ul>" +
-            $"<li><a href=\"{B(r)}/Tickets/DownloadFileAttached?id=1\">Allegato del ticket 1</a></li>" +
-            $"<li><a href=\"{B(r)}/_PlugIns/Support/closechatbot\">Chiudi</a></li></ul>"));
+        // k: Base64 of the query string the app builds (cID = the town's DataBaseID, uGUID = the user code, names, e-mail)
+        app.MapGet(prefix + "/_PlugIns/Support", (HttpRequest r, string k) =>
+        {
+            string plain;
+            try { plain = Encoding.UTF8.GetString(Convert.FromBase64String((k ?? "").Replace(' ', '+'))); } catch (FormatException) { plain = ""; }
+            var q = System.Web.HttpUtility.ParseQueryString(plain);
+            var c = st.S.Cities.FirstOrDefault(x => x.DataBaseID.ToString() == q["cID"]);
+            if (c == null || !c.Support) return Html("Assistenza", "<p>Assistenza non disponibile per questo comune.</p>", 403);
+            var u = st.User(c.Code, q["uGUID"]);
+            if (u == null) return Html("Assistenza", "<p>Utente non riconosciuto.</p>", 401);
+            var tickets = st.S.Tickets.Where(t => t.User == u.Code).ToList();
+            return Html("Assistenza", $"<p>Assistenza per {E(u.Nome)} {E(u.Cognome)} (utente {E(u.Code)}). Ticket aperti: {tickets.Count(t => t.Stato == "Aperto")}</p><ul>" +
+                string.Concat(tickets.Select(t => $"<li>Ticket {t.Id}: {E(t.Oggetto)} ({E(t.Stato)})" +
+                    (t.Allegato == null ? "" : $" <a href=\"{B(r)}/Tickets/DownloadFileAttached?id={t.Id}\">Allegato del ticket {t.Id}</a>") + "</li>")) +
+                $"<li><a href=\"{B(r)}/_PlugIns/Support/closechatbot\">Chiudi</a></li></ul>");
+        });
         app.MapGet(prefix + "/_PlugIns/Support/closechatbot", () => Html("Assistenza", "<p>Chat chiusa.</p>"));
-        app.MapGet(prefix + "/Tickets/DownloadFileAttached", (string id) =>
-            File(Pdf.Make($"Allegato del ticket {id}", new[] { "Risposta dell'assistenza: la richiesta è stata presa in carico." }), $"ticket-{id}.pdf"));
+        app.MapGet(prefix + "/Tickets/DownloadFileAttached", (string id) => st.S.Tickets.FirstOrDefault(t => t.Id.ToString() == id && t.Allegato != null) is { } t
+            ? File(Pdf.Make($"Allegato del ticket {t.Id}: {t.Oggetto}", new[] { t.Risposta }), t.Allegato) : Results.NotFound());
 
         // ---------------- files, images, videos ----------------
         app.MapGet(prefix + "/files/{id}/{name}", (string id, string name) =>
@@ -134,11 +151,17 @@ public static class Pages
         app.MapGet(prefix + "/img/{name}", (string name) => name.EndsWith(".svg")
             ? Results.Text("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"1\" height=\"1\"/>", "image/svg+xml")
             : Results.Bytes(Png, "image/png"));
-        app.MapGet(prefix + "/video/{name}", (string name) => Results.Bytes(Encoding.ASCII.GetBytes("\0\0\0\x18" + "ftypmp42stand-in video"), "video/mp4"));
+        app.MapGet(prefix + "/video/{name}", (string name) => st.S.Videos.Values.SelectMany(v => v).Any(v => $"{v.ID}.mp4" == name)
+            ? Results.Bytes(Encoding.ASCII.GetBytes("\0\0\0\x18" + "ftypmp42stand-in video"), "video/mp4") : Results.NotFound());
     }
 
-    static IResult Page(string who, string title, string text) =>
-        who == null ? Html(title, "<p>Sessione non valida.</p>", 401) : Html(title, $"<p>{E(text)}</p><p>Utente: {E(who)}</p>");
+    static IResult Page(string who, string title, string text) => PageHtml(who, title, $"<p>{E(text)}</p>");
+    /// <summary>A page about the user the token names: the body (HTML), then who it is for; 401 when the token names nobody.</summary>
+    static IResult PageHtml(string who, string title, string body) =>
+        who == null ? Html(title, "<p>Sessione non valida.</p>", 401) : Html(title, $"{body}<p>Utente: {E(who)}</p>");
+    /// <summary>A list of lines, or the sentence for none.</summary>
+    static string Items(IEnumerable<string> lines, string none) =>
+        lines?.ToList() is { Count: > 0 } l ? "<ul>" + string.Concat(l.Select(x => $"<li>{E(x)}</li>")) + "</ul>" : $"<p>{E(none)}</p>";
 
     /// <summary>A file with Content-Length and Content-Disposition: attachment; filename="..." (the support page reads the name from it).</summary>
     static IResult File(byte[] content, string name, string type = "application/pdf") => Results.File(content, type, name);

@@ -101,8 +101,7 @@ static class Api
                 CieInfo = c.CieIdentity != null ? new { CieAbilitato = true, urlCie = $"{b}/cie/login?city={c.Code}" } : null,
                 SpidInfo = c.IdentityKind == "SPID" ? new
                 {
-                    SpidAbilitato = true, imgTastoSpid = b + "/img/spid-button.png", testoTastoSpid = "Entra con SPID", IdPElenco = idps,
-                    urlMaggioriInfo = b + "/web/InfoSpid?p=info", urlNonHaiSpid = b + "/web/InfoSpid?p=nospid", urlAiuto = b + "/web/InfoSpid?p=aiuto"
+                    SpidAbilitato = true, imgTastoSpid = b + "/img/spid-button.png", testoTastoSpid = "Entra con SPID", IdPElenco = idps
                 } : null,
                 MyIdInfo = c.IdentityKind == "MYID" ? new { MyIdAbilitato = true, imgTastoSpid = b + "/img/myid-button.png", testoTastoMyId = "Entra con MyID", IdPElenco = idps } : null
             });
@@ -217,12 +216,6 @@ static class Api
             var from = Store.ParseDate(dal); var to = Store.ParseDate(al);
             if (from == null || to == null) return Results.BadRequest();
             return Json(st.Movements(p.User.Code, from.Value, to.Value).Select(Record));
-        });
-        g.MapGet("/GetStoricoOperazioni", (HttpRequest r) =>
-        {
-            var p = Who(r); if (p == null) return Unauthorized("Token non valido");
-            var all = st.Movements(p.User.Code, DateTime.MinValue, DateTime.MaxValue).Where(x => x.Tipo != "P").OrderByDescending(x => x.Inserted).ToList();
-            return Json(all.Select((x, i) => new { IDOperazione = i + 1, x.Bianco, TipoRecord = x.Tipo, Giorno = Store.Ita(x.Day), Fonte = "APP" }));
         });
         g.MapPost("/PostDisdetta", async (HttpRequest r) =>
         {
@@ -504,10 +497,12 @@ static class Api
         return list;
     }
 
+    public static List<VideoConf> Section(Store st, string section) => st.S.Videos.TryGetValue(section, out var v) ? v : new List<VideoConf>();
+    public static string VideoLink(string b, VideoConf x) => $"{b}/video/{x.ID}.mp4";
     static List<object> Videos(Store st, string section, string b) =>
-        (st.S.Videos.TryGetValue(section, out var v) ? v : new List<VideoConf>()).Select(x => (object)new
+        Section(st, section).Select(x => (object)new
         {
-            x.ID, x.Nome, x.Descrizione, ProductId = 1, AreaId = 1, x.Area, AreaDettaglioId = x.ID, x.Dettaglio, Link = $"{b}/video/{x.ID}.mp4",
+            x.ID, x.Nome, x.Descrizione, ProductId = 1, AreaId = 1, x.Area, AreaDettaglioId = x.ID, x.Dettaglio, Link = VideoLink(b, x),
             StatoId = 1, IsDeleted = false, VideoSettingsDB = (string)null
         }).ToList();
 
@@ -550,7 +545,7 @@ static class Api
 
     static object UserConfig(Store st, Principal p, string b)
     {
-        var u = p.User; var c = p.City;
+        var u = p.User; var c = p.City; var svc = u.Services.FirstOrDefault();
         var expiry = p.Identity != null ? st.Today.AddYears(1) : u.PasswordExpiry;
         bool post = u.TipoGestione == "POST";
         double unpaid = Unpaid(st, u);
@@ -566,7 +561,7 @@ static class Api
                 u.CodiceCircolo, u.CodiceScuola, u.CodiceClasse
             },
             u.Nome, u.Cognome, u.CodiceDieta, u.Dieta, u.Stato, u.StatoDescrizione,
-            Saldo = post ? -unpaid : u.Saldo,
+            Saldo = post ? -unpaid : svc?.Saldo ?? 0,
             InfoSaldo = post ? new { Message = unpaid > 0 ? "Importo fatture da pagare" : "Nessuna fattura da pagare", Importo = unpaid } : null,
             DisdettaOdierna = Record(st.TodayRecord(u)),
             u.TipoGestione, u.Mode, u.PrenotaBianco, News = news, NewsCount = news.Count,
@@ -578,7 +573,7 @@ static class Api
             // an app older than the version the user's seed requires is blocked until it is updated from the store
             testoBloccoAppNuova = block, LinkAppNuovaAndroid = b + "/store/android", LinkAppNuovaIOS = b + "/store/ios", testoBloccoApp = block,
             LinkAppIOS = b + "/store/ios", LinkAppAndroid = b + "/store/android", VersioneAppVelmevex = u.VersioneAppRichiesta, VersioneAppAreaSchool = u.VersioneAppRichiesta,
-            ServizioSaldo = u.Services.FirstOrDefault()?.Name ?? "Refezione",
+            ServizioSaldo = svc?.Name,   // the service whose balance Saldo is
             PswAttivaSuPagante = false, AbilitaDichiarazioneWelfare = c.Welfare, UrlVideo = b + "/web/Video", UrlPlayerVideo = b + "/web/Player",
             NuovaIscrizioneInternaAbilitata = c.NuovaIscrizioneInterna, RinnoviIscrizioneAbilitati = c.RinnoviIscrizione,
             RinnoviIscrizioneLink = c.RinnoviIscrizione ? b + "/iscrizioni/rinnovi" : null, UrlTman = b, AbilitaMenuDelegati = c.AbilitaMenuDelegati

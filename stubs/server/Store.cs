@@ -25,7 +25,6 @@ public class User : Person
 {
     public string Payer, Password, Stato, StatoDescrizione, Mode, TipoGestione, Scuola, Classe, CodiceCircolo, CodiceScuola, CodiceClasse, CodiceDieta, Dieta, Days, NuovaIscrizioneMessage, VersioneAppRichiesta;
     public bool PrenotaBianco, PolicySubscribed, NuovaIscrizione, MenuByDiet;
-    public double Saldo;
     public int PasswordExpiresInDays;
     public DateTime PasswordExpiry;
     public List<ServiceConf> Services = new();
@@ -51,6 +50,7 @@ public class NewsConf : DateRule { public int ID; public string City, Title, Tex
 public class CommConf : DateRule { public int ID; public string City, Subject, Text; }
 public class Merchant { public string City, Codice, Descrizione, Indirizzo, CAP, Citta, Provincia; public double GPSLat, GPSLong; }
 public class VideoConf { public int ID; public string Nome, Descrizione, Area, Dettaglio; }
+public class Ticket { public int Id; public string User, Oggetto, Stato, Allegato, Risposta; }
 public class AllergenConf { public int Id; public string Name, Image; }
 public class Ingredient { public int Id; public string Name, Image; public double Grams, KCal, Carboidrats; }
 public class Dish { public int Id; public string Name, Image, Recipe; public List<int> Allergens = new(); public List<Ingredient> Ingredients = new(); }
@@ -73,6 +73,7 @@ public class Seed
     public List<CommConf> Communications = new();
     public List<Merchant> Merchants = new();
     public Dictionary<string, List<VideoConf>> Videos = new();
+    public List<Ticket> Tickets = new();
     public int SchoolYearsBack;
     public List<AllergenConf> Allergens = new();
     public List<Dish> Dishes = new();
