@@ -27,6 +27,9 @@ namespace com.albedex.velmevex.mobile
 		{
 			var builder = MauiApp.CreateBuilder();
 			builder.UseMauiApp<App>();
+#if ANDROID
+			builder.UseMauiMaps();
+#endif
 
 			builder.Services.AddSingleton<ICheckNFCAvailable, CheckNFCAvailableService>();
 			builder.Services.AddTransient<ICieID, CieIDService>();
