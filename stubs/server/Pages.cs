@@ -20,7 +20,11 @@ public static class Pages
     public static void Map(WebApplication app, string prefix, Store st)
     {
         string B(HttpRequest r) => Api.Base(r, prefix);
-        string Who(string token) { var p = st.Resolve(token, out _); return p == null ? null : $"{p.User.Nome} {p.User.Cognome} (utente {p.User.Code}, {p.City.Name})"; }
+        string Who(Principal p) => $"{p.User.Nome} {p.User.Cognome} (utente {p.User.Code}, {p.City.Name})";
+        // A page about the user the token names: the body (HTML), then who it is for; 401 when the token names nobody.
+        IResult UserPage(string token, string title, Func<Principal, string> body) => st.Resolve(token, out _) is { } p
+            ? Html(title, $"{body(p)}<p>Utente: {E(Who(p))}</p>") : Html(title, "<p>Sessione non valida.</p>", 401);
+        IResult Page(string token, string title, string text) => UserPage(token, title, _ => $"<p>{E(text)}</p>");
         string Sign(Identity id, bool enrol) => "velmevexv5://" + (enrol ? st.IssueSaml(id) : st.IssueLoginToken(id));
 
         // ---------------- SPID / MyID identity providers ----------------
@@ -82,35 +86,31 @@ public static class Pages
         });
         app.MapGet(prefix + "/iscrizioni/modulo", () => File(Pdf.Make("Modulo di iscrizione al servizio mensa", new[] { "Nome e cognome dell'utente: ____________", "Scuola e classe: ____________", "Firma del genitore: ____________" }), "modulo.pdf"));
         app.MapGet(prefix + "/iscrizioni/files/{name}", (string name) => File(Pdf.Make("Informativa sul trattamento dei dati", new[] { "I dati sono trattati per la sola gestione del servizio mensa." }), name));
-        app.MapGet(prefix + "/iscrizioni/rinnovi", (string token) => Page(Who(token), "Rinnovo iscrizioni", "Rinnova l'iscrizione al servizio per il prossimo anno scolastico."));
-        app.MapGet(prefix + "/iscrizioni/interna", (string token) => Page(Who(token), "Nuova iscrizione interna", "Scegli il servizio a cui iscrivere l'utente."));
+        app.MapGet(prefix + "/iscrizioni/rinnovi", (string token) => Page(token, "Rinnovo iscrizioni", "Rinnova l'iscrizione al servizio per il prossimo anno scolastico."));
+        app.MapGet(prefix + "/iscrizioni/interna", (string token) => Page(token, "Nuova iscrizione interna", "Scegli il servizio a cui iscrivere l'utente."));
 
         // ---------------- pages opened with ?token= ----------------
-        app.MapGet(prefix + "/web/Servizi", (string token) => PageHtml(Who(token), "Dati servizi",
-            Items(st.Resolve(token, out _)?.User.Services.Select(x => $"{x.Name}: saldo € {Store.Euro(x.Saldo)}"), "Nessuna iscrizione ai servizi.")));
-        app.MapGet(prefix + "/web/Video", (HttpRequest r, string token) => PageHtml(Who(token), "Video tutorial",
+        app.MapGet(prefix + "/web/Servizi", (string token) => UserPage(token, "Dati servizi", p =>
+            Items(p.User.Services.Select(x => $"{x.Name}: saldo € {Store.Euro(x.Saldo)}"), "Nessuna iscrizione ai servizi.")));
+        app.MapGet(prefix + "/web/Video", (HttpRequest r, string token) => UserPage(token, "Video tutorial", _ =>
             string.Concat(Api.Section(st, "generica").Select(v => $"<p><a href=\"{B(r)}/web/Player?urlVideo={Q(Api.VideoLink(B(r), v))}\">{E(v.Nome)}</a> {E(v.Descrizione)}</p>"))));
-        app.MapGet(prefix + "/web/AvvisiPagamento", (string token) => PageHtml(Who(token), "Avvisi di pagamento",
-            Items(st.S.Invoices.Where(i => i.User == st.Resolve(token, out _)?.User.Code && !i.Paid)
+        app.MapGet(prefix + "/web/AvvisiPagamento", (string token) => UserPage(token, "Avvisi di pagamento", p =>
+            Items(st.S.Invoices.Where(i => i.User == p.User.Code && !i.Paid)
                 .Select(i => $"Fattura n. {i.Numero}: € {Store.Euro(i.Meals * i.Price)}, scadenza {Store.Ita(i.Issued.AddDays(30))}"), "Nessun avviso di pagamento da saldare.")));
-        app.MapGet(prefix + "/web/Profilo", (string token) => PageHtml(Who(token), "Profilo", st.Resolve(token, out _)?.Payer is { } pa
+        app.MapGet(prefix + "/web/Profilo", (string token) => UserPage(token, "Profilo", p => p.Payer is { } pa
             ? Items(new[] { $"Pagante: {pa.Nome} {pa.Cognome}", $"Codice fiscale: {pa.CodiceFiscale}", $"Indirizzo: {pa.Indirizzo}, {pa.CAP} {pa.Citta}",
                 $"Cellulare: {pa.Cellulare}", $"E-mail: {pa.Email}" }, null) : Items(null, "Nessun pagante associato.")));
         // Billing stand-in: it never takes money and never changes anything.
-        app.MapGet(prefix + "/web/Ricarica", (string token, string ID) => Page(Who(token), "Ricarica e pagamenti",
+        app.MapGet(prefix + "/web/Ricarica", (string token, string ID) => Page(token, "Ricarica e pagamenti",
             (string.IsNullOrEmpty(ID) ? "Ricarica del conto." : $"Pagamento della fattura n. {ID}.") + " Esito: pagamento non effettuato. Nessun importo è stato addebitato."));
         app.MapGet(prefix + "/web/Player", (string urlVideo) => Html("Video", $"<video controls src=\"{E(urlVideo)}\"></video><p>{E(urlVideo)}</p>"));
         app.MapGet(prefix + "/web/Accessibilita", () => Html("Dichiarazione di accessibilità", "<p>Il servizio è parzialmente conforme.</p>"));
         app.MapGet(prefix + "/store/{platform}", (string platform) => Html("Store " + platform, "<p>Aggiorna l'app VelmeVex all'ultima versione.</p>"));
 
         // ---------------- privacy policy ----------------
-        app.MapGet(prefix + "/web/Policy", (HttpRequest r, string token) =>
-        {
-            var who = Who(token);
-            if (who == null) return Html("Informativa privacy", "<p>Sessione non valida.</p>", 401);
-            return Html("Informativa privacy", $"<p>Informativa sul trattamento dei dati personali per {E(who)}.</p>" +
-                $"<p><a id=\"accetta\" href=\"{B(r)}/Login/PrivacyePolicyAcceptMobile?token={Q(token)}\">Accetto</a></p>");
-        });
+        app.MapGet(prefix + "/web/Policy", (HttpRequest r, string token) => UserPage(token, "Informativa privacy", p =>
+            $"<p>Informativa sul trattamento dei dati personali per {E(Who(p))}.</p>" +
+            $"<p><a id=\"accetta\" href=\"{B(r)}/Login/PrivacyePolicyAcceptMobile?token={Q(token)}\">Accetto</a></p>"));
         app.MapGet(prefix + "/Login/PrivacyePolicyAcceptMobile", (string token) =>
         {
             var p = st.Resolve(token, out _);
@@ -155,10 +155,6 @@ public static class Pages
             ? Results.Bytes(Encoding.ASCII.GetBytes("\0\0\0\x18" + "ftypmp42stand-in video"), "video/mp4") : Results.NotFound());
     }
 
-    static IResult Page(string who, string title, string text) => PageHtml(who, title, $"<p>{E(text)}</p>");
-    /// <summary>A page about the user the token names: the body (HTML), then who it is for; 401 when the token names nobody.</summary>
-    static IResult PageHtml(string who, string title, string body) =>
-        who == null ? Html(title, "<p>Sessione non valida.</p>", 401) : Html(title, $"{body}<p>Utente: {E(who)}</p>");
     /// <summary>A list of lines, or the sentence for none.</summary>
     static string Items(IEnumerable<string> lines, string none) =>
         lines?.ToList() is { Count: > 0 } l ? "<ul>" + string.Concat(l.Select(x => $"<li>{E(x)}</li>")) + "</ul>" : $"<p>{E(none)}</p>";
