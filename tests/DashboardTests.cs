@@ -274,7 +274,8 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         phone.Do("menu");
         phone.Do("tap Assistenza");
-        phone.AssertShows("== WebViewSupport", "Assistenza per Luca Rossi (utente 100234). Ticket aperti: 1", "Ticket 1: Ricarica non visibile nel saldo (Aperto)");
+        var site = phone.AssertShows("== WebViewSupport", "Assistenza per Luca Rossi (utente 100234). Ticket aperti: 1", "Ticket 1: Ricarica non visibile nel saldo (Aperto)");
+        Assert.Matches(@"webview #webViewMain \S+/_PlugIns/Support\?k=([A-Za-z0-9]|%[0-9a-fA-F]{2})+\r?\n", site);   // the Base64 value URL-escaped
         Assert.Matches(@"\[launcher\] file .*ricevuta-ricarica\.pdf \(\d+ bytes\)", phone.Do("link Allegato del ticket 1"));
         phone.Do("link Chiudi");
         phone.AssertShows("== DashboardHomePage");

@@ -24,7 +24,8 @@ namespace com.albedex.velmevex.Entities
             {
                 ID = (int)JItem["Id"],
                 Name = Helper.FromBase64ToUTF8(JItem["Name"].ToString()),
-                ImageURI = Helper.FromBase64ToUTF8(JItem["URI"].ToString())
+                // URI carries the image itself (Base64 PNG, as above), not text: it is kept as sent.
+                ImageURI = JItem["URI"].ToString()
             };
 
             return Item;

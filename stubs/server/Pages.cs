@@ -122,11 +122,11 @@ public static class Pages
         // ---------------- support site ----------------
         app.MapGet(prefix + "/_PlugIns/GetTMANVelmevex", (string cID) =>
             Api.Json(new { result = st.S.Cities.Any(c => c.DataBaseID.ToString() == (cID ?? "").Trim() && c.Support) }));
-        // k: Base64 of the query string the app builds (cID = the town's DataBaseID, uGUID = the user code, names, e-mail)
+        // k: Base64 of the query string the app builds (cID = the town's DataBaseID, uGUID = the user code, names, e-mail), URL-escaped
         app.MapGet(prefix + "/_PlugIns/Support", (HttpRequest r, string k) =>
         {
             string plain;
-            try { plain = Encoding.UTF8.GetString(Convert.FromBase64String((k ?? "").Replace(' ', '+'))); } catch (FormatException) { plain = ""; }
+            try { plain = Encoding.UTF8.GetString(Convert.FromBase64String(k ?? "")); } catch (FormatException) { plain = ""; }
             var q = System.Web.HttpUtility.ParseQueryString(plain);
             var c = st.S.Cities.FirstOrDefault(x => x.DataBaseID.ToString() == q["cID"]);
             if (c == null || !c.Support) return Html("Assistenza", "<p>Assistenza non disponibile per questo comune.</p>", 403);
@@ -162,5 +162,5 @@ public static class Pages
     /// <summary>A file with Content-Length and Content-Disposition: attachment; filename="..." (the support page reads the name from it).</summary>
     static IResult File(byte[] content, string name, string type = "application/pdf") => Results.File(content, type, name);
 
-    static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+    internal static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 }

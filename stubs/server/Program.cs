@@ -82,7 +82,7 @@ static class Api
             var c = st.City(id);
             if (c == null) return Results.NotFound();
             var b = Base(r, prefix);
-            var idps = c.IdPs.Select(p => new { Nome = p.Nome, Url = $"{b}/idp/login?idp={p.Key}&city={c.Code}", Img = $"{b}/img/spid-idp-{p.Key}.svg" }).ToList();
+            var idps = c.IdPs.Select(p => new { Nome = p.Nome, Url = $"{b}/idp/login?idp={p.Key}&city={c.Code}", Img = p.NoImage ? null : $"{b}/img/spid-idp-{p.Key}.svg" }).ToList();
             var videos = Videos(st, "generica", b);
             return Json(new
             {
@@ -515,7 +515,7 @@ static class Api
         var allergenIds = dishes.SelectMany(x => x.Allergens).Distinct().ToHashSet();
         return new
         {
-            Allergens = st.S.Allergens.Where(a => allergenIds.Contains(a.Id)).Select(a => new { a.Id, Name = Store.B64(a.Name), URI = Store.B64($"{b}/img/{a.Image}") }),
+            Allergens = st.S.Allergens.Where(a => allergenIds.Contains(a.Id)).Select(a => new { a.Id, Name = Store.B64(a.Name), URI = Convert.ToBase64String(Pages.Png) }),   // URI: the image itself, Base64 PNG
             Day = new
             {
                 Date = Store.D(d), Dd = Store.B64(d.ToString("dd")), Mm = Store.B64(d.ToString("MM")), Year = Store.B64(d.ToString("yyyy")),

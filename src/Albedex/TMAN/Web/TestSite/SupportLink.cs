@@ -20,7 +20,7 @@ namespace Albedex.TMAN.Web.TestSite
     public static string GetSupportLink(string BaseUrl, string contextID, string UserGUID, string UserFirstname, string UserLastname, string UserEmail, string mobileApp)
     {
       string SecuredString = SecurityHelper.GetEncodedString("cID=" + contextID + "&uGUID=" + UserGUID + "&uMail=" + UserEmail + "&uFName=" + UserFirstname + "&uLName=" + UserLastname + "&MobileApp=" + mobileApp);
-      return BaseUrl + "/_PlugIns/Support?k=" + SecuredString;
+      return BaseUrl + "/_PlugIns/Support?k=" + HttpUtility.UrlEncode(SecuredString);
     }
         /// <summary>
         /// Ottiene il plugin genericoo
@@ -33,7 +33,7 @@ namespace Albedex.TMAN.Web.TestSite
         public static string GetPlugIn(string BaseUrl, string contextID, string UserGUID, string UserFirstname, string UserLastname, string UserEmail)
         {
             string SecuredString = SecurityHelper.GetEncodedString("cID=" + contextID + "&uGUID=" + UserGUID + "&uMail=" + UserEmail + "&uFName=" + UserFirstname + "&uLName=" + UserLastname);
-            return "<script id=\"tman-snippet\" src=\"" + BaseUrl + "/_PlugIns/Support?k=" + SecuredString + "\"></script>";
+            return "<script id=\"tman-snippet\" src=\"" + BaseUrl + "/_PlugIns/Support?k=" + HttpUtility.UrlEncode(SecuredString) + "\"></script>";
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Albedex.TMAN.Web.TestSite
         public static string GetPlugInMobile(string BaseUrl, string contextID, string UserGUID, string UserFirstname, string UserLastname, string UserEmail)
         {
             string SecuredString = SecurityHelper.GetEncodedString("cID=" + contextID + "&uGUID=" + UserGUID + "&uMail=" + UserEmail + "&uFName=" + UserFirstname + "&uLName=" + UserLastname + "&MobileApp=VelmeVex");
-            return BaseUrl + "/TestKB?k=" + SecuredString + "&sysSource=";
+            return BaseUrl + "/TestKB?k=" + HttpUtility.UrlEncode(SecuredString) + "&sysSource=";
         }
 
         /// <summary>
