@@ -47,14 +47,16 @@ namespace com.albedex.velmevex.HTTP
             IHTTPRequest req = Prepare();
             bool showLoader = req.ShowLoader;
             RestServiceResponse res = null;
+            bool completed = false;
             try
             {
                 res = await this.pRestService.ExecuteRequest(req, OverrideTokenToUse);
                 // DecodeResponse runs only on success; an exception thrown inside it ends up in
-                // the catch and raises OnError.
+                // the catch and raises OnError, one thrown by an OnComplete handler does not.
                 if (res.Success)
                 {
                     Result = this.DecodeResponse(res.ContentString);
+                    completed = true;
                     if (this.OnComplete != null)
                     {
                         OnComplete(this, EventArgs.Empty);
@@ -78,7 +80,7 @@ namespace com.albedex.velmevex.HTTP
             catch (Exception)
             {
                 Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(() => { });
-                if (this.OnError != null)
+                if (this.OnError != null && !completed)
                 {
                     OnError(this, EventArgs.Empty);
                 }

@@ -20,7 +20,7 @@ namespace com.albedex.velmevex.HTTP
             URLRequest URLRequest = new URLRequest()
             {
                 ShowLoader = false,
-                URL = EndPointManager.URLGetInstance().GETGeneraEstrattoConto + "?NomeAs=" + NomeAs
+                URL = EndPointManager.URLGetInstance().GETGeneraEstrattoConto + "?NomeAs=" + System.Web.HttpUtility.UrlEncode(NomeAs)
             };
 
             return URLRequest;

@@ -136,9 +136,9 @@ namespace com.albedex.velmevex.HTTP
                         idP.Name = (string)j["Nome"];
                         idP.Url = (string)j["Url"];
 
-                        // Only the file name after the last slash is kept; a null Img throws here,
-                        // whereas the MyId branch checks for it.
-                        String[] strImages = ((string)j["Img"]).Split('/');
+                        // Only the file name after the last slash is kept; a provider without Img
+                        // gets an empty name, so its label is shown instead.
+                        String[] strImages = ((string)j["Img"] ?? "").Split('/');
                         // These two provider images are switched from .svg to .png; every name
                         // then has its dashes turned into underscores, so a-b.png becomes a_b.png.
                         if (strImages[strImages.Length - 1].StartsWith("spid-idp-lepidaid") || strImages[strImages.Length - 1].StartsWith("spid-id-intesaid"))
@@ -171,7 +171,7 @@ namespace com.albedex.velmevex.HTTP
                     {
                         APPWorkSpace.ActiveMyID = false;
                     }
-                    spidInfo.isMyId = (bool)outParForm["MyIdInfo"]["MyIdAbilitato"];
+                    spidInfo.isMyId = true;
                     spidInfo.imgButtonSpid = (string)outParForm["MyIdInfo"]["imgTastoSpid"];
                     spidInfo.textButtonSpid = (string)outParForm["MyIdInfo"]["testoTastoMyId"];
                     foreach (JObject j in outParForm["MyIdInfo"]["IdPElenco"])

@@ -102,7 +102,7 @@ namespace com.albedex.velmevex.HTTP
 
                 APPWorkSpace.UserConfig = UserConfigItem.FromJObject(JRoot);
                 string DisabilitaDelegati = "AbilitaMenuDelegati";
-                if (JRoot[DisabilitaDelegati] != null)
+                if (JRoot[DisabilitaDelegati] != null && JRoot[DisabilitaDelegati].Type != JTokenType.Null)
                 {
                     APPWorkSpace.DisabilitaDelegati = (bool)JRoot[DisabilitaDelegati];
                 }

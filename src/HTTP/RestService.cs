@@ -101,6 +101,8 @@ namespace com.albedex.velmevex.HTTP
                 client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", OverrideTokenForRequest);
             }
+            // A client made for this request alone is released with it.
+            using var ownClient = client != _client ? client : null;
 
             var httpresponse = await client.GetAsync(uri);
             if (httpresponse.IsSuccessStatusCode)
@@ -138,6 +140,8 @@ namespace com.albedex.velmevex.HTTP
                 client = new HttpClient();
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", OverrideTokenForRequest);
             }
+            // A client made for this request alone is released with it.
+            using var ownClient = client != _client ? client : null;
 
             var request = new HttpRequestMessage(HttpMethod.Post, uri)
             {

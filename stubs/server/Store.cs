@@ -14,7 +14,7 @@ public class City
     public bool CredenzialiAbilitate, AbilitaAggiuntaDelegati, AbilitaMenuDelegati, Iscrizione, Sezione730, Welfare, IsPagoPa, Support, NuovaIscrizioneInterna, RinnoviIscrizione;
     public List<IdPConf> IdPs = new();
 }
-public class IdPConf { public string Key, Nome, Identity, Refuse; }
+public class IdPConf { public string Key, Nome, Identity, Refuse; public bool NoImage; }
 public class Person
 {
     public string Code, City, Nome, Cognome, CodiceFiscale, DataNascita, Sesso, ProvinciaNascita, CittaNascita, Email;
