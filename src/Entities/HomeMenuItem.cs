@@ -291,8 +291,8 @@ namespace com.albedex.velmevex.Entities
         }
 
         /// <summary>
-        /// async void, so any exception thrown here cannot reach a caller. Failures from
-        /// Browser.OpenAsync are caught and dropped inside this method.
+        /// async void, so any exception thrown here cannot reach a caller. A failure of
+        /// Browser.OpenAsync is caught here and shown to the user.
         /// </summary>
         private async void requestElencoServizi_OnComplete(object sender, EventArgs e)
         {
@@ -305,6 +305,7 @@ namespace com.albedex.velmevex.Entities
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("Attenzione", "Errore generico", "ok");
             }
         }
 
@@ -318,7 +319,7 @@ namespace com.albedex.velmevex.Entities
 
         private void request_sezione730_OnError(object sender, EventArgs e)
         {
-
+            Application.Current.MainPage.DisplayAlert("Attenzione", "Errore generico", "ok");
         }
 
         private void request_sezione730_OnComplete(object sender, EventArgs e)
@@ -355,9 +356,9 @@ namespace com.albedex.velmevex.Entities
             DrowpDown = !DrowpDown;
 
             if (DrowpDown == true)
-                IconRow = "freccia_bottom_blue";
+                IconRow = "freccia_bottom_blue.png";
             else
-                IconRow = "freccia_dx_blue";
+                IconRow = "freccia_dx_blue.png";
 
             // Sends the new expanded state so the list can show or hide the sub-entries.
             MessagingCenter.Send(this, "UPDATE_LIST", DrowpDown);

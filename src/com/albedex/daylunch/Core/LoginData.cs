@@ -64,9 +64,10 @@ namespace com.albedex.daylunch.Core
             PreferencesHelper.RemoveValue("token");
         }
 
-        private static async void checkUsers() 
+        private static void checkUsers() 
         {
-            List<UserLogin> liUsers = await APPWorkSpace.Database.GetUsers();
+            // Read to the end before returning: Exists looks at the preferences right after.
+            List<UserLogin> liUsers = APPWorkSpace.Database.GetUsers().Result;
             int numUsers = 0;
             if (liUsers != null && liUsers.Count > 0) 
             {
