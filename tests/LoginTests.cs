@@ -90,7 +90,7 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
     {
         using var phone = Town();
         phone.Do("tap btnSpid");
-        phone.AssertShows("list #lstMySpidInfo (2 rows)");
+        phone.AssertShows("list #lstMySpidInfo (2 rows)");             // "Identità Rifiuta" comes without an image
         phone.Do("tap Identità Rifiuta");                      // the row's button, as a finger on the phone
         phone.AssertShows("[alert] ATTENZIONE: Autenticazione negata dal gestore delle credenziali");
         phone.Do("answer OK");
@@ -387,9 +387,10 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
     }
 
     [Fact]
-    public void TrackingConsent_CloseLeavesItOff_SaveTurnsItOnAndIsNotAskedAgain()
+    public void TrackingConsent_CloseLeavesItOff_SaveFollowsTheSwitchesAndIsNotAskedAgain()
     {
         var data = HostSession.NewDataDir();
+        var refused = HostSession.NewDataDir();
         try
         {
             using (var phone = new HostSession(server, output, data))
@@ -399,14 +400,29 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
             }
             using (var phone = new HostSession(server, output, data))
             {
-                phone.AssertShows("== PrivacyPolicy");
+                phone.AssertShows("== PrivacyPolicy", "switch #swNecessari off", "switch #swEsperienza off", "switch #swMarketing off");
+                phone.Do("tap swEsperienza");
                 phone.Do("tap Salva e Continua");
                 Assert.Contains("[tracker] user_action", phone.Do("tap lblResetPassword"));
             }
             using (var phone = new HostSession(server, output, data))
+            {
                 phone.AssertShows("== LoginPage");
+                Assert.Contains("[tracker] user_action", phone.Do("tap lblResetPassword"));
+            }
+
+            using (var phone = new HostSession(server, output, refused))   // every switch left off: refused
+            {
+                phone.Do("tap Salva e Continua");
+                Assert.DoesNotContain("[tracker]", phone.Do("tap lblResetPassword"));
+            }
+            using (var phone = new HostSession(server, output, refused))
+            {
+                phone.AssertShows("== LoginPage");
+                Assert.DoesNotContain("[tracker]", phone.Startup + phone.Do("tap lblResetPassword"));
+            }
         }
-        finally { Directory.Delete(data, true); }
+        finally { Directory.Delete(data, true); Directory.Delete(refused, true); }
     }
 
     [Fact]
@@ -417,6 +433,14 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
         {
             using (var phone = Login("100235", "Mensa2024!", phone: new HostSession(server, output, data)))
                 phone.AssertShows("== DashboardHomePage");
+            using (var phone = new HostSession(server, output, data))
+                phone.AssertShows("== DashboardHomePage", "Anna Rossi");
+
+            // the preferences lost the login while the saved users stay in the database: the last saved user's comes back
+            var prefs = Path.Combine(data, "preferences.json");
+            var kept = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(prefs));
+            foreach (var key in new[] { "username", "password", "token", "cityCode" }) kept[""]!.AsObject().Remove(key);
+            File.WriteAllText(prefs, kept.ToJsonString());
             using (var phone = new HostSession(server, output, data))
             {
                 phone.AssertShows("== DashboardHomePage", "Anna Rossi");

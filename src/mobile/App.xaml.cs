@@ -47,9 +47,9 @@ namespace com.albedex.velmevex.mobile
         protected override void OnStart()
         {
             base.OnStart();
-            if (Preferences.Get("privacy_policy", "") != "1")
+            if (!Preferences.ContainsKey("privacy_policy"))
                 MainPage.Navigation.PushModalAsync(new Views.PrivacyPolicy.PrivacyPolicy());
-            else
+            else if (Preferences.Get("privacy_policy", "") == "1")
                 MauiProgram.StartMatomo();
         }
 

@@ -21,7 +21,7 @@ namespace com.albedex.velmevex.mobile.Platforms
         public void CreateFile(string FileName, byte[] data)
         {
             var _mimeTypeMap = MimeTypeMap.Singleton;
-            var ext = MimeTypeMap.GetFileExtensionFromUrl(FileName);
+            var ext = System.IO.Path.GetExtension(FileName).TrimStart('.');
             var MimeType = _mimeTypeMap.GetMimeTypeFromExtension(ext);
             string FolderName = Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "VelmeVex";
 
@@ -60,7 +60,7 @@ namespace com.albedex.velmevex.mobile.Platforms
             
             try
             {
-                Android.App.Application.Context.StartActivity(intent);
+                Android.App.Application.Context.StartActivity(chooserIntent);
             }
             catch (Exception ex)
             {

@@ -220,7 +220,8 @@ public partial class IscrizioneConIdentitaDigitaleWebView : ContentPage
     private byte[] DownloadFileFromUrl(string url)
     {     
         WebRequest request = WebRequest.Create(url);
-        WebResponse response = request.GetResponse(); 
+        // Disposing the response closes its stream too, whether or not the read succeeds.
+        using WebResponse response = request.GetResponse(); 
 
         return Utils.ReadFully(response.GetResponseStream(), response.ContentLength);       
     }

@@ -20,12 +20,14 @@ public partial class PrivacyPolicy : ContentPage
 
     private void BtnContinue_Clicked(object? sender, EventArgs e)
     {
-        // Saving always stores "1" under "privacy_policy", whatever the switches show, and the
-        // switch states are never read back.
-        Preferences.Set("privacy_policy", "1");
-        // Analytics starts only on this path. Closing leaves the preference unset and does not
-        // start it.
-        MauiProgram.StartMatomo();
+        // Saving stores the choice under "privacy_policy": "1" when a switch is on, "0" when all
+        // are off.
+        bool consent = _items.Any(i => i.Checked);
+        Preferences.Set("privacy_policy", consent ? "1" : "0");
+        // Analytics starts only on this path and only with consent. Closing leaves the preference
+        // unset and does not start it.
+        if (consent)
+            MauiProgram.StartMatomo();
         Navigation.PopModalAsync();
     }
 
@@ -36,12 +38,14 @@ public partial class PrivacyPolicy : ContentPage
     }
 
     /// <summary>
-    /// This runs every time the page appears. Each run rebuilds _items with every switch off and
-    /// appends another set of frames to MainStack.
+    /// This runs every time the page appears. The first run builds _items with every switch off
+    /// and adds their frames to MainStack; later runs keep them.
     /// </summary>
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        if (_items != null)
+            return;
 
         _items = new List<PrivacyPolicyItem>()
         {
@@ -110,8 +114,11 @@ public partial class PrivacyPolicy : ContentPage
                 IsToggled = item.Checked,
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
-                Scale = 0.8
+                Scale = 0.8,
+                AutomationId = "sw" + item.Title
             };
+            // Two-way: the item's Checked follows the switch.
+            switchControl.SetBinding(Microsoft.Maui.Controls.Switch.IsToggledProperty, new Binding(nameof(PrivacyPolicyItem.Checked), source: item));
             // The switch shares row 0 with the title, aligned to the right edge.
             Grid.SetRow(switchControl, 0);
             Grid.SetColumn(switchControl, 1);
