@@ -303,7 +303,8 @@ public partial class CalendarPage : ContentPage
     void HttpGetMovimentiPresenze_OnComplete(object sender, EventArgs e)
     {
         HTTPGetMovimentiPresenze request = (HTTPGetMovimentiPresenze)sender;
-        if (request.Result)
+        // A reply for a grid other than the one now shown (the month was changed since) is ignored.
+        if (request.Result && request.FromDate == pFirstDateOnCalendar)
         {
             List<MovementPresenceItem> movementPresences = request.MovementPresences;
             MergeCalendarInformations(movementPresences);

@@ -206,5 +206,6 @@ else
 
 void HttpPostDisdetta_OnError(object? sender, EventArgs e)
 {
+DisplayAlert("Operazione non riuscita", "Errore generico", "OK");
 }
 }

@@ -23,12 +23,6 @@ public partial class DelegatesPage : ContentPage
 
     public void AttachEvents()
     {
-        // Handlers go on the shared App instance and are never detached, so every DelegatesPage
-        // created keeps receiving them.
-        mobile.App app = (mobile.App)Application.Current;
-        app.DelegatoAccessoUpdateSelezionato += App_DelegatoAccessoUpdateSelezionato;
-        app.DelegatoAccessDeleteSelezionate += App_DelegatoAccessDeleteSelezionate;
-
         btnAddDelegate.Clicked += btnAddDelegate_Clicked;
     }
 
@@ -91,6 +85,11 @@ public partial class DelegatesPage : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        // The handlers on the shared App instance are attached only while this page is shown, so a
+        // closed DelegatesPage no longer reacts to them.
+        mobile.App app = (mobile.App)Application.Current;
+        app.DelegatoAccessoUpdateSelezionato += App_DelegatoAccessoUpdateSelezionato;
+        app.DelegatoAccessDeleteSelezionate += App_DelegatoAccessDeleteSelezionate;
 
         // Runs on every appearance, so returning from the editor refreshes both the add button and
         // the list.
@@ -100,6 +99,14 @@ public partial class DelegatesPage : ContentPage
         request.OnComplete += HTTPGetInfoSpid_OnComplete;
 
         await request.Execute();
+    }
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        mobile.App app = (mobile.App)Application.Current;
+        app.DelegatoAccessoUpdateSelezionato -= App_DelegatoAccessoUpdateSelezionato;
+        app.DelegatoAccessDeleteSelezionate -= App_DelegatoAccessDeleteSelezionate;
     }
 
     private async void HTTPGetInfoSpid_OnComplete(object sender, EventArgs e)

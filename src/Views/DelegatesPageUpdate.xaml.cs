@@ -52,7 +52,7 @@ public partial class DelegatesPageUpdate : ContentPage
     private void entryDateBirth_DateSelected(object sender, DateChangedEventArgs e)
     {
         var pickerDate = sender as DatePicker;
-        if(pickerDate is not null)
+        if(pickerDate is not null && _delegatoAcesso is not null)
         {
             DateTime entryDate = pickerDate.Date.Value;
             // The date is stored as an invariant ISO string such as "1980-03-15", which is the
@@ -128,6 +128,8 @@ public partial class DelegatesPageUpdate : ContentPage
     private void btnUpdateDelegate_Clicked(object sender, EventArgs e)
     {
         mobile.Logs.HonestlyticsManager.RegisterEvent(null, "btnUpdateDelegate", UserEventType.user_action);
+        // Nothing is sent until the delegate and the associated users have loaded.
+        if (_delegatoAcesso == null || utentiAssociati == null) return;
         if (!AddNew)
         {
             var request = new HTTPUpdateDelegatoAccesso()
@@ -315,6 +317,8 @@ public partial class DelegatesPageUpdate : ContentPage
 
     async void UpdateUI()
     {
+        // A failed associated-users request stops the loading here; its handler has shown the alert.
+        if (utentiAssociati == null) return;
         var sexList = new List<string>();
         sexList.Add("Maschio");
         sexList.Add("Femmina");

@@ -43,12 +43,13 @@ public partial class DichiarazionePage : ContentPage
     }
 
     /// <summary>
-    /// Item stays null until the codes request completes, so a tap before then reaches
-    /// Item.CFPagante with no value.
+    /// Item stays null until the codes request completes, so a tap before then, or after that
+    /// request failed, does nothing.
     /// </summary>
     private void BtnEditCFPagante_Clicked(object? sender, EventArgs e)
     {
         HonestlyticsManager.RegisterEvent(nameof(DichiarazionePage), "btnEditCFPagante", UserEventType.user_action);
+        if (Item == null) return;
         Navigation.PushAsync(new EditCFUtentePagante("pagante", Item.CFPagante));
 
     }
@@ -56,6 +57,7 @@ public partial class DichiarazionePage : ContentPage
     private void BtnEditCFAlunno_Clicked(object? sender, EventArgs e)
     {
         HonestlyticsManager.RegisterEvent(nameof(DichiarazionePage), "btnEditCFAlunno", UserEventType.user_action);
+        if (Item == null) return;
         Navigation.PushAsync(new EditCFUtentePagante("utente", Item.CFUtente));
 
     }
@@ -91,6 +93,7 @@ public partial class DichiarazionePage : ContentPage
 
     private void RequestGeneraWelfare_OnError(object? sender, EventArgs e)
     {
+        DisplayAlert("Attenzione", "Errore generico", "ok");
     }
 
     /// <summary>
@@ -121,6 +124,7 @@ public partial class DichiarazionePage : ContentPage
 
     private void RequestGenera730_OnError(object? sender, EventArgs e)
     {
+        DisplayAlert("Attenzione", "Errore generico", "ok");
     }
 
     private async void RequestGenera730_OnComplete(object? sender, EventArgs e)
@@ -215,6 +219,7 @@ public partial class DichiarazionePage : ContentPage
 
     private void RequestCFUtentePagante_OnError(object? sender, EventArgs e)
     {
+        DisplayAlert("Attenzione", "Errore generico", "ok");
     }
 
     /// <summary>

@@ -127,8 +127,9 @@ public partial class DishDetailsPage : ContentPage
     private void HttpGetDayMenuDetail_OnComplete(object sender, EventArgs e)
     {
         HTTPGetDayMenuDetail http = (HTTPGetDayMenuDetail)sender;
-        // When Result is not true, DishDetails and the screen are left unchanged.
-        if (http.Result == true)
+        // When Result is not true, or the reply is for a dish other than the one now shown (a later
+        // tap on Forward or Back), DishDetails and the screen are left unchanged.
+        if (http.Result == true && http.DishID == SelectedDish.ID)
         {
             DishDetails = http.DishDetails;
             UpdateUI();

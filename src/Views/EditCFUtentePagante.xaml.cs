@@ -38,6 +38,8 @@ public partial class EditCFUtentePagante : ContentPage
     private void btnUpdateCF_Clicked(object sender, EventArgs e)
     {
         HonestlyticsManager.RegisterEvent("EditCFUtentePagante", "btnUpdateCF", UserEventType.user_action);
+        // Nothing is sent until the detail has loaded into _item.
+        if (_item == null) return;
         var request = new HTTP.UpdateCFUtentePagante();
         request.OnComplete += requestUpdateCFUtentePagante_OnComplete;
         request.OnError += requestUpdateCFUtentePagante_OnError;
@@ -71,7 +73,7 @@ public partial class EditCFUtentePagante : ContentPage
     private void entryDateBirth_DateSelected(object sender, DateChangedEventArgs e)
     {
         var picker = sender as DatePicker;
-        if (picker != null)
+        if (picker != null && _item != null)
         {
             // The date is stored in two forms: an ISO string such as "1980-03-05" and the DateTime
             // value.
@@ -166,6 +168,7 @@ public partial class EditCFUtentePagante : ContentPage
 
     private void RequestCFUtentePaganteDetail_OnError(object sender, EventArgs e)
     {
+        DisplayAlert("Attenzione", "Errore generico", "ok");
     }
 
     private void RequestCFUtentePaganteDetail_OnComplete(object sender, EventArgs e)

@@ -260,8 +260,9 @@ namespace com.albedex.velmevex.Views
             HTTPGetDayMenuByDietId request = (HTTPGetDayMenuByDietId)sender;
 
             // On a failed request the list and dishes keep the previous day's content, so the
-            // label may name a day whose dishes are not shown.
-            if (request.Result)
+            // label may name a day whose dishes are not shown. A reply for a day other than the
+            // one now shown is ignored.
+            if (request.Result && request.Date == this.pCurrentDay)
             {
                 this.dishes = request.MenuDay.Dishes;
                 this.flvFunctions.ItemsSource = this.dishes;
@@ -279,7 +280,7 @@ namespace com.albedex.velmevex.Views
             HTTPGetDayMenu request =
                 (HTTPGetDayMenu)sender;
 
-            if (request.Result)
+            if (request.Result && request.Date == this.pCurrentDay)
             {
                 this.dishes = request.MenuDay.Dishes;
                 this.flvFunctions.ItemsSource = this.dishes;

@@ -38,11 +38,12 @@ public partial class MerchantDetailPage : ContentPage
     {
         base.OnAppearing();
 
-        // OnAppearing runs on every return to the page, so the pin is added again each time; the
-        // map keeps the earlier copies.
+        // OnAppearing runs on every return to the page, so the pins are cleared before the pin is
+        // added again.
         if (SelectedMerchant.MapPin != null) // means that map has GPS coordinates
         {
             panelNoMap.IsVisible = false;
+            mainMap.Pins.Clear();
             mainMap.Pins.Add(SelectedMerchant.MapPin);
             // The 5 km radius gives a span about 10 km across, centred on the pin.
             mainMap.MoveToRegion(Microsoft.Maui.Maps.MapSpan.FromCenterAndRadius(new Microsoft.Maui.Devices.Sensors.Location(SelectedMerchant.MapPin.Location.Latitude, SelectedMerchant.MapPin.Location.Longitude), Microsoft.Maui.Maps.Distance.FromKilometers(5)));

@@ -63,10 +63,9 @@ public partial class SaldiServiziPage : ContentPage
                 //visibiliiamo x la prima iscrizone se la quota fissa è > 0
                 if (i == 0)
                 {
-                    // Throws if QuotafissaServizio is null or not an integer (for example
-                    // "12.50"); the first enrolment shows the fixed fee only when it is above
-                    // zero.
-                    if (int.Parse(x.QuotafissaServizio) > 0)
+                    // The first enrolment shows the fixed fee only when it is a number above zero
+                    // (for example "12,50"); a missing fee leaves it hidden.
+                    if (double.TryParse(x.QuotafissaServizio, out double quotaFissa) && quotaFissa > 0)
                     {
                         x.QuotaFissaVisible = true;
                     }

@@ -74,15 +74,24 @@ public partial class WebViewSupport : ContentPage
         if (e.Url.Contains("/Tickets/DownloadFileAttached"))
         {
             // scarico il file e lo apro
-            WebClient oWClient = new WebClient();
-            byte[] bData = oWClient.DownloadData(e.Url);
+            using WebClient oWClient = new WebClient();
+            byte[] bData;
+            try
+            {
+                // Downloaded without blocking the UI thread; a failed download is reported, not thrown.
+                bData = await oWClient.DownloadDataTaskAsync(e.Url);
+            }
+            catch (WebException)
+            {
+                await DisplayAlert("Attenzione", "Impossibile aprire il file", "Ok");
+                return;
+            }
             string sFilename = "";
 
-            if (!string.IsNullOrEmpty(oWClient.ResponseHeaders["Content-Disposition"]))
+            if (!string.IsNullOrEmpty(oWClient.ResponseHeaders["Content-Disposition"]) && oWClient.ResponseHeaders["Content-Disposition"].Contains("filename="))
             {
-                // Takes everything after "filename=" and strips quotes; if that token is absent,
-                // IndexOf gives -1 and the +9 starts the substring at the eighth character of the
-                // header.
+                // Takes everything after "filename=" and strips quotes; a header without that
+                // token leaves the name empty, so nothing is saved.
                 sFilename = oWClient.ResponseHeaders["Content-Disposition"].Substring(oWClient.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", "");
             }
 
