@@ -205,6 +205,12 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         phone.AssertShows("#lblCancToday \"cancellazione\"", "#imgCancToday cancellation.png");
         phone.Do("tap frameToday");
         Assert.Equal("P", Dash.DayRecord(server, token, DateTime.Today));
+
+        using var own = new ServerFixture();   // stopped on the cancellation page, so the cancellation fails
+        using var offline = HostSession.SignIn(own, output, "100260", "Sempre2024!");
+        offline.Do("tap Disdici");
+        own.Dispose();
+        Assert.Contains("[alert] Operazione non riuscita: Errore generico", offline.Do("tap frameToday"));
     }
 
     [Fact]
@@ -278,6 +284,13 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
         Assert.Matches(@"\[launcher\] file .*ricevuta-ricarica\.pdf \(\d+ bytes\)", phone.Do("link Allegato del ticket 1"));
         phone.Do("link Chiudi");
         phone.AssertShows("== DashboardHomePage");
+
+        using var own = new ServerFixture();   // stopped on the support page, so the attachment's download fails
+        using var offline = HostSession.SignIn(own, output, "100234", "Pasta2024!");
+        offline.Do("menu");
+        offline.Do("tap Assistenza");
+        own.Dispose();
+        Assert.Contains("[alert] Attenzione: Impossibile aprire il file", offline.Do("link Allegato del ticket 1"));
     }
 
     [Fact]

@@ -137,6 +137,16 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         var held = JObject.Parse(server.Api("GetCFUtentePaganteDetail?tipo=utente&cf=NRELNE13F42L219Y", ServerFixture.Token("100250", "Consulta2024!")));
         Assert.Equal(("NRELNE13F42L219Y", "2013-06-02", "TO", "MONCALIERI"),
             ((string)held["CodiceFiscale"], (string)held["DataNascita"], (string)held["ProvinciaNascita"], (string)held["CittaNascita"]));
+
+        using var own = new ServerFixture();   // stopped once the 730 page has its codes, so the requests after it fail
+        using var offline = HostSession.SignIn(own, output, "100234", "Pasta2024!");
+        Menu(offline, "Pagamenti", "Dichiarazione 730");
+        offline.AssertShows("#CodiceFiscaleAlunno \"RSSLCU15A01F205X\"");
+        own.Dispose();
+        Assert.Contains("[alert] Attenzione: Errore generico", offline.Do("tap btnEditCFAlunno"));   // the form's detail did not load
+        foreach (var c in new[] { "answer ok", "back", "answer ok", "back", "menu", "tap Dichiarazione Welfare", "answer ok", "tap btnEditCFPagante", "tap btnEditCFAlunno" })
+            offline.Do(c);
+        offline.AssertShows("== DichiarazionePage", "#lblTitle \"Dichiarazione Welfare\"");
     }
 
     [Fact]
@@ -181,6 +191,8 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         using var phone = HostSession.SignIn(server, output, "100234", "Pasta2024!");
         Menu(phone, "Delegati Accessi");
         phone.AssertShows("== DelegatesPage", "list #lstDelegates (1 rows)\n    [0] img:profilo.png | Carla Rossi | RSSCRL55A41F205B");
+        phone.Do("back");   // opened again: only the page shown reacts to a row's buttons
+        Menu(phone, "Delegati Accessi");
 
         phone.Do("tap btnAddDelegate");
         phone.AssertShows("#title \"Nuovo Delegato\"", "checkbox [x]\n  label \"100234 - ROSSI LUCA\"\n  checkbox [x]\n  label \"100235 - ROSSI ANNA\"");
@@ -195,7 +207,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         Assert.Equal(("1970-01-02", "MONZA", "100234,100235"), ((string)detail["DataNascita"], (string)detail["CittaNascita"],
             string.Join(",", detail["UtentiAssociatiADelegato"].Select(u => (string)u["IdUtente"]))));
 
-        phone.Do("tap edit");   // the first row's edit button: Carla
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(phone.Do("tap edit"), "delegatoAccesso_update"));   // the first row's edit button: Carla
         phone.AssertShows("#title \"Modifica Delegato\"", "#entryName \"Carla\"", "datepicker #entryDateBirth 1955-01-01", "selected=\"MILANO\"",
             "checkbox [x]\n  label \"100234 - ROSSI LUCA\"\n  checkbox [ ]\n  label \"100235 - ROSSI ANNA\"");
         foreach (var c in new[] { "type entryDateBirth 1955-02-03", "select entryProvince TO", "select entryCity TORINO" })   // TORINO: MILANO's index
@@ -205,7 +217,7 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
         var carla = JArray.Parse(server.Api(payerList, ServerFixture.Token("100234", "Pasta2024!"))).Single(d => (string)d["Nome"] == "Carla");
         Assert.Equal(("1955-02-03", "TORINO"), ((string)carla["DataNascita"], (string)carla["CittaNascita"]));
 
-        phone.Do("tap cestino");   // the first row's delete button: Carla
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(phone.Do("tap cestino"), "delegatoAccesso_elimina"));   // the first row's delete button: Carla
         phone.AssertShows("dialog [alert] Attenzione: Desidere eliminare Carla Rossi come delegato? (Elimina | No)");
         Assert.Contains("[alert] Avviso: Delegato Carla Rossi eliminato", phone.Send("answer Elimina"));
         phone.Do("answer Ok");
@@ -221,6 +233,15 @@ public class PaymentsTests(ServerFixture server, ITestOutputHelper output)
                      "select entrySex Maschio", "select entryProvince MI", "select entryCity MILANO", "tap btnUpdateDelegate", "answer Ok", "tap cestino", "answer Elimina", "answer Ok" })
             phone.Do(c);
         phone.AssertShows("list #lstDelegates (0 rows)");
+
+        using var own = new ServerFixture();   // stopped on the delegates page, so the editor's requests fail
+        using var offline = HostSession.SignIn(own, output, "100234", "Pasta2024!");
+        Menu(offline, "Delegati Accessi");
+        offline.AssertShows("Carla Rossi");
+        own.Dispose();
+        foreach (var c in new[] { "tap btnAddDelegate", "answer ok", "tap btnUpdateDelegate", "back", "tap edit", "answer ok", "answer ok", "tap btnUpdateDelegate" })
+            offline.Do(c);
+        offline.AssertShows("#title \"Modifica Delegato\"");
     }
 
     [Fact]
