@@ -33,9 +33,6 @@ public partial class CIEWebPage : ContentPage
         this.webViewMain.Navigating += this.WebViewMain_Navigating;
         this.webViewMain.Navigated += this.WebViewMain_Navigated;
         this.btnClose.Clicked += btnClose_Clicked;
-        App app = (App)Application.Current;
-        app.CIEAuthArrived += CIEAuthArrived;
-        app.CIEError += App_CIEError;
     }
 
     /// <summary>
@@ -75,6 +72,11 @@ public partial class CIEWebPage : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        // The application-wide events are followed only while the page is shown, so a closed page
+        // is not kept alive by them and no longer reacts.
+        App app = (App)Application.Current;
+        app.CIEAuthArrived += CIEAuthArrived;
+        app.CIEError += App_CIEError;
         // The start URL is set only on the first appearance, so returning to this page does not
         // restart the flow.
         if (pFirstLoad)
@@ -82,6 +84,14 @@ public partial class CIEWebPage : ContentPage
             pFirstLoad = false;
             this.webViewMain.Source = URLToOpen;
         }
+    }
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        App app = (App)Application.Current;
+        app.CIEAuthArrived -= CIEAuthArrived;
+        app.CIEError -= App_CIEError;
     }
 
     private void WebViewMain_Navigated(object? sender, WebNavigatedEventArgs e)
@@ -94,10 +104,10 @@ public partial class CIEWebPage : ContentPage
         Console.WriteLine("*** NAVIGATING : " + e.Url);
         // A URL containing "/OpenApp" is the site asking to open the app: navigation is cancelled
         // and the card-reading component gets the full URL and the stored PIN. Without
-        // "OpenApp?nextUrl=" in it, the split yields one part and indexing [1] throws.
+        // "OpenApp?nextUrl=" in it, the split yields one part and url is null.
         if (e.Url.Contains("/OpenApp"))
         {
-            string url = e.Url.Split(new string[] { "OpenApp?nextUrl=" }, StringSplitOptions.RemoveEmptyEntries)[1];
+            string url = e.Url.Split(new string[] { "OpenApp?nextUrl=" }, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(1);
             e.Cancel = true;
             var ciePlugin = this.Handler.MauiContext.Services.GetService<ICieID>();
             ciePlugin.setURL = e.Url;

@@ -157,8 +157,8 @@ namespace com.albedex.velmevex.Views
             // The "&iscriviti=true" suffix is appended with "&", so the CIE URL is expected to
             // already carry a query string.
             var url = _responseRequestInfoSpid.cie.Url + "&iscriviti=true";
-            // Set before the platform branches, so it stays true even when the NFC check fails and
-            // the method returns early; the next callback would then be treated as a registration.
+            // Set before the platform branches; a failed NFC check clears it again before
+            // returning, so the next callback is still treated as a login.
             this._Iscrizione = true;            
             var nfcService = Handler.MauiContext.Services.GetService<ICheckNFCAvailable>();
 
@@ -169,6 +169,7 @@ namespace com.albedex.velmevex.Views
             {
                 if (!nfcService.GetIsAvailable())
                 {
+                    this._Iscrizione = false;
                     await DisplayAlert("Attenzione", "Il tuo dispositivo non è compatibile con l'accesso CIE", "Ok");
                     return;
                 }
@@ -181,6 +182,7 @@ namespace com.albedex.velmevex.Views
             {
                 if (!nfcService.GetIsAvailable())
                 {
+                    this._Iscrizione = false;
                     await DisplayAlert("Attenzione", "Il tuo dispositivo non è compatibile con l'accesso CIE", "Ok");
                     return;
                 }
@@ -341,9 +343,8 @@ namespace com.albedex.velmevex.Views
                     return;
                 }
                 var authErrorMessage = tmpMessage.Replace("error?messaggio=", "");
-                // Only "%20" is turned back into spaces; other percent-encoded characters in the
-                // message are shown as they arrive.
-                DisplayAlert("ATTENZIONE", authErrorMessage.Replace("%20", " "), "OK");
+                // The message arrives percent-encoded; it is decoded before it is shown.
+                DisplayAlert("ATTENZIONE", Uri.UnescapeDataString(authErrorMessage), "OK");
                 return;
             }
             // The flag is cleared before opening the registration view, so the next callback is
@@ -357,11 +358,11 @@ namespace com.albedex.velmevex.Views
             HTTPGetUserConfig response = (HTTPGetUserConfig)sender;
 
             // The city code is stored globally only after a successful configuration response,
-            // using the city selected at the time the response arrives.
+            // using the city the request was sent for.
             if (response.Result)
             {
                 APPWorkSpace.Spid = response.SpidAccess;
-                APPWorkSpace.pCityCode = pSelectedCity.Code;
+                APPWorkSpace.pCityCode = response.CityCode;
                 LoginSuccessActions();
             }
             else

@@ -14,7 +14,7 @@ public static class Pages
     static string Q(string s) => Uri.EscapeDataString(s ?? "");
     static IResult Go(string url) => Results.Redirect(url, permanent: false);
     static bool Yes(string v) => string.Equals(v, "true", StringComparison.OrdinalIgnoreCase) || v == "1";
-    /// <summary>velmevexv5://error?messaggio=... with spaces as %20 (the app turns only %20 back into spaces).</summary>
+    /// <summary>velmevexv5://error?messaggio=... percent-encoded (the app decodes it).</summary>
     static IResult Error(string msg) => Go("velmevexv5://error?messaggio=" + Q(msg));
 
     public static void Map(WebApplication app, string prefix, Store st)
