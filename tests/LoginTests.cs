@@ -106,6 +106,12 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
         {
             noNfc.Do("tap btnCIE");
             noNfc.AssertShows("[alert] Attenzione: Il tuo dispositivo non è compatibile con l'accesso CIE");
+            noNfc.Do("answer Ok");
+            noNfc.Do("tap btnIscrivitiConCIE");                // the CIE enrolment is refused too: a sign-in afterwards is a sign-in
+            noNfc.Do("answer Ok");
+            noNfc.Do("tap btnSpid");
+            noNfc.Do("tap Identità Demo");
+            noNfc.AssertShows("== ChoiceOfAssociatedSpidUsers", "ROSSI LUCA | 100234");
         }
         using var phone = Town();
         phone.Do("tap btnCIE");
@@ -271,6 +277,9 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
             phone.AssertShows("[alert] Attenzione: Codice utente o password non corretti");
             phone.Do("answer OK");
             phone.AssertShows("== AddUserPage", "entry #eUsername");
+            phone.Do("back");
+            phone.Do("back");                                  // Anna's session goes on
+            phone.AssertShows("== DashboardHomePage", "Anna Rossi");
         }
         finally { ChangePassword(server, "100250", "Consulta2025!", "Consulta2024!"); }
     }
@@ -377,6 +386,9 @@ public class LoginTests(ServerFixture server, ITestOutputHelper output)
             using var again = new HostSession(own, output, data);
             again.Do("wait 300");
             again.AssertShows("== PolicyPage", "Informativa sul trattamento dei dati personali per Sara Verdi");
+            again.Do("menu");                                  // left for the profile and back again
+            again.Do("tap Profilo");
+            again.Do("back");
             again.Do("link Accetto");
             again.Do("wait 11000");
             again.AssertShows("== DashboardHomePage", "Sara Verdi");

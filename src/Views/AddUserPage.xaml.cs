@@ -66,12 +66,19 @@ public partial class AddUserPage : ContentPage
             DisplayAlert("Attenzione", "Utente già presente", "OK");
     }
 
-    private void HttpGetUserConfig_OnCompleteAsync(object? sender, EventArgs e)
+    private async void HttpGetUserConfig_OnCompleteAsync(object? sender, EventArgs e)
     {
         var HttpGetUserConfig = (HTTPGetUserConfig)sender;
         if (HttpGetUserConfig.Result)
         {
-            LoginSuccessActions(HttpGetUserConfig.TokenToUse);
+            try
+            {
+                await LoginSuccessActions(HttpGetUserConfig.TokenToUse);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Attenzione", "Errore generico", "OK");
+            }
 
 
         }

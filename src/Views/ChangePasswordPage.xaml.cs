@@ -133,7 +133,7 @@ public partial class ChangePasswordPage : ContentPage
         pageHeader.Title = "Cambio password " + userItem.Fullname;
 
         // The rules are fetched again on every appearance. Until the first reply arrives,
-        // pPasswordConstraints is unset, and CheckConstraints reads it.
+        // pPasswordConstraints is unset, and CheckConstraints then leaves the rules to the server.
         StartHTTPGetPasswordConstraints();
     }
 
@@ -143,6 +143,7 @@ public partial class ChangePasswordPage : ContentPage
     {
         HTTPGetPasswordConstraints httpGetPasswordConstraints = new HTTPGetPasswordConstraints();
         httpGetPasswordConstraints.OnComplete += HttpGetPasswordConstraints_OnComplete;
+        httpGetPasswordConstraints.OnError += HttpGetPasswordConstraints_OnComplete;
         httpGetPasswordConstraints.Execute();
     }
 
@@ -156,6 +157,9 @@ public partial class ChangePasswordPage : ContentPage
             UpdateUI();
             return;
         }
+        // A failed request (or an unsuccessful reply) is told to the user; the server still
+        // checks the new password against its rules.
+        MainThread.BeginInvokeOnMainThread(() => DisplayAlert("Attenzione", "Errore generico", "OK"));
     }
 
     void StartHTTPChangePassword(string oldPassword, string newPassword, string newPasswordRepeat)
@@ -295,6 +299,11 @@ public partial class ChangePasswordPage : ContentPage
 
         if (newPassword.Equals(newPasswordRepeat))
         {
+            // Without the rules (their reply has not arrived, or the request failed) the new
+            // password is left to the server, which checks it against the same rules.
+            if (pPasswordConstraints == null)
+                return true;
+
             // Both length bounds are inclusive. With MinLenght 8 and MaxLenght 16, passwords of 8
             // and 16 characters pass, while 7 and 17 fail.
             if (newPassword.Length >= pPasswordConstraints.MinLenght && newPassword.Length <= pPasswordConstraints.MaxLenght)

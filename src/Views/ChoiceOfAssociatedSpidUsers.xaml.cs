@@ -52,6 +52,7 @@ namespace com.albedex.velmevex.Views
         }
 
         private string previousToken { get; set; }
+        private string pendingToken;
         private void lstUsers_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             HonestlyticsManager.RegisterEvent(nameof(ChoiceOfAssociatedSpidUsers), nameof(lstUsers), UserEventType.user_action);
@@ -60,9 +61,11 @@ namespace com.albedex.velmevex.Views
             HTTPGetUserConfig httpGetUserConfig = new HTTPGetUserConfig();
             httpGetUserConfig.OnComplete += HttpGetUserConfig_OnCompleteAsync;
             httpGetUserConfig.OnError += HttpGetUserConfig_OnError;
-            // The previous token is kept so the error handler can put it back; a second tap before
-            // the reply arrives overwrites it with the first tapped user's token.
-            previousToken = APPWorkSpace.BearerToken;
+            // The previous token is kept so the error handlers can put it back; a second tap before
+            // the first reply arrives keeps the token from before the first tap.
+            if (APPWorkSpace.BearerToken != pendingToken)
+                previousToken = APPWorkSpace.BearerToken;
+            pendingToken = userLogin.Token;
             // The global token is switched before the request, so any other request sent in the
             // meantime carries the tapped user's token.
             APPWorkSpace.BearerToken = userLogin.Token;
@@ -92,8 +95,9 @@ namespace com.albedex.velmevex.Views
             }
             else
             {
-                // On a failed config load the tapped user's token stays in place and the user is
-                // sent to AddUserPage with the username prefilled.
+                // On a failed config load the previous token is put back and the user is sent to
+                // AddUserPage with the username prefilled.
+                APPWorkSpace.BearerToken = previousToken;
                 await DisplayAlert("Attenzione", utentConfigOj.Message, "OK");
                 AddUserPage addUserPage = new AddUserPage(Users);
                 addUserPage.Username = utentConfigOj.Username;
@@ -127,7 +131,7 @@ namespace com.albedex.velmevex.Views
             // the header stays hidden.
             if (httpGetUtentiAssociatiPagante.UserLogins.Count > 1)
             {
-                panelHeader.IsVisible = true;
+                MainThread.BeginInvokeOnMainThread(() => panelHeader.IsVisible = true);
                 // With more than one user but a false Result, the header shows over an empty list.
                 if (httpGetUtentiAssociatiPagante.Result)
                 {
@@ -142,7 +146,7 @@ namespace com.albedex.velmevex.Views
             }
             else
             {
-                panelHeader.IsVisible = false;
+                MainThread.BeginInvokeOnMainThread(() => panelHeader.IsVisible = false);
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     ((App)Application.Current).OpenDashboard();

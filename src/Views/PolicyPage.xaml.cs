@@ -19,8 +19,9 @@ public partial class PolicyPage : ContentPage
     {
         base.OnAppearing();
         pageHeader.BackIsVisible = pFromLogin;
-        // Handler is added on every appearance, so returning to the page adds it again and one
-        // accept link can start more than one exit timer.
+        pActive = true;
+        // Handler is added on every appearance and removed when the page disappears, so one
+        // accept link starts one exit timer.
         webViewMain.Source = APPWorkSpace.UserConfig.PolicyURL + "?token=" + APPWorkSpace.BearerToken;
         webViewMain.Navigating += WebViewNavigating;
     }
@@ -29,6 +30,7 @@ public partial class PolicyPage : ContentPage
     {
         base.OnDisappearing();
         pActive = false;
+        webViewMain.Navigating -= WebViewNavigating;
     }
 
     async void WebViewNavigating(object sender, WebNavigatingEventArgs e)
@@ -46,7 +48,7 @@ public partial class PolicyPage : ContentPage
     {
         // 5 * 2000 milliseconds is a 10 second wait.
         await Task.Delay(5 * 2000);
-        // Leaving the page first stops the automatic navigation.
+        // Leaving the page first stops the automatic navigation, unless the page is shown again.
         if (pActive)
         {
             if (pFromLogin)

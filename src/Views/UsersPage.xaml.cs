@@ -48,6 +48,7 @@ public partial class UsersPage : ContentPage
         }
         else
         {
+            previousToken = APPWorkSpace.BearerToken;
             httpGetUserConfig.Username = userLogin.Username;
             httpGetUserConfig.Password = userLogin.Password;
         }
@@ -61,8 +62,8 @@ public partial class UsersPage : ContentPage
         {
             await DisplayAlert("Attenzione", "Errore in fase di login", "OK");
         }
-        // Restores the token that was active before the tap. When the tapped login had no token,
-        // previousToken still holds the value from an earlier tap, or null if there was none.
+        // Restores the token that was active before the tap; a tapped login without a token
+        // leaves it as it was.
         APPWorkSpace.BearerToken = previousToken;
     }
 
@@ -76,8 +77,10 @@ public partial class UsersPage : ContentPage
         }
         else
         {
-            // A failed config load sends the user to AddUserPage with the username prefilled, so
-            // the credentials can be entered again.
+            // A failed config load puts back the token that was active before the tap and sends
+            // the user to AddUserPage with the username prefilled, so the credentials can be
+            // entered again.
+            APPWorkSpace.BearerToken = previousToken;
             await DisplayAlert("Attenzione", httpGetUserConfig.Message, "OK");
 
             AddUserPage page = new AddUserPage(this.Users);
