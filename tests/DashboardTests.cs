@@ -284,7 +284,7 @@ public class DashboardTests(ServerFixture server, ITestOutputHelper output)
     public void BlockedAppVersion_ShowsTheBlock_ButtonOpensTheStore()
     {
         using var phone = HostSession.SignIn(server, output, "100261", "Blocco2024!");
-        phone.AssertShows("label \"È disponibile la versione 9.0 dell'app: aggiornala per continuare a usare il servizio.\"", "button \"Vai all'applicazione\"");
+        phone.AssertShows("label \"È disponibile la versione 9 dell'app: aggiornala per continuare a usare il servizio.\"", "button \"Vai all'applicazione\"");
         Assert.Contains($"[browser] {server.Url}store/android -> 200", phone.Do("tap Vai all'applicazione"));
     }
 }

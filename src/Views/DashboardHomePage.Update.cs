@@ -64,9 +64,9 @@ namespace com.albedex.velmevex.Views
                     {
                         // Blocking is lifted only when the installed version is at least the
                         // required one, e.g. installed 2.4.0 against required 2.3.9 hides the
-                        // panel. Version.Parse throws on a malformed value, which would abort the
-                        // rest of this refresh.
-                        if (AppInfo.Version >= Version.Parse(appversion))
+                        // panel. A single number counts as its major version (9 as 9.0); a value
+                        // that still cannot be read (e.g. with a suffix) lifts nothing.
+                        if (Version.TryParse(appversion.Contains('.') ? appversion : appversion + ".0", out Version required) && AppInfo.Version >= required)
                             showBlockMessage = false;
                     }
 

@@ -172,8 +172,6 @@ namespace com.albedex.velmevex.Views
 
 		private void AttachEvents()
 		{
-			APPWorkSpace.OnUserConfigChanged += APPWorkSpace_OnUserConfigChanged;
-
 			squareMerchants.GestureRecognizers.Add(squareMerchants_tap);
 			squareMerchants_tap.Tapped += SquareMerchants_tap_Tapped;
 
@@ -219,7 +217,8 @@ namespace com.albedex.velmevex.Views
 
 		/// <summary>
 		/// Config changes are ignored while the page is not visible. pActive is set in OnAppearing
-		/// and cleared in OnDisappearing, so a hidden dashboard never pushes pages.
+		/// and cleared in OnDisappearing, so a hidden dashboard never pushes pages; the handler is
+		/// added and removed there too, so the static event does not keep the page alive.
 		/// </summary>
 		private void APPWorkSpace_OnUserConfigChanged(object sender, EventArgs e)
 		{
@@ -244,7 +243,9 @@ namespace com.albedex.velmevex.Views
 					// The flag is cleared before navigating, so the users page opens once per
 					// request rather than on every config change.
 					APPWorkSpace.OpenUsersPage = false;
-					Navigation.PushAsync(new UsersPage());
+					MainThread.BeginInvokeOnMainThread(() => {
+						Navigation.PushAsync(new UsersPage());
+					});
 				}
 			}
 
@@ -277,7 +278,7 @@ namespace com.albedex.velmevex.Views
 
 		private void requestElencoServizi_OnError(object sender, EventArgs e)
 		{
-
+			MainThread.BeginInvokeOnMainThread(() => DisplayAlert("Attenzione", "Errore generico", "OK"));
 		}
 
 		private async void requestElencoServizi_OnComplete(object sender, EventArgs e)
@@ -330,6 +331,7 @@ namespace com.albedex.velmevex.Views
 		{
 			base.OnAppearing();
 			pActive = true;
+			APPWorkSpace.OnUserConfigChanged += APPWorkSpace_OnUserConfigChanged;
 			// Shows the day of the month as two digits, for example 5 becomes "05".
 			lblToday.Text = DateTime.Today.Day.ToString("00");
 			HTTPGetUserConfig a_request = new HTTPGetUserConfig();
@@ -366,6 +368,7 @@ namespace com.albedex.velmevex.Views
 		{
 			base.OnDisappearing();
 			pActive = false;
+			APPWorkSpace.OnUserConfigChanged -= APPWorkSpace_OnUserConfigChanged;
 			pTimer.Stop();
 		}
 

@@ -138,7 +138,8 @@ public partial class DashboardMenuPage : ContentPage
         await StartHTTPGetTMANVelmevex();
 
 
-        RefreshFunctions(_pagamentiSottoMenu);
+        // The config-changed event can be raised off the main thread, so the rebuild is posted to it.
+        MainThread.BeginInvokeOnMainThread(() => RefreshFunctions(_pagamentiSottoMenu));
     }
 
     private void UpdateUI()
