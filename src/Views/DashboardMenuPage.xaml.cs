@@ -91,9 +91,10 @@ public partial class DashboardMenuPage : ContentPage
         if (result)
         {
 
-            // The video dialog subscription is dropped before logging out, so it cannot fire on a
-            // page that is being torn down.
+            // The video dialog subscription and the config-changed handler are dropped before
+            // logging out, so they cannot fire on (or keep alive) a page that is being torn down.
             MessagingCenter.Unsubscribe<TutorialPage>(this, "PRESENT_VIDEO_DIALOG");
+            APPWorkSpace.OnUserConfigChanged -= APPWorkSpace_OnConfigLoaded;
             (Application.Current as mobile.App).Logout(false);
 
 
