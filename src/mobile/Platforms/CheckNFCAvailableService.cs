@@ -12,8 +12,6 @@ namespace com.albedex.velmevex.mobile.Platforms
         /// </summary>
         public bool GetIsAvailable()
         {
-            var applicationContext = Android.App.Application.Context;
-
             if (NfcAdapter.GetDefaultAdapter(Android.App.Application.Context) == null)
             {
                 return false;

@@ -165,7 +165,6 @@ public partial class IscrizioneConIdentitaDigitaleWebView : ContentPage
                 var fileContent = DownloadFileFromUrl(e.Url);
                 if (fileContent.Length > 0)
                 {
-                    var extension = Path.GetExtension(e.Url);
                     var filename = Path.GetFileName(e.Url);
 
                     this.Handler.MauiContext.Services.GetService<IAccessFile>().CreateFile(filename, fileContent);
