@@ -26,7 +26,7 @@ public partial class DelegatesPage : ContentPage
         btnAddDelegate.Clicked += btnAddDelegate_Clicked;
     }
 
-    private async void App_DelegatoAccessDeleteSelezionate(DelegatoAccesso delegatoAccesso)
+    private async void App_DelegatoAccessoDeleteSelezionato(DelegatoAccesso delegatoAccesso)
     {
         HonestlyticsManager.RegisterEvent("DelegatesPage", "delegatoAccesso_elimina", UserEventType.user_action);
 
@@ -89,7 +89,7 @@ public partial class DelegatesPage : ContentPage
         // closed DelegatesPage no longer reacts to them.
         mobile.App app = (mobile.App)Application.Current;
         app.DelegatoAccessoUpdateSelezionato += App_DelegatoAccessoUpdateSelezionato;
-        app.DelegatoAccessDeleteSelezionate += App_DelegatoAccessDeleteSelezionate;
+        app.DelegatoAccessoDeleteSelezionato += App_DelegatoAccessoDeleteSelezionato;
 
         // Runs on every appearance, so returning from the editor refreshes both the add button and
         // the list.
@@ -106,7 +106,7 @@ public partial class DelegatesPage : ContentPage
         base.OnDisappearing();
         mobile.App app = (mobile.App)Application.Current;
         app.DelegatoAccessoUpdateSelezionato -= App_DelegatoAccessoUpdateSelezionato;
-        app.DelegatoAccessDeleteSelezionate -= App_DelegatoAccessDeleteSelezionate;
+        app.DelegatoAccessoDeleteSelezionato -= App_DelegatoAccessoDeleteSelezionato;
     }
 
     private async void HTTPGetInfoSpid_OnComplete(object sender, EventArgs e)

@@ -25,8 +25,8 @@ namespace com.albedex.velmevex.mobile
         public event ComunicaAppV5MessageArrivedEventHandler ComunicaAppV5MessageArrived;
         public event CIEAuthArrivedEventHandler CIEAuthArrived;
         public event CIEErrorEventHandler CIEError;
-        public event DelegatoAccessoUpdateSelezionateEventHandler DelegatoAccessoUpdateSelezionato;
-        public event DelegatoAccessDeleteSelezionateEventHandler DelegatoAccessDeleteSelezionate;
+        public event DelegatoAccessoUpdateSelezionatoEventHandler DelegatoAccessoUpdateSelezionato;
+        public event DelegatoAccessoDeleteSelezionatoEventHandler DelegatoAccessoDeleteSelezionato;
 
         public App()
         {
@@ -76,7 +76,7 @@ namespace com.albedex.velmevex.mobile
 
         public void DeleteDelegatoAccesso(HTTP.DelegatoAccesso delegatoAccesso)
         {
-            DelegatoAccessDeleteSelezionate?.Invoke(delegatoAccesso);
+            DelegatoAccessoDeleteSelezionato?.Invoke(delegatoAccesso);
         }
 
         /// <summary>

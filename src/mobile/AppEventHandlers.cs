@@ -6,8 +6,8 @@ namespace com.albedex.velmevex.mobile
     /// </summary>
     public delegate void ComunicaAppV5MessageArrivedEventHandler(string message);
     public delegate void IdentitaDigitaleComunicaAppV5MessageArrivedEventHandler(string message);
-    public delegate void DelegatoAccessoUpdateSelezionateEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
-    public delegate void DelegatoAccessDeleteSelezionateEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
+    public delegate void DelegatoAccessoUpdateSelezionatoEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
+    public delegate void DelegatoAccessoDeleteSelezionatoEventHandler(HTTP.DelegatoAccesso delegatoAccesso);
     public delegate void CIEAuthArrivedEventHandler(string url);
     public delegate void CIEErrorEventHandler(string MessageToShow);
 }
