@@ -35,9 +35,7 @@ namespace com.albedex.velmevex.HTTP
             Genera730Response.Message = outParForm["Message"].ToString();
             Genera730Response.MessageToShow = outParForm["MessageToShow"].ToString();
             Genera730Response.Detail = outParForm["Detail"].ToString();
-            // The server's Successful maps to Succeful, so the spelling differs only on the client
-            // side.
-            Genera730Response.Succeful = (bool)outParForm["Successful"];
+            Genera730Response.Successful = (bool)outParForm["Successful"];
             return true;
         }
     }
@@ -47,7 +45,7 @@ namespace com.albedex.velmevex.HTTP
         public string Message { get; set; }
         public string MessageToShow { get; set; }
         public string Detail { get; set; }
-        public bool Succeful { get; set; }
+        public bool Successful { get; set; }
     }
 
 }

@@ -39,7 +39,7 @@ namespace com.albedex.velmevex.HTTP
             GeneraWelfareResponse.Message = outParForm["Message"].ToString();
             GeneraWelfareResponse.MessageToShow = outParForm["MessageToShow"].ToString();
             GeneraWelfareResponse.Detail = outParForm["Detail"].ToString();
-            GeneraWelfareResponse.Succeful = (bool)outParForm["Successful"];
+            GeneraWelfareResponse.Successful = (bool)outParForm["Successful"];
             return true;
         }
     }
@@ -49,7 +49,7 @@ namespace com.albedex.velmevex.HTTP
         public string Message { get; set; }
         public string MessageToShow { get; set; }
         public string Detail { get; set; }
-        public bool Succeful { get; set; }
+        public bool Successful { get; set; }
     }
 
 }
