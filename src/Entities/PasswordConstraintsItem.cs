@@ -8,8 +8,8 @@ namespace com.albedex.velmevex.Entities {
     /// </summary>
     public class PasswordConstraintsItem {
         public string Text { get; set; }
-        public int MinLenght { get; set; }
-        public int MaxLenght { get; set; }
+        public int MinLength { get; set; }
+        public int MaxLength { get; set; }
         public bool NumberRequired { get; set; }
         public bool SpecialCharRequired { get; set; }
         public bool UpperCaseRequired { get; set; }
@@ -18,8 +18,8 @@ namespace com.albedex.velmevex.Entities {
         public static PasswordConstraintsItem FromJObject (JObject JItem) {
             var newItem = new PasswordConstraintsItem {
                 Text = Helper.FromBase64ToUTF8((string)JItem["Text"]),
-                MinLenght = (int)JItem["MinLenght"],
-                MaxLenght = (int)JItem["MaxLenght"],
+                MinLength = (int)JItem["MinLenght"],
+                MaxLength = (int)JItem["MaxLenght"],
                 NumberRequired = (bool)JItem["NumberRequired"],
                 SpecialCharRequired = (bool)JItem["SpecialCharRequired"],
                 UpperCaseRequired = (bool)JItem["UpperCaseRequired"],

@@ -304,9 +304,9 @@ public partial class ChangePasswordPage : ContentPage
             if (pPasswordConstraints == null)
                 return true;
 
-            // Both length bounds are inclusive. With MinLenght 8 and MaxLenght 16, passwords of 8
+            // Both length bounds are inclusive. With MinLength 8 and MaxLength 16, passwords of 8
             // and 16 characters pass, while 7 and 17 fail.
-            if (newPassword.Length >= pPasswordConstraints.MinLenght && newPassword.Length <= pPasswordConstraints.MaxLenght)
+            if (newPassword.Length >= pPasswordConstraints.MinLength && newPassword.Length <= pPasswordConstraints.MaxLength)
             {
                 ret = true;
 
