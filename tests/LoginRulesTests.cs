@@ -51,14 +51,14 @@ public class LoginRulesTests
         APPWorkSpace.UserConfig = new UserConfigItem { User = new UserItem { ExpirePasswordDate = expiresInDays is { } d ? DateTime.Now.AddDays(d) : null } };
         APPWorkSpace.Spid = spid;
         APPWorkSpace.ChangePasswordByUsersList = false;
-        APPWorkSpace.TemporanyToken = "tmp";
+        APPWorkSpace.TemporaryToken = "tmp";
         RestService.GetInstance().SetBearerToken("previous");
 
         APPWorkSpace.ConfirmToken("new");
 
         Assert.Equal(mustChange, APPWorkSpace.ChangePasswordByUsersList);
         Assert.Equal(installed ? "new" : "previous", APPWorkSpace.BearerToken);   // an expired login never replaces a token in use
-        if (!spid) Assert.Equal(installed ? null : "tmp", APPWorkSpace.TemporanyToken);
+        if (!spid) Assert.Equal(installed ? null : "tmp", APPWorkSpace.TemporaryToken);
 
         APPWorkSpace.BearerToken = null;
         APPWorkSpace.ConfirmToken("first");

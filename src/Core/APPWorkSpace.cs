@@ -114,7 +114,7 @@ namespace com.albedex.velmevex.Core
 
         public static string TMANBaseURL { get; set; }
 
-        public static string TemporanyToken { get; set; }
+        public static string TemporaryToken { get; set; }
 
         public static bool ChangePasswordByUsersList { get; set; } = false;
 
@@ -153,7 +153,7 @@ namespace com.albedex.velmevex.Core
                 }
 
                 // This clears the temporary token only once the password is known to be valid.
-                TemporanyToken = null;
+                TemporaryToken = null;
 
                 // Only the first token of the session is recorded, so later switches between users
                 // leave it unchanged.

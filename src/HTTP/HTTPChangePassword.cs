@@ -39,7 +39,7 @@ namespace com.albedex.velmevex.HTTP
                 // is stored so later logins use it.
                 if (successful)
                 {
-                    com.albedex.velmevex.Core.APPWorkSpace.TemporanyToken = null;
+                    com.albedex.velmevex.Core.APPWorkSpace.TemporaryToken = null;
                     LoginData userData = LoginData.GetLoginData();
                     userData.Password = NewPassword;
                     // A missing city code is filled from the workspace before the credentials are

@@ -50,9 +50,9 @@ public partial class viewHeaderChangePassword : ContentView
 
 	        // With a saved temporary token the bearer is restored before popping, so the previous
 	        // screen keeps its session; without one the user is signed out instead.
-	        if (!string.IsNullOrEmpty(APPWorkSpace.TemporanyToken))
+	        if (!string.IsNullOrEmpty(APPWorkSpace.TemporaryToken))
 	        {
-	            RestService.GetInstance().SetBearerToken(APPWorkSpace.TemporanyToken);
+	            RestService.GetInstance().SetBearerToken(APPWorkSpace.TemporaryToken);
 
 	            Navigation.PopAsync();
 	        }

@@ -341,7 +341,7 @@ namespace com.albedex.velmevex.Views
 			com.albedex.daylunch.Core.LoginData a_logindata = com.albedex.daylunch.Core.LoginData.GetLoginData();
 			// The stored login token is used only when no temporary token is set. Otherwise the
 			// current bearer token is kept.
-			if(string.IsNullOrEmpty(APPWorkSpace.TemporanyToken))
+			if(string.IsNullOrEmpty(APPWorkSpace.TemporaryToken))
 			APPWorkSpace.BearerToken = a_logindata.Token;
 			// Username, password and city code are sent only for a non-Spid session with no bearer
 			// token. Every other case authenticates with the token and the workspace city code.

@@ -42,7 +42,7 @@ public partial class UsersPage : ContentPage
             // The current token is kept so the error handler can restore it if switching to the
             // tapped account fails.
             previousToken = APPWorkSpace.BearerToken;
-            APPWorkSpace.TemporanyToken = APPWorkSpace.BearerToken;
+            APPWorkSpace.TemporaryToken = APPWorkSpace.BearerToken;
             APPWorkSpace.BearerToken = userLogin.Token;
             httpGetUserConfig.Token = userLogin.Token;
         }
