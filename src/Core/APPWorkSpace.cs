@@ -32,7 +32,7 @@ namespace com.albedex.velmevex.Core
         public static bool RinnoviIscrizioneAbilitati { get; set; } = false;
         public static string RinnoviIscrizioneLink { get; set; }
         public static List<VideoTutorial> Videos { get; set; }
-        public static bool isFirsTime { get; set; } = true;
+        public static bool isFirstTime { get; set; } = true;
         public static bool fromDashboard { get; set; } = false;
         public static string TokenUserFirstLogged { get; set; } = null;
 

@@ -43,9 +43,9 @@ public partial class ChangePasswordPage : ContentPage
 
         // Only the first page built after startup takes this branch. It consumes the first-time
         // flag and marks the change-user path.
-        if (APPWorkSpace.isFirsTime)
+        if (APPWorkSpace.isFirstTime)
         {
-            APPWorkSpace.isFirsTime = false;
+            APPWorkSpace.isFirstTime = false;
             APPWorkSpace.fromChangeUser = true;
         }
 
