@@ -7,7 +7,7 @@ namespace com.albedex.velmevex.HTTP
     {
         public string cID { get; set; }
 
-        public bool r { get; set; }
+        public bool IsSupport { get; set; }
 
         public override bool DecodeResponse(string Response)
         {
@@ -15,11 +15,11 @@ namespace com.albedex.velmevex.HTTP
 
             if ((bool)JRoot["result"] == true)
             {
-                r = true;
+                IsSupport = true;
             }
             else
             {
-                r = false;
+                IsSupport = false;
             }
 
             return true;

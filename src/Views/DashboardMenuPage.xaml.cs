@@ -118,7 +118,7 @@ public partial class DashboardMenuPage : ContentPage
 
         // The response value replaces the support flag on the shared user config, and every later
         // menu build reads it.
-        APPWorkSpace.UserConfig.IsSupport = c.r;
+        APPWorkSpace.UserConfig.IsSupport = c.IsSupport;
     }
 
     protected override async void OnAppearing()
