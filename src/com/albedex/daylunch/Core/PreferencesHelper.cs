@@ -8,7 +8,7 @@ namespace com.albedex.daylunch.Core
         /// <summary>
         /// Key di cifratura sul file delle preference
         /// </summary>
-        const string EncriptionKey = "<PREFERENCES_ENCRYPTION_KEY_PLACEHOLDER>";
+        const string EncryptionKey = "<PREFERENCES_ENCRYPTION_KEY_PLACEHOLDER>";
 
         /// <summary>
         /// Apre le Preferences, salva il valore nel key
@@ -21,7 +21,7 @@ namespace com.albedex.daylunch.Core
 
             //Cifra la stringa
             if (!string.IsNullOrEmpty(mValue))
-                mValue = Encrypter.Encrypt(mValue, EncriptionKey);
+                mValue = Encrypter.Encrypt(mValue, EncryptionKey);
             
             Preferences.Set(Key, mValue);
         }
@@ -36,7 +36,7 @@ namespace com.albedex.daylunch.Core
             string tReturn = Preferences.Get(Key, (string)null);
 
             if (!string.IsNullOrEmpty(tReturn))
-                return Encrypter.Decrypt(tReturn, EncriptionKey);
+                return Encrypter.Decrypt(tReturn, EncryptionKey);
             else
                 return tReturn;
         }
