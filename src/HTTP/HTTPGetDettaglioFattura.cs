@@ -33,15 +33,15 @@ namespace com.albedex.velmevex.HTTP
                 JArray jArray = JArray.Parse(Response);
                 // The reply is expected to look like [{ "Fattura": {...}, "Dettaglio": ["..."] }],
                 // and the detail lines are appended to the parsed invoice.
-                JObject ziu = (JObject)jArray[0]["Fattura"];
+                JObject jInvoice = (JObject)jArray[0]["Fattura"];
                 JArray array = (JArray)jArray[0]["Dettaglio"];
 
-                Invoice = InvoiceItem.FromJObject(ziu);
+                Invoice = InvoiceItem.FromJObject(jInvoice);
                 // A missing Dettaglio makes the array null and the loop throws; Details must
                 // already exist after FromJObject.
-                foreach (var pippo in array)
+                foreach (var jDetail in array)
                 {
-                    string detail = (string)pippo;
+                    string detail = (string)jDetail;
                     Invoice.Details.Add(detail);
                 }
 
