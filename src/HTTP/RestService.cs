@@ -40,8 +40,8 @@ namespace com.albedex.velmevex.HTTP
             while (split.Count < 4)
                 split.Add(null);
 
-            string z;
-            z = "";
+            string plainToken;
+            plainToken = "";
             // sostituisco i valori ottenuti da username, password, cityCode e valoriC
             split[0] = username;
             split[1] = password;
@@ -51,12 +51,12 @@ namespace com.albedex.velmevex.HTTP
             for (int i = 0; i < split.Count; i++)
             {
                 if (i > 0)
-                    z += "|";
+                    plainToken += "|";
 
-                z += split[i];
+                plainToken += split[i];
             }
 
-            APPWorkSpace.BearerToken = ConvertManager.ToBase64String(z);
+            APPWorkSpace.BearerToken = ConvertManager.ToBase64String(plainToken);
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", APPWorkSpace.BearerToken);
         }
 
