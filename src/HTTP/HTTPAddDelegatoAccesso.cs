@@ -24,7 +24,7 @@ namespace com.albedex.velmevex.HTTP
             {
                 JObject resp = JObject.Parse(Response);
                 this.Successful = (bool)resp["Successful"];
-                this.MessageToShow = (string)resp["MessageToShow"].ToString();
+                this.MessageToShow = resp["MessageToShow"].ToString();
                 return true;
             }
             else
