@@ -24,7 +24,6 @@ namespace com.albedex.velmevex.HTTP
             req.Parameters.Add("OldPassword", OldPassword);
             req.Parameters.Add("NewPassword", NewPassword);
             req.Parameters.Add("NewPassword2", NewPassword2);
-            string token = com.albedex.velmevex.Core.APPWorkSpace.BearerToken;
             return req;
         }
 
