@@ -2,15 +2,11 @@ using System.Collections.Generic;
 using com.albedex.velmevex.Core;
 using System.Security.AccessControl;
 using com.albedex.velmevex.Entities;
-using com.albedex.velmevex.Core;
-using com.albedex.velmevex.Entities;
 using static System.Runtime.InteropServices.JavaScript.JSType;
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace com.albedex.velmevex.HTTP
