@@ -24,7 +24,6 @@ namespace com.albedex.velmevex.HTTP
             req.Parameters.Add("OldPassword", OldPassword);
             req.Parameters.Add("NewPassword", NewPassword);
             req.Parameters.Add("NewPassword2", NewPassword2);
-            string token = com.albedex.velmevex.Core.APPWorkSpace.BearerToken;
             return req;
         }
 
@@ -39,7 +38,7 @@ namespace com.albedex.velmevex.HTTP
                 // is stored so later logins use it.
                 if (successful)
                 {
-                    com.albedex.velmevex.Core.APPWorkSpace.TemporanyToken = null;
+                    com.albedex.velmevex.Core.APPWorkSpace.TemporaryToken = null;
                     LoginData userData = LoginData.GetLoginData();
                     userData.Password = NewPassword;
                     // A missing city code is filled from the workspace before the credentials are
