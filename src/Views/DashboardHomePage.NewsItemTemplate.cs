@@ -18,7 +18,6 @@ public partial class DashboardHomePage : ContentPage
 
         public object LoadDataTemplate()
         {
-            var page = root;
             var mainLayout = new Grid();
 
             //  Definire le colonne
@@ -36,7 +35,7 @@ public partial class DashboardHomePage : ContentPage
             var tapGesture = new TapGestureRecognizer();
             // Items get the news entry as their binding context, so the command is looked up on
             // the page through an explicit source.
-            tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(CarouselNewsItemTapped), source: page));
+            tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(CarouselNewsItemTapped), source: root));
             // "." passes the whole item, which the command expects to be a
             // NewsItem.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));

@@ -73,7 +73,7 @@ namespace com.albedex.velmevex.Views
 					if (a_dish_item_group.Dish0 == null)
 						return;
 
-					DishItem a_dish = (DishItem)a_dish_item_group.Dish0;
+					DishItem a_dish = a_dish_item_group.Dish0;
 
 					DishDetailsPage.SelectedDishDate = DateTime.Today;
 					DishDetailsPage.AvailableDishes = dishes;
@@ -94,7 +94,7 @@ namespace com.albedex.velmevex.Views
 						return;
 
 					DishDetailsPage.AvailableDishes = dishes;
-					DishItem a_dish = (DishItem)a_dish_item_group.Dish1;
+					DishItem a_dish = a_dish_item_group.Dish1;
 
 					DishDetailsPage.SelectedDishDate = DateTime.Today;
 					DishDetailsPage.AvailableDishes = dishes;
@@ -115,7 +115,7 @@ namespace com.albedex.velmevex.Views
 						return;
 
 					DishDetailsPage.AvailableDishes = dishes;
-					DishItem a_dish = (DishItem)a_dish_item_group.Dish2;
+					DishItem a_dish = a_dish_item_group.Dish2;
 
 					DishDetailsPage.SelectedDishDate = DateTime.Today;
 					DishDetailsPage.AvailableDishes = dishes;
@@ -135,7 +135,7 @@ namespace com.albedex.velmevex.Views
 					if (a_dish_item_group.Dish3 == null)
 						return;
 
-					DishItem a_dish = (DishItem)a_dish_item_group.Dish3;
+					DishItem a_dish = a_dish_item_group.Dish3;
 
 					DishDetailsPage.SelectedDishDate = DateTime.Today;
 					DishDetailsPage.AvailableDishes = dishes;
