@@ -10,7 +10,7 @@ public partial class DashboardHomePage : ContentPage
 	CarouselView carouselNews, carouselMenu;
 	Label lblNewsEmpty, lblFullName, lblUserState, lblToday, lblBalanceDesc, lblBalanceTitle, lblBlockUpdateMessage;
 	Ellipse circleUserState;
-	Frame frameCalendar, frameCancel, frameDisabled, frameProfile, frameBalance, frameMerchants;
+	Frame frameCalendar, frameCancel, frameDisabled, frameNews, frameBalance, frameMerchants;
 	Grid squareCalendar, squareCancellation, squareNews, squareCredits, squareMerchants, panelBlockUpdate;
 	StackLayout todayMenuSection;
 	Button btnGoToUpdate;
@@ -247,16 +247,16 @@ public partial class DashboardHomePage : ContentPage
 		tilesGrid.Children.Add(frameDisabled);
 
 		// News tile
-		frameProfile = new Frame
+		frameNews = new Frame
 		{
 			Margin = new Thickness(10),
 			CornerRadius = 12,
 			HasShadow = false
 		};
-		Grid.SetRow(frameProfile, 0);
-		Grid.SetColumn(frameProfile, 1);
-		frameProfile.SetDynamicResource(VisualElement.BackgroundColorProperty, "CancellationBGColor");
-		frameProfile.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CancellationBorderColor");
+		Grid.SetRow(frameNews, 0);
+		Grid.SetColumn(frameNews, 1);
+		frameNews.SetDynamicResource(VisualElement.BackgroundColorProperty, "CancellationBGColor");
+		frameNews.SetDynamicResource(Microsoft.Maui.Controls.Frame.BorderColorProperty, "CancellationBorderColor");
 
 		squareNews = new Grid();
 		squareNews.RowDefinitions.Add(new RowDefinition());
@@ -264,8 +264,8 @@ public partial class DashboardHomePage : ContentPage
 		squareNews.Children.Add(CreateTileIcon("news2.png"));
 		squareNews.Children.Add(CreateTileLabel("News"));
 
-		frameProfile.Content = squareNews;
-		tilesGrid.Children.Add(frameProfile);
+		frameNews.Content = squareNews;
+		tilesGrid.Children.Add(frameNews);
 
 		// Balance
 		frameBalance = new Frame

@@ -136,12 +136,12 @@ namespace com.albedex.velmevex.Views
                     else
                         this.frameDisabled.IsVisible = true;
 
-                    this.frameProfile.IsVisible = false;
+                    this.frameNews.IsVisible = false;
                 }
                 else
                 {
                     this.frameCancel.IsVisible = false;
-                    this.frameProfile.IsVisible = true;
+                    this.frameNews.IsVisible = true;
                 }
 
 
