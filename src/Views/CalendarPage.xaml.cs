@@ -270,11 +270,11 @@ public partial class CalendarPage : ContentPage
     void StartHTTPGetUserProfile()
     {
         HTTPGetUserProfile request = new();
-        request.OnComplete += HttGetUserProfile_OnComplete;
+        request.OnComplete += HttpGetUserProfile_OnComplete;
         request.Execute();
     }
 
-    async void HttGetUserProfile_OnComplete(object sender, EventArgs e)
+    async void HttpGetUserProfile_OnComplete(object sender, EventArgs e)
     {
         HTTPGetUserProfile request = (HTTPGetUserProfile)sender;
         if (request.Result)

@@ -392,7 +392,7 @@ namespace com.albedex.velmevex.Views
 		private void StartHTTPGetUserProfile()
 		{
 			var a_request = new HTTPGetUserProfile();
-			a_request.OnComplete += HttGetUserProfile_OnComplete;
+			a_request.OnComplete += HttpGetUserProfile_OnComplete;
 			a_request.Execute();
 		}
 
@@ -400,7 +400,7 @@ namespace com.albedex.velmevex.Views
 		/// The UI is updated only when the profile request succeeds. On failure the previous
 		/// profile and UI stay as they are.
 		/// </summary>
-		private async void HttGetUserProfile_OnComplete(object sender, EventArgs e)
+		private async void HttpGetUserProfile_OnComplete(object sender, EventArgs e)
 		{
 			var values = (HTTPGetUserProfile)sender;
 
