@@ -12,7 +12,7 @@ public partial class DelegatesPageUpdate : ContentPage
     /// Detail of the delegate being edited, or a blank instance when adding. Date, sex, province
     /// and city are written into it by the picker handlers and read back when the request is built.
     /// </summary>
-    GetDetailDelegatoAccessoResponse _delegatoAcesso;
+    GetDetailDelegatoAccessoResponse _delegatoAccesso;
     int _idDelegatoAccesso;
     public List<GetUtentiAssociatiPaganteResponse> utentiAssociati { get; set; }
 
@@ -29,7 +29,7 @@ public partial class DelegatesPageUpdate : ContentPage
     /// OnAppearing fires again when the user comes back to this page, so the loading only runs on
     /// the first appearance.
     /// </summary>
-    bool isFisrtTime = true;
+    bool isFirstTime = true;
     public DelegatesPageUpdate(int IdDelegatoAccesso, bool addNewDelegate)
     {
         InitializeComponent();
@@ -52,12 +52,12 @@ public partial class DelegatesPageUpdate : ContentPage
     private void entryDateBirth_DateSelected(object sender, DateChangedEventArgs e)
     {
         var pickerDate = sender as DatePicker;
-        if(pickerDate is not null && _delegatoAcesso is not null)
+        if(pickerDate is not null && _delegatoAccesso is not null)
         {
             DateTime entryDate = pickerDate.Date.Value;
             // The date is stored as an invariant ISO string such as "1980-03-15", which is the
             // format the request carries.
-            _delegatoAcesso.DataNascita = pickerDate.Date.Value.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
+            _delegatoAccesso.DataNascita = pickerDate.Date.Value.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
         }
     }
 
@@ -79,7 +79,7 @@ public partial class DelegatesPageUpdate : ContentPage
         if(picker.SelectedItem != null)
         {
             var comune = picker.SelectedItem as Comune;
-            _delegatoAcesso.CittaNascita = comune.Code;
+            _delegatoAccesso.CittaNascita = comune.Code;
         }
     }
 
@@ -88,26 +88,26 @@ public partial class DelegatesPageUpdate : ContentPage
         var picker = sender as Picker;
         // Only "Maschio" maps to "M"; any other choice is stored as "F".
         if ((picker.SelectedItem as string).ToLower() == "maschio")
-            _delegatoAcesso.Sesso = "M";
+            _delegatoAccesso.Sesso = "M";
         else
-            _delegatoAcesso.Sesso = "F";
+            _delegatoAccesso.Sesso = "F";
     }
 
     /// <summary>
     /// Builds the request body. Name, surname and tax code come straight from the entries, and the
     /// other fields come from the values the pickers stored.
     /// </summary>
-    private DelegatoAccesso PrepareDelegatoAcesso()
+    private DelegatoAccesso PrepareDelegatoAccesso()
     {
         var delegatoAccesso = new DelegatoAccesso();
-        delegatoAccesso.Id = _delegatoAcesso.Id;
+        delegatoAccesso.Id = _delegatoAccesso.Id;
         delegatoAccesso.Nome = entryName.Text;
         delegatoAccesso.Cognome = entryLastName.Text;
         delegatoAccesso.CodiceFiscale = entryCF.Text;
-        delegatoAccesso.DataNascita = _delegatoAcesso.DataNascita;
-        delegatoAccesso.Sesso = _delegatoAcesso.Sesso;
-        delegatoAccesso.ProvinciaNascita = _delegatoAcesso.ProvinciaNascita;
-        delegatoAccesso.CittaNascita = _delegatoAcesso.CittaNascita;
+        delegatoAccesso.DataNascita = _delegatoAccesso.DataNascita;
+        delegatoAccesso.Sesso = _delegatoAccesso.Sesso;
+        delegatoAccesso.ProvinciaNascita = _delegatoAccesso.ProvinciaNascita;
+        delegatoAccesso.CittaNascita = _delegatoAccesso.CittaNascita;
         delegatoAccesso.UtentidaAssociareDelegato = new List<UtenteAssociatoDelegatoRequest>();
         // Every associated user is sent, whether ticked or not. UtenteFlaggato is filled only for
         // ticked users, so an unticked user goes with an IdUtente and no flag. CodiceUtente must
@@ -129,12 +129,12 @@ public partial class DelegatesPageUpdate : ContentPage
     {
         mobile.Logs.HonestlyticsManager.RegisterEvent(null, "btnUpdateDelegate", UserEventType.user_action);
         // Nothing is sent until the delegate and the associated users have loaded.
-        if (_delegatoAcesso == null || utentiAssociati == null) return;
+        if (_delegatoAccesso == null || utentiAssociati == null) return;
         if (!AddNew)
         {
             var request = new HTTPUpdateDelegatoAccesso()
             {
-                Delegato = PrepareDelegatoAcesso(),
+                Delegato = PrepareDelegatoAccesso(),
             };
             request.OnComplete += requestUpdate_OnComplete;
             request.OnError += requestUpdate_OnError;
@@ -144,7 +144,7 @@ public partial class DelegatesPageUpdate : ContentPage
         {
             var request = new HTTPAddDelegatoAccesso()
             {
-                Delegato = PrepareDelegatoAcesso()
+                Delegato = PrepareDelegatoAccesso()
             };
             request.OnComplete += requestAdd_OnComplete;
             request.OnError += requestAdd_OnError;
@@ -194,11 +194,11 @@ public partial class DelegatesPageUpdate : ContentPage
     {
         var picker = sender as Picker;
         
-        var provicia = picker.SelectedItem as Provincia;
-        _delegatoAcesso.ProvinciaNascita = provicia.Code;
+        var provincia = picker.SelectedItem as Provincia;
+        _delegatoAccesso.ProvinciaNascita = provincia.Code;
         // Choosing a province fetches its towns, and awaiting the call ensures Comuni holds that
         // province's list before it is bound.
-        await RequestGetComuni(provicia.Code);
+        await RequestGetComuni(provincia.Code);
         if(Comuni is not null)
         {
             entryCity.SelectedIndex = -1;
@@ -208,7 +208,7 @@ public partial class DelegatesPageUpdate : ContentPage
             // same code back.
             if (!AddNew)
             {
-                var CittaNascita = Comuni.Where(w => w.Code == _delegatoAcesso.CittaNascita).FirstOrDefault();
+                var CittaNascita = Comuni.Where(w => w.Code == _delegatoAccesso.CittaNascita).FirstOrDefault();
                 if (CittaNascita is not null)
                 {
                     entryCity.SelectedItem = CittaNascita;
@@ -252,21 +252,21 @@ public partial class DelegatesPageUpdate : ContentPage
         base.OnAppearing();
         // The associated users are loaded before UpdateUI, because UpdateUI walks utentiAssociati
         // to set the checkboxes.
-        if (isFisrtTime)
+        if (isFirstTime)
         {
             
-            isFisrtTime = false;
+            isFirstTime = false;
             if(AddNew)
             {
                 btnUpdateDelegate.Text = "Aggiungi";
                 title.Text = "Nuovo Delegato";
-                if(_delegatoAcesso == null)
+                if(_delegatoAccesso == null)
                 {
-                    _delegatoAcesso = new GetDetailDelegatoAccessoResponse();
+                    _delegatoAccesso = new GetDetailDelegatoAccessoResponse();
                 }
                 // A new delegate starts with today's date, so the DatePicker binding has a value
                 // even if the user never picks one.
-                _delegatoAcesso.DataNascita = DateTime.Today.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
+                _delegatoAccesso.DataNascita = DateTime.Today.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
                 await StartGetUtentiAssociatiPagante();
                 UpdateUI();
             }
@@ -278,7 +278,7 @@ public partial class DelegatesPageUpdate : ContentPage
                 request.OnError += request_DetailDelegatoAccesso_OnError;
                 request.IdDelegatoAccesso = _idDelegatoAccesso;
                 // UpdateUI runs in the detail request's OnComplete, not here, because it needs the
-                // fetched _delegatoAcesso.
+                // fetched _delegatoAccesso.
                 request.Execute();
             }
         }
@@ -311,7 +311,7 @@ public partial class DelegatesPageUpdate : ContentPage
     private void request_DetailDelegatoAccesso_OnComplete(object sender, EventArgs e)
     {
         var request = sender as HTTPGetDetailDelegatoAccesso;
-        _delegatoAcesso = request.DelegatoAccesso;
+        _delegatoAccesso = request.DelegatoAccesso;
         UpdateUI();
     }
 
@@ -327,7 +327,7 @@ public partial class DelegatesPageUpdate : ContentPage
         // Sesso with the same value.
         if (!AddNew)
         {
-            if (_delegatoAcesso.Sesso.ToUpper() == "M")
+            if (_delegatoAccesso.Sesso.ToUpper() == "M")
                 entrySex.SelectedIndex = 0;
             else
                 entrySex.SelectedIndex = 1;
@@ -344,7 +344,7 @@ public partial class DelegatesPageUpdate : ContentPage
                 Provincia selectedProvincia = null;
                 for (int i = 0; i < Provinces.Count; i++)
                 {
-                    if (Provinces[i].Code.ToUpper() == _delegatoAcesso.ProvinciaNascita.ToUpper())
+                    if (Provinces[i].Code.ToUpper() == _delegatoAccesso.ProvinciaNascita.ToUpper())
                     {
                         selectedProvincia = Provinces[i];
                         break;
@@ -363,9 +363,9 @@ public partial class DelegatesPageUpdate : ContentPage
         {
             for (int i = 0; i < utentiAssociati.Count; i++)
             {
-                for (int j = 0; j < _delegatoAcesso.UtentiAssociatiADelegato.Count; j++)
+                for (int j = 0; j < _delegatoAccesso.UtentiAssociatiADelegato.Count; j++)
                 {
-                    if(int.Parse(utentiAssociati[i].CodiceUtente) == _delegatoAcesso.UtentiAssociatiADelegato[j].IdUtente)
+                    if(int.Parse(utentiAssociati[i].CodiceUtente) == _delegatoAccesso.UtentiAssociatiADelegato[j].IdUtente)
                     {
                         utentiAssociati[i].Checked = true;
                         break;
@@ -382,9 +382,9 @@ public partial class DelegatesPageUpdate : ContentPage
         }
         
         // The bindings are set last, after the Checked flags are final. The list binds to this
-        // page's utentiAssociati, and the form binds to _delegatoAcesso.
+        // page's utentiAssociati, and the form binds to _delegatoAccesso.
         stackUtentiAssociati.BindingContext = this;
-        gridMain.BindingContext = _delegatoAcesso;
+        gridMain.BindingContext = _delegatoAccesso;
        
     }
 
