@@ -39,9 +39,9 @@ public partial class CIEPinRequest : ContentPage
         {
             // Handler is only set once the page is attached, so this runs after the page is shown.
             var serviceProvider = this.Handler.MauiContext.Services;
-            ICieID cieItmp = serviceProvider.GetService<ICieID>();
-            cieItmp.PinCie = this.CIEPin.Text;
-            cieItmp.Start();
+            ICieID cieId = serviceProvider.GetService<ICieID>();
+            cieId.PinCie = this.CIEPin.Text;
+            cieId.Start();
 
         }
         else
@@ -62,9 +62,9 @@ public partial class CIEPinRequest : ContentPage
         if (Device.RuntimePlatform == "iOS")
         {
             var serviceProvider = this.Handler.MauiContext.Services;
-            ICieID cieItmp = serviceProvider.GetService<ICieID>();
-            cieItmp.PinCie = this.CIEPin.Text;
-            cieItmp.Start();
+            ICieID cieId = serviceProvider.GetService<ICieID>();
+            cieId.PinCie = this.CIEPin.Text;
+            cieId.Start();
 
         }
         else
