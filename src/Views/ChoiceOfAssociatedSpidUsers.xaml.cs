@@ -88,8 +88,8 @@ namespace com.albedex.velmevex.Views
 
         private async void HttpGetUserConfig_OnCompleteAsync(object sender, EventArgs e)
         {
-            HTTPGetUserConfig utentConfigOj = (HTTPGetUserConfig)sender;
-            if (utentConfigOj.Result)
+            HTTPGetUserConfig httpGetUserConfig = (HTTPGetUserConfig)sender;
+            if (httpGetUserConfig.Result)
             {
                 LoginSuccessActions();
             }
@@ -98,9 +98,9 @@ namespace com.albedex.velmevex.Views
                 // On a failed config load the previous token is put back and the user is sent to
                 // AddUserPage with the username prefilled.
                 APPWorkSpace.BearerToken = previousToken;
-                await DisplayAlert("Attenzione", utentConfigOj.Message, "OK");
+                await DisplayAlert("Attenzione", httpGetUserConfig.Message, "OK");
                 AddUserPage addUserPage = new AddUserPage(Users);
-                addUserPage.Username = utentConfigOj.Username;
+                addUserPage.Username = httpGetUserConfig.Username;
                 App.NavigationPage.Navigation.PushAsync(addUserPage);
             }
         }
