@@ -193,14 +193,14 @@ httpPostDisdetta.Execute();
 
 async void HttpPostDisdetta_OnComplete(object? sender, EventArgs e)
 {
-com.albedex.velmevex.HTTP.HTTPPostDisdetta senderGET = (com.albedex.velmevex.HTTP.HTTPPostDisdetta)sender;
-if (senderGET.Result)
+com.albedex.velmevex.HTTP.HTTPPostDisdetta httpPostDisdetta = (com.albedex.velmevex.HTTP.HTTPPostDisdetta)sender;
+if (httpPostDisdetta.Result)
 {
     await this.Navigation.PopAsync();
 }
 else
 {
-    await DisplayAlert("Operazione non riuscita", senderGET.MessageToShow, "OK");
+    await DisplayAlert("Operazione non riuscita", httpPostDisdetta.MessageToShow, "OK");
 }
 }
 
