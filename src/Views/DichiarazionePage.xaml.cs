@@ -158,7 +158,7 @@ public partial class DichiarazionePage : ContentPage
         {
             pageHeader.Title = "Dichiarazione 730";
             lbInfo.Text = "In questa sezione puoi scaricare il modulo utile alla dichiarazione 730!";
-            gridDichiarazioneWalfare.IsVisible = false;
+            gridDichiarazioneWelfare.IsVisible = false;
             btnGenerate.Text = "Scarica Dichiarazione 730";
             StartGetVideo();
 
@@ -167,7 +167,7 @@ public partial class DichiarazionePage : ContentPage
         {
             pageHeader.Title = "Dichiarazione Welfare";
             lbInfo.Text = "In questa sezione puoi scaricare il modulo utile alla dichiarazione Welfare. Inserisci le date di riferimento e premi \"Scarica dichiarazione Welfare\"";
-            gridDichiarazioneWalfare.IsVisible = true;
+            gridDichiarazioneWelfare.IsVisible = true;
             btnGenerate.Text = "Scarica Dichiarazione Welfare";
         }
 
