@@ -104,21 +104,21 @@ public partial class DashboardMenuPage : ContentPage
 
     private async Task StartHTTPGetTMANVelmevex()
     {
-        HTTPGetTMANVelmevex o = new HTTPGetTMANVelmevex();
+        HTTPGetTMANVelmevex request = new HTTPGetTMANVelmevex();
 
         // The request is keyed by the user's database id, sent as a string.
-        o.cID = APPWorkSpace.UserConfig.User.DataBaseID.ToString();
-        o.OnComplete += HTTPGetTMANVelmevex_OnComplete;
-        await o.Execute();
+        request.cID = APPWorkSpace.UserConfig.User.DataBaseID.ToString();
+        request.OnComplete += HTTPGetTMANVelmevex_OnComplete;
+        await request.Execute();
     }
 
     private void HTTPGetTMANVelmevex_OnComplete(object sender, EventArgs e)
     {
-        HTTPGetTMANVelmevex c = (HTTPGetTMANVelmevex)sender;
+        HTTPGetTMANVelmevex request = (HTTPGetTMANVelmevex)sender;
 
         // The response value replaces the support flag on the shared user config, and every later
         // menu build reads it.
-        APPWorkSpace.UserConfig.IsSupport = c.r;
+        APPWorkSpace.UserConfig.IsSupport = request.r;
     }
 
     protected override async void OnAppearing()
