@@ -92,7 +92,7 @@ public partial class DishDetailsPage : ContentPage
         // Clearing the recipe and ingredients first keeps the previous dish's details from showing
         // while the new request runs; if the request fails they stay empty.
         this.lblInformations.Text = null;
-        this.lst.ItemsSource = null;
+        this.lstIngredients.ItemsSource = null;
 
         // Arrows hide at the ends of the list, e.g. with 3 dishes index 0 hides Back and index 2
         // hides Forward.
@@ -151,7 +151,7 @@ public partial class DishDetailsPage : ContentPage
                 return;
             }
             this.lblInformations.Text = DishDetails.Recipe;
-            this.lst.ItemsSource = DishDetails.Ingredients;
+            this.lstIngredients.ItemsSource = DishDetails.Ingredients;
             for (int i = 0; i < DishDetails.Ingredients.Count; i++)
             {
                 Console.WriteLine(DishDetails.Ingredients[i].ImageURI);
