@@ -54,7 +54,6 @@ public partial class DelegatesPageUpdate : ContentPage
         var pickerDate = sender as DatePicker;
         if(pickerDate is not null && _delegatoAccesso is not null)
         {
-            DateTime entryDate = pickerDate.Date.Value;
             // The date is stored as an invariant ISO string such as "1980-03-15", which is the
             // format the request carries.
             _delegatoAccesso.DataNascita = pickerDate.Date.Value.ToString("yyyy-MM-dd", DateUtilities.InvariantCultureWithIso8601);
