@@ -236,7 +236,7 @@ public partial class PaymentsPage : ContentPage
 				{
 					global::Microsoft.Maui.Controls.DataTemplate rechargeTemplate = new global::Microsoft.Maui.Controls.DataTemplate(() =>
 					{
-						return new fw().LoadDataTemplate();
+						return new RechargeTemplate().LoadDataTemplate();
 					});
 					lstRecharges.SetValue(global::Microsoft.Maui.Controls.ItemsView<global::Microsoft.Maui.Controls.Cell>.ItemTemplateProperty, rechargeTemplate);
 				}
