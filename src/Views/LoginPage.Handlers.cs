@@ -237,8 +237,8 @@ namespace com.albedex.velmevex.Views
 
         private void HttpGetUserConfig_OnCompleteAsync(object sender, EventArgs e)
         {
-            HTTPGetUserConfig responseRequestCallCenter = (HTTPGetUserConfig)sender;
-            if (responseRequestCallCenter.Result)
+            HTTPGetUserConfig response = (HTTPGetUserConfig)sender;
+            if (response.Result)
             {
                 LoginSuccessActions();
 

@@ -297,13 +297,13 @@ public partial class LoginPage : ContentPage
             {
                 var nameLabel = new Label();
                 nameLabel.SetBinding(Label.TextProperty, "Name");
-                var urlLabel = new Label();
-                urlLabel.SetBinding(Label.TextProperty, "Code");
+                var codeLabel = new Label();
+                codeLabel.SetBinding(Label.TextProperty, "Code");
                 return new ViewCell
                 {
                     View = new Frame
                     {
-                        Content = new StackLayout { Children = { nameLabel, urlLabel } }
+                        Content = new StackLayout { Children = { nameLabel, codeLabel } }
                     }
                 };
             })

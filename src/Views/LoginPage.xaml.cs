@@ -27,7 +27,7 @@ namespace com.albedex.velmevex.Views
         CityItem pSelectedCity;
         readonly ICieID _cieIDService;
         TapGestureRecognizer resetPassword_tapped = new TapGestureRecognizer();
-        TapGestureRecognizer removeALl_tapped = new TapGestureRecognizer();
+        TapGestureRecognizer removeAll_tapped = new TapGestureRecognizer();
         TapGestureRecognizer imgBack_tapped = new TapGestureRecognizer();
         TapGestureRecognizer btnCancel_tapped = new TapGestureRecognizer();
         TapGestureRecognizer btnDichAcc_tapped = new TapGestureRecognizer();
@@ -90,9 +90,9 @@ namespace com.albedex.velmevex.Views
             btnCancel_tapped.Tapped += btnCancel_tapped_Tapped;
             this.btnDichAcc.GestureRecognizers.Add(btnDichAcc_tapped);
             btnDichAcc_tapped.Tapped += btnDichAcc_tapped_Tapped;
-            this.lblremoveAll.GestureRecognizers.Add(removeALl_tapped);
+            this.lblremoveAll.GestureRecognizers.Add(removeAll_tapped);
             resetPassword_tapped.Tapped += ResetPassword_tapped_Tapped;
-            removeALl_tapped.Tapped += RemoveALl_tapped_Tapped;
+            removeAll_tapped.Tapped += RemoveAll_tapped_Tapped;
             this.videos.GestureRecognizers.Add(videos_tapped);
             videos_tapped.Tapped += Videos_tapped_Tapped;
 
@@ -109,8 +109,7 @@ namespace com.albedex.velmevex.Views
 
             // Assumes Application.Current is the App type; the cast result is used without a null
             // check.
-            var appTmp = Microsoft.Maui.Controls.Application.Current as App;
-            appTmp.ComunicaAppV5MessageArrived += App_ComunicaAppV5MessageArrived;
+            (Microsoft.Maui.Controls.Application.Current as App).ComunicaAppV5MessageArrived += App_ComunicaAppV5MessageArrived;
         }
 
         /// <summary>
@@ -278,11 +277,11 @@ namespace com.albedex.velmevex.Views
             }
         }
 
-        private void RemoveALl_tapped_Tapped(object sender, EventArgs e)
+        private void RemoveAll_tapped_Tapped(object sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent(null, "removeALl_tapped", UserEventType.user_action);
             // The returned Task is not awaited, so this handler returns before the dialog closes.
-            RemoveALl_tapped_TappedAsync();
+            RemoveAll_tapped_TappedAsync();
         }
 
         /// <summary>
@@ -290,7 +289,7 @@ namespace com.albedex.velmevex.Views
         /// when it exists, then the temp directory is deleted recursively and recreated so later
         /// writes still find it.
         /// </summary>
-        private async Task RemoveALl_tapped_TappedAsync()
+        private async Task RemoveAll_tapped_TappedAsync()
         {
             bool result = await DisplayAlert("ATTENZIONE", "Cliccando Procedi saranno rimossi tutti i dati di navigazione salvati e sarà svuotata la cache", "Procedi", "Esci");
 
