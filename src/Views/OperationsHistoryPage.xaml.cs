@@ -24,10 +24,10 @@ public partial class OperationsHistoryPage : ContentPage
 
 	public void AttachEvents()
 	{
-		lstOperationHistory.ItemSelected += LstCommunications_ItemSelected;
+		lstOperationHistory.ItemSelected += LstOperationHistory_ItemSelected;
 	}
 
-    private void LstCommunications_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+    private void LstOperationHistory_ItemSelected(object sender, SelectedItemChangedEventArgs e)
     {
         HonestlyticsManager.RegisterEvent("OperationsHistoryPage", "LstCommunications_ItemSelected", UserEventType.user_action);
 
@@ -43,10 +43,10 @@ public partial class OperationsHistoryPage : ContentPage
 
         // Runs on every appearance, so returning to the page refetches and replaces the whole
         // list.
-        StartHTTPGetNews();
+        StartHTTPGetMovimentiPresenze();
     }
 
-    private void StartHTTPGetNews()
+    private void StartHTTPGetMovimentiPresenze()
     {
         HTTPGetMovimentiPresenze httpGetOperations = new HTTPGetMovimentiPresenze();
         httpGetOperations.OnComplete += HttpGetMovimentiPresenze_OnComplete;
