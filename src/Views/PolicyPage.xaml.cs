@@ -40,11 +40,11 @@ public partial class PolicyPage : ContentPage
             // After acceptance the back button is shown even when the page was not opened from
             // login.
             pageHeader.BackIsVisible = true;
-            ExitIn5Seconds();
+            ExitIn10Seconds();
         }
     }
 
-    async Task ExitIn5Seconds()
+    async Task ExitIn10Seconds()
     {
         // 5 * 2000 milliseconds is a 10 second wait.
         await Task.Delay(5 * 2000);
