@@ -51,7 +51,7 @@ public partial class ProfilePage : ContentPage
     {
         HTTPGetUserProfile httpGetUserProfile = new HTTPGetUserProfile();
 
-        httpGetUserProfile.OnComplete += HttGetUserProfile_OnComplete;
+        httpGetUserProfile.OnComplete += HttpGetUserProfile_OnComplete;
         httpGetUserProfile.Execute();
     }
 
@@ -59,7 +59,7 @@ public partial class ProfilePage : ContentPage
     /// On a failed result nothing changes, and the labels keep their XAML text or the last profile
     /// shown.
     /// </summary>
-    private async void HttGetUserProfile_OnComplete(object? sender, EventArgs e)
+    private async void HttpGetUserProfile_OnComplete(object? sender, EventArgs e)
     {
         HTTPGetUserProfile httpGetUserProfile = (HTTPGetUserProfile)sender;
 
