@@ -13,7 +13,7 @@ public partial class dialogVideos : ContentPage
         NavigationPage.SetHasNavigationBar(this, false);
 
         InitializeComponent();
-        AttachsEvent();
+        AttachEvents();
 
         _fromLogin = fromLogin;
 
@@ -23,7 +23,7 @@ public partial class dialogVideos : ContentPage
         Videos = videos;
     }
 
-    private void AttachsEvent()
+    private void AttachEvents()
     {
         btnCancel.Clicked += btnCancel_Clicked;
     }
@@ -47,19 +47,19 @@ public partial class dialogVideos : ContentPage
     {
         HonestlyticsManager.RegisterEvent("dialogVideos", "lvVideos", UserEventType.user_action);
 
-        var ee = (sender as StackLayout).BindingContext as VideoTutorial;
+        var video = (sender as StackLayout).BindingContext as VideoTutorial;
 
         if (!_fromLogin)
         {
             // Outside login the tutorial goes on the app's main navigation stack, so it stays
             // reachable after this modal closes.
-            mobile.App.NavigationPage.Navigation.PushAsync(new TutorialPage(ee.Link, false));
+            mobile.App.NavigationPage.Navigation.PushAsync(new TutorialPage(video.Link, false));
         }
         else
         {
             // From login the page is pushed on the login page's navigation, the one open in that
             // flow (this dialog is modal and has no navigation stack of its own).
-            Application.Current.MainPage.Navigation.PushAsync(new TutorialPage(ee.Link, false));
+            Application.Current.MainPage.Navigation.PushAsync(new TutorialPage(video.Link, false));
         }
 
         // Runs right after the push without awaiting it, so the modal closes whichever branch was
