@@ -34,7 +34,7 @@ namespace com.albedex.velmevex.Views
         /// <summary>
         /// Oggetto utilizzato per il tocco sui giorni della settimana
         /// </summary>
-        TapGestureRecognizer day0Tap = new TapGestureRecognizer();
+        TapGestureRecognizer dayTap = new TapGestureRecognizer();
 
         /// <summary>
         /// Costruttore della classe
@@ -66,26 +66,26 @@ namespace com.albedex.velmevex.Views
 
         private void AttachEvents()
         {
-            btn00.Clicked += btn00_Clicked;
-            btn01.Clicked += btn00_Clicked;
-            btn02.Clicked += btn00_Clicked;
-            btn03.Clicked += btn00_Clicked;
-            btn04.Clicked += btn00_Clicked;
-            btn05.Clicked += btn00_Clicked;
-            btn06.Clicked += btn00_Clicked;
+            btn00.Clicked += btnDay_Clicked;
+            btn01.Clicked += btnDay_Clicked;
+            btn02.Clicked += btnDay_Clicked;
+            btn03.Clicked += btnDay_Clicked;
+            btn04.Clicked += btnDay_Clicked;
+            btn05.Clicked += btnDay_Clicked;
+            btn06.Clicked += btnDay_Clicked;
 
             // One shared TapGestureRecognizer serves all seven frames; DayTap_Tapped tells the day
             // apart by comparing sender with each frame, so a new frame must be added both here
             // and there.
-            frameDay0.GestureRecognizers.Add(day0Tap);
-            frameDay1.GestureRecognizers.Add(day0Tap);
-            frameDay2.GestureRecognizers.Add(day0Tap);
-            frameDay3.GestureRecognizers.Add(day0Tap);
-            frameDay4.GestureRecognizers.Add(day0Tap);
-            frameDay5.GestureRecognizers.Add(day0Tap);
-            frameDay6.GestureRecognizers.Add(day0Tap);
+            frameDay0.GestureRecognizers.Add(dayTap);
+            frameDay1.GestureRecognizers.Add(dayTap);
+            frameDay2.GestureRecognizers.Add(dayTap);
+            frameDay3.GestureRecognizers.Add(dayTap);
+            frameDay4.GestureRecognizers.Add(dayTap);
+            frameDay5.GestureRecognizers.Add(dayTap);
+            frameDay6.GestureRecognizers.Add(dayTap);
 
-            day0Tap.Tapped += DayTap_Tapped;
+            dayTap.Tapped += DayTap_Tapped;
 
             flvFunctions.ItemSelected += FlvFunctions_ItemSelected;
         }
@@ -160,7 +160,7 @@ namespace com.albedex.velmevex.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void btn00_Clicked(object sender, EventArgs e)
+        private void btnDay_Clicked(object sender, EventArgs e)
         {
             // The event is logged under the sender's type name, which is the same for all seven
             // buttons.
