@@ -323,25 +323,25 @@ namespace com.albedex.velmevex.Views
 
         private void App_ComunicaAppV5MessageArrived(string message)
         {
-            var tmpMessage = message.Replace("velmevexv5://", "");
+            var payload = message.Replace("velmevexv5://", "");
             // The _Iscrizione flag decides the meaning of the callback: when false it is a login
             // and the remainder is sent as the token; when true it is a registration and the
             // remainder is forwarded as the saml argument.
             if (!this._Iscrizione)
             {
-                if (!tmpMessage.Contains("error"))
+                if (!payload.Contains("error"))
                 {
                     // Once a login token arrives the video dialog subscription is dropped, so a
                     // later "PRESENT_VIDEO_DIALOG" message no longer opens dialogs from this page.
                     MessagingCenter.Unsubscribe<TutorialPage>(this, "PRESENT_VIDEO_DIALOG");
                     // Uses pSelectedCity, so this path assumes a municipality was picked in the
                     // list before the identity flow started.
-                    var request = new HTTPGetUserConfig() { Token = tmpMessage, CityCode = pSelectedCity.Code, SpidAccess = true };
+                    var request = new HTTPGetUserConfig() { Token = payload, CityCode = pSelectedCity.Code, SpidAccess = true };
                     request.OnComplete += HttpGetUserConfig_OnComplete;
                     request.Execute();
                     return;
                 }
-                var authErrorMessage = tmpMessage.Replace("error?messaggio=", "");
+                var authErrorMessage = payload.Replace("error?messaggio=", "");
                 // The message arrives percent-encoded; it is decoded before it is shown.
                 DisplayAlert("ATTENZIONE", Uri.UnescapeDataString(authErrorMessage), "OK");
                 return;
@@ -349,7 +349,7 @@ namespace com.albedex.velmevex.Views
             // The flag is cleared before opening the registration view, so the next callback is
             // handled as a login unless a registration entry point sets it again.
             this._Iscrizione = false;
-            OpenNuovaIscrizioneIdentitaDigitale(this._iscrizioneInfo.IscrizioneRedirectIdentitaDigitali, tmpMessage);
+            OpenNuovaIscrizioneIdentitaDigitale(this._iscrizioneInfo.IscrizioneRedirectIdentitaDigitali, payload);
         }
 
         void HttpGetUserConfig_OnComplete(object sender, EventArgs e)
