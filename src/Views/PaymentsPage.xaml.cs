@@ -27,8 +27,8 @@ public partial class PaymentsPage : ContentPage
 
     void AttachEvents()
     {
-        lstPaid.ItemTapped += new EventHandler<ItemTappedEventArgs>(lstPaid_ItemTapped);
-        lstUnpaid.ItemTapped += new EventHandler<ItemTappedEventArgs>(lstUnpaid_ItemTapped);
+        lstPaid.ItemTapped += lstPaid_ItemTapped;
+        lstUnpaid.ItemTapped += lstUnpaid_ItemTapped;
 
         btnRechargeNow.Clicked += BtnRechargeNow_Clicked;
         btnRefresh.Clicked += BtnRefresh_Clicked;
