@@ -27,7 +27,7 @@ namespace com.albedex.velmevex.Views
         CityItem pSelectedCity;
         readonly ICieID _cieIDService;
         TapGestureRecognizer resetPassword_tapped = new TapGestureRecognizer();
-        TapGestureRecognizer removeALl_tapped = new TapGestureRecognizer();
+        TapGestureRecognizer removeAll_tapped = new TapGestureRecognizer();
         TapGestureRecognizer imgBack_tapped = new TapGestureRecognizer();
         TapGestureRecognizer btnCancel_tapped = new TapGestureRecognizer();
         TapGestureRecognizer btnDichAcc_tapped = new TapGestureRecognizer();
@@ -90,9 +90,9 @@ namespace com.albedex.velmevex.Views
             btnCancel_tapped.Tapped += btnCancel_tapped_Tapped;
             this.btnDichAcc.GestureRecognizers.Add(btnDichAcc_tapped);
             btnDichAcc_tapped.Tapped += btnDichAcc_tapped_Tapped;
-            this.lblremoveAll.GestureRecognizers.Add(removeALl_tapped);
+            this.lblremoveAll.GestureRecognizers.Add(removeAll_tapped);
             resetPassword_tapped.Tapped += ResetPassword_tapped_Tapped;
-            removeALl_tapped.Tapped += RemoveALl_tapped_Tapped;
+            removeAll_tapped.Tapped += RemoveAll_tapped_Tapped;
             this.videos.GestureRecognizers.Add(videos_tapped);
             videos_tapped.Tapped += Videos_tapped_Tapped;
 
@@ -109,8 +109,7 @@ namespace com.albedex.velmevex.Views
 
             // Assumes Application.Current is the App type; the cast result is used without a null
             // check.
-            var appTmp = Microsoft.Maui.Controls.Application.Current as App;
-            appTmp.ComunicaAppV5MessageArrived += App_ComunicaAppV5MessageArrived;
+            (Microsoft.Maui.Controls.Application.Current as App).ComunicaAppV5MessageArrived += App_ComunicaAppV5MessageArrived;
         }
 
         /// <summary>
@@ -278,11 +277,11 @@ namespace com.albedex.velmevex.Views
             }
         }
 
-        private void RemoveALl_tapped_Tapped(object sender, EventArgs e)
+        private void RemoveAll_tapped_Tapped(object sender, EventArgs e)
         {
             HonestlyticsManager.RegisterEvent(null, "removeALl_tapped", UserEventType.user_action);
             // The returned Task is not awaited, so this handler returns before the dialog closes.
-            RemoveALl_tapped_TappedAsync();
+            RemoveAll_tapped_TappedAsync();
         }
 
         /// <summary>
@@ -290,7 +289,7 @@ namespace com.albedex.velmevex.Views
         /// when it exists, then the temp directory is deleted recursively and recreated so later
         /// writes still find it.
         /// </summary>
-        private async Task RemoveALl_tapped_TappedAsync()
+        private async Task RemoveAll_tapped_TappedAsync()
         {
             bool result = await DisplayAlert("ATTENZIONE", "Cliccando Procedi saranno rimossi tutti i dati di navigazione salvati e sarà svuotata la cache", "Procedi", "Esci");
 
@@ -324,25 +323,25 @@ namespace com.albedex.velmevex.Views
 
         private void App_ComunicaAppV5MessageArrived(string message)
         {
-            var tmpMessage = message.Replace("velmevexv5://", "");
+            var payload = message.Replace("velmevexv5://", "");
             // The _Iscrizione flag decides the meaning of the callback: when false it is a login
             // and the remainder is sent as the token; when true it is a registration and the
             // remainder is forwarded as the saml argument.
             if (!this._Iscrizione)
             {
-                if (!tmpMessage.Contains("error"))
+                if (!payload.Contains("error"))
                 {
                     // Once a login token arrives the video dialog subscription is dropped, so a
                     // later "PRESENT_VIDEO_DIALOG" message no longer opens dialogs from this page.
                     MessagingCenter.Unsubscribe<TutorialPage>(this, "PRESENT_VIDEO_DIALOG");
                     // Uses pSelectedCity, so this path assumes a municipality was picked in the
                     // list before the identity flow started.
-                    var request = new HTTPGetUserConfig() { Token = tmpMessage, CityCode = pSelectedCity.Code, SpidAccess = true };
+                    var request = new HTTPGetUserConfig() { Token = payload, CityCode = pSelectedCity.Code, SpidAccess = true };
                     request.OnComplete += HttpGetUserConfig_OnComplete;
                     request.Execute();
                     return;
                 }
-                var authErrorMessage = tmpMessage.Replace("error?messaggio=", "");
+                var authErrorMessage = payload.Replace("error?messaggio=", "");
                 // The message arrives percent-encoded; it is decoded before it is shown.
                 DisplayAlert("ATTENZIONE", Uri.UnescapeDataString(authErrorMessage), "OK");
                 return;
@@ -350,7 +349,7 @@ namespace com.albedex.velmevex.Views
             // The flag is cleared before opening the registration view, so the next callback is
             // handled as a login unless a registration entry point sets it again.
             this._Iscrizione = false;
-            OpenNuovaIscrizioneIdentitaDigitale(this._iscrizioneInfo.IscrizioneRedirectIdentitaDigitali, tmpMessage);
+            OpenNuovaIscrizioneIdentitaDigitale(this._iscrizioneInfo.IscrizioneRedirectIdentitaDigitali, payload);
         }
 
         void HttpGetUserConfig_OnComplete(object sender, EventArgs e)
