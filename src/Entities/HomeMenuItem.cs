@@ -44,19 +44,19 @@ namespace com.albedex.velmevex.Entities
             }
         }
 
-        private bool _drowpDown { get; set; }
-        public bool DrowpDown
+        private bool _dropDown { get; set; }
+        public bool DropDown
         {
             get
             {
-                return _drowpDown;
+                return _dropDown;
             }
 
             set
             {
-                _drowpDown = value;
-                NotifyPropertyChanged("DrowpDown");
-                // HeightRow depends on DrowpDown, so bound row heights must be told to refresh
+                _dropDown = value;
+                NotifyPropertyChanged("DropDown");
+                // HeightRow depends on DropDown, so bound row heights must be told to refresh
                 // too.
                 NotifyPropertyChanged("HeightRow");
             }
@@ -77,14 +77,14 @@ namespace com.albedex.velmevex.Entities
         }
 
         /// <summary>
-        /// Derived from DrowpDown: 44 when expanded, 0 when collapsed. The getter always recomputes
+        /// Derived from DropDown: 44 when expanded, 0 when collapsed. The getter always recomputes
         /// it, so a value given to the setter is replaced on the next read.
         /// </summary>
         public int HeightRow
         {
             get
             {
-                if (DrowpDown == true)
+                if (DropDown == true)
                 {
                     _heightRow = 44;
                 }
@@ -353,23 +353,23 @@ namespace com.albedex.velmevex.Entities
 
         private void ExecuteDropDownTapped(object obj)
         {
-            DrowpDown = !DrowpDown;
+            DropDown = !DropDown;
 
-            if (DrowpDown == true)
+            if (DropDown == true)
                 IconRow = "freccia_bottom_blue.png";
             else
                 IconRow = "freccia_dx_blue.png";
 
             // Sends the new expanded state so the list can show or hide the sub-entries.
-            MessagingCenter.Send(this, "UPDATE_LIST", DrowpDown);
+            MessagingCenter.Send(this, "UPDATE_LIST", DropDown);
         }
 
         public static HomeMenuItem Create(string Name, string Title, string IconName, Type PageToOpen, bool haveSeparator = true,bool dropDown = true, int initialMargin=0, int heightRow= 44, string displayImage = "freccia_dx_blue.png" )
         {
-            // DrowpDown is assigned before HeightRow. Because the getter recomputes the height,
+            // DropDown is assigned before HeightRow. Because the getter recomputes the height,
             // the heightRow argument has no lasting effect. With dropDown at its default of true,
             // rows read as 44.
-            return new HomeMenuItem() { Name = Name, Title = Title, IconName = IconName, PageToOpen = PageToOpen, HaveSeparator = haveSeparator, IconRow = displayImage , DrowpDown = dropDown, MarginLeft = initialMargin, HeightRow = heightRow};
+            return new HomeMenuItem() { Name = Name, Title = Title, IconName = IconName, PageToOpen = PageToOpen, HaveSeparator = haveSeparator, IconRow = displayImage , DropDown = dropDown, MarginLeft = initialMargin, HeightRow = heightRow};
         }
 
         /// <summary>
