@@ -17,6 +17,7 @@ public partial class cellCalendar : ContentView
 
 	private void CellTap_Tapped(object sender, EventArgs e)
 	{
+		string parentPageName = GetParentPageName(base.Parent);
 		Tapped?.Invoke(this, EventArgs.Empty);
 	}
 
